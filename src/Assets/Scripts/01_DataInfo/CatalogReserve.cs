@@ -1,0 +1,10 @@
+namespace Melvator.Struct
+{
+    public class CatalogReserve : DataInfo
+	{
+		public CatalogReserve()
+		{
+		}
+		public long	CreatedAt { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using Melvator.Types;
+
+namespace Melvator.Data
+{
+    public class GiftBoxData
+    {
+        public GiftBoxData()
+        {
+        }
+
+        public string Id { get; set; }
+        public ObjectType RewardType { get; set; }
+        public string RewardId { get; set; }
+        public int RewardCount { get; set; }
+        public int Weight { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using Melvator.Types;
+
+namespace Melvator.Data
+{
+    public class TutorialStoryData : StoryData
+    {
+        public TutorialStoryData()
+        {
+        }
+    }
+}

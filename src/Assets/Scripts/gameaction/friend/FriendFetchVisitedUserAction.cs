@@ -1,0 +1,38 @@
+#region Using Directives
+
+
+using Melvator.Attribute;
+using Melvator.Context;
+using Melvator.Network;
+using Melvator.Response;
+using Melvator.Types;
+
+#endregion
+
+namespace Melvator.GameAction.Friend
+{
+    [ActionInfo(RequestType.Friend_FetchVisitedUser, typeof(ResponseVisitedUserList))]
+    public class FriendFetchVisitedUserAction : ActionBase
+    {
+        #region Constructors
+
+        public FriendFetchVisitedUserAction(
+            BaseSessionContext context)
+            : base(context)
+        {
+        }
+
+        #endregion
+
+
+        #region Methods
+
+        [RunOnServer(RunOnServerType.EmptyClient)]
+        public override ResponseBase Execute()
+        {
+            return ResultType.RunOnServer;
+        }
+
+        #endregion
+    }
+}

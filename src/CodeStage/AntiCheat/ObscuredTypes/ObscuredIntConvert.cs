@@ -1,0 +1,80 @@
+#region
+
+using System;
+using Newtonsoft.Json;
+
+#endregion
+
+namespace CodeStage.AntiCheat.ObscuredTypes
+{
+    /// <summary>
+    /// ObscuredInt json converter
+    /// </summary>
+    public class ObscuredIntConvert : JsonConverter
+    {
+        #region JsonConverter
+
+        /// <summary>
+        /// Determines whether this instance can convert the specified object type.
+        /// </summary>
+        /// <param name="objectType">Type of the object.</param>
+        /// <returns>
+        /// <c>true</c> if this instance can convert the specified object type; otherwise, <c>false</c>.
+        /// </returns>
+        public override bool CanConvert(Type objectType)
+        {
+            return typeof(ObscuredInt) == objectType;
+        }
+
+        /// <summary>
+        /// Reads the json.
+        /// </summary>
+        /// <param name="reader">The reader.</param>
+        /// <param name="objectType">Type of the object.</param>
+        /// <param name="existingValue">The existing value.</param>
+        /// <param name="serializer">The serializer.</param>
+        /// <returns></returns>
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
+
+            if (reader.TokenType == JsonToken.Integer)
+            {
+                var value = (long)reader.Value;
+                var convertValue = (ObscuredInt)(int)value;
+                return convertValue;
+            }
+
+            throw new JsonSerializationException(string.Format(
+                "ObscuredInt unexpected type {0}", reader.TokenType));
+        }
+
+        /// <summary>
+        /// Writes the json.
+        /// </summary>
+        /// <param name="writer">The writer.</param>
+        /// <param name="value">The value.</param>
+        /// <param name="serializer">The serializer.</param>
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            if (value == null)
+            {
+                writer.WriteNull();
+                return;
+            }
+
+            if (value is ObscuredInt)
+            {
+                var convertValue = (ObscuredInt)value;
+                writer.WriteValue((int)convertValue);
+            }
+            else
+            {
+                throw new JsonSerializationException("Expected Version object value");
+            }
+        }
+        #endregion
+    }
+
+}

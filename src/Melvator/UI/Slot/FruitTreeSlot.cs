@@ -1,0 +1,10 @@
+namespace Melvator.UI.Slot
+{
+    using System.Collections.Generic;
+    using UnityEngine;
+
+    public class FruitTreeSlot : MonoBehaviour
+    {
+        public List<GameObject> Fruits;
+    }
+}

@@ -1,0 +1,62 @@
+using CodeStage.AntiCheat.ObscuredTypes;
+using Melvator.Attribute;
+using Melvator.Context;
+using Melvator.Data;
+using Melvator.Helper;
+using Melvator.Log;
+using Melvator.Network;
+using Melvator.Response;
+using Melvator.Types;
+using Melvator.Util;
+
+namespace Melvator.GameAction.ShopMelvator
+{
+    [ActionInfo(RequestType.Melvator_Instant_FullExp, typeof(ResponseBase))]
+    public class MelvatorInstantFullExpAction : ActionBase
+    {
+        public MelvatorInstantFullExpAction(BaseSessionContext context, string objectId) : base(context) { ObjectId = objectId; }
+        public string ObjectId { get; set; }
+
+        public override ResponseBase Execute()
+        {
+            var response = new ResponseBase();
+            var user = Context.User;
+
+            if (!user.Qltons.ContainsKey(ObjectId))
+            {
+                return ResultType.NotExistsMelvator;
+            }
+
+            Melvator.Model.MelvatorModel melvator = user.Qltons[ObjectId];
+
+            QltonsData data = ConstData.Instance.Qltons.Find((x) => { return x.DataId == melvator.DataId && x.Level == melvator.Level; });
+            if (data == null)
+            {
+                return ResultType.NotExistsData;
+            }
+
+            int fillExp = data.Exp - melvator.Exp;
+            if (fillExp <= 0)
+            {
+                return ResultType.Invalid;
+            }
+
+            float a = SettingData.GetSettingValueAsFloat("MelvatorFullExpA", 1.0f);
+            float b = SettingData.GetSettingValueAsFloat("MelvatorFullExpB", 3.0f);
+            int cash = (int)(a * fillExp + b);
+            if (!CashHelper.GetHelper().SpendCash(Context, cash, CashHelper.CashSpendType.MELVATOR_INST_FULL_EXP))
+            {
+                return ResultType.NotEnoughCash;
+            }
+            user.EventSpendCurrency(GameObject, "10200000", cash);
+
+            ObscuredInt beforeExp = melvator.Exp;
+            melvator.Exp = (ObscuredInt)data.Exp;
+
+            Logger.Instance.WriteRdbQltons(Context, ObjectId, melvator.Level, string.Format("feed_instant cash:{0}", cash), "exp", beforeExp, melvator.Exp);
+
+            response.Result = ResultType.OK;
+            return response;
+        }
+    }
+}

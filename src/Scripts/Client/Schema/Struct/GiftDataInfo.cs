@@ -1,0 +1,16 @@
+using Melvator.Types;
+
+namespace Melvator.Struct
+{
+    public class GiftDataInfo : DataInfo
+    {
+        public GiftDataInfo ()
+        {
+        }
+
+        public ItemGiftType ItemGiftType {
+            get;
+            set;
+        }
+    }
+}

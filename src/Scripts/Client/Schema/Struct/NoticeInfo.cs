@@ -1,0 +1,25 @@
+using Melvator.Data;
+using Melvator.Log;
+
+namespace Melvator.Struct
+{
+    public class NoticeInfo
+    {
+        public NoticeInfo ()
+        {
+
+        }
+
+        public string Content
+        {
+            get;
+            set;
+        }
+
+        public string AllowVersion
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Melvator.Struct
+{
+    public class SocialScore
+    {
+        public SocialScore()
+        {
+        }
+
+        public int Score
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Melvator.Response
+{
+	public class ResponseExpandMaterial : ResponseBase
+	{
+		public ResponseExpandMaterial()
+		{
+		}
+
+		public string ExpandMaterialId { get; set; }
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WorldHitPriority : MonoBehaviour
+{
+    public int value;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// 日替わりミッションのデータ
+/// </summary>
+public class AchievementDailyData : Melvator.Data.AchievementData {
+    public int BeginLevel { get; set; }
+    public int EndLevel { get; set; }
+}
