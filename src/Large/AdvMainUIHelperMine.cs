@@ -6,7 +6,6 @@ using Melvator.Action;
 using Melvator.GameAction;
 using Melvator.GameAction.Adv;
 using Melvator.Message;
-using Melvator.Object;
 using Melvator.Response;
 using Melvator.Struct;
 using Melvator.Types;
@@ -170,7 +169,7 @@ namespace Melvator.UI.Large
         else if (User.Instance.ReceivedHelpRequests != null)
         {
           string helpParamValue = string.Format("{0}:{1}", info.AdvId, selectedIndex);
-          var target = User.Instance.ReceivedHelpRequests.Find(x => x.HelpRequestType == Struct.HelpRequestType.Adventure && x.HelpParamValue == helpParamValue);
+          var target = User.Instance.ReceivedHelpRequests.Find(x => x.HelpRequestType == HelpRequestType.Adventure && x.HelpParamValue == helpParamValue);
           if (target != null)
           {
             target.UserId = User.Instance.UserId;

@@ -12,7 +12,6 @@ using Melvator.UI;
 using Melvator.UI.Slot;
 using Melvator.Response;
 using Melvator.Message;
-using Melvator.Object;
 using Melvator.Struct;
 
 namespace Melvator.UI.Large

@@ -105,7 +105,7 @@ namespace Melvator.UI.Large
     {
       if (Farm.Farm.Instance.AdvManager.AdvAirship.IsMoving)
       {
-        var popup = UIManager.Instance.Open<AlertUI>();
+        var popup = UIManager.Instance.Open<Melvator.UI.small.AlertUI>();
         if (null != popup)
         {
           popup.Show(L.Get("Adv.Wait.Leave", true));

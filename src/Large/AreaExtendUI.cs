@@ -11,6 +11,7 @@ using Melvator.GameAction;
 using Melvator.GameAction.Area;
 using Melvator.Response;
 using Melvator.UI.Slot;
+using Melvator.UI.small;
 using Melvator.Util;
 
 namespace Melvator.UI.Large
@@ -127,7 +128,7 @@ namespace Melvator.UI.Large
         
         if (!CashHelper.GetHelper().CheckCash(User.Instance, totalCashAmount))
         {
-          CashShopUI.OpenCashShop(callback: null, eventname: "area_extend_item");
+          CashShopUI.OpenCashShop(callback: null, label: "area_extend_item");
           OnClose();
         }
         else

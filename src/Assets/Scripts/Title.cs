@@ -393,6 +393,13 @@ namespace Melvator.UI
 
         private string S3Url(string key)
         {
+            // a static server set on this device (as LoginSettingUI sets LoginServerUrl) stands for the buckets
+            var staticServerUrl = ObscuredPrefs.GetString("StaticServerUrl");
+            if (!string.IsNullOrEmpty(staticServerUrl))
+            {
+                return string.Format("{0}/{1}", staticServerUrl, key);
+            }
+
             var bucket = "farm-static-kr";
             if (Version.DeployTarget == DeployTarget.PRODUCTION_GLOBAL_PUB ||
                 Version.DeployTarget == DeployTarget.QA_GLOBAL_PUB)

@@ -170,7 +170,7 @@ public static class Assets
 		yield return AssetLoader.Instance.LoadFont(locale, callback);
 	}
 
-	public static IEnumerator DownloadFont(string locale, Action<float> callback)
+	public static IEnumerator DownloadFont(string locale, Action<float> callback = null)
 	{
 		yield return AssetLoader.Instance.DownloadFont(locale, callback);
 	}

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using Melvator.Data;
 using Melvator.Model;
 using Melvator.Farm.Unit;
-using Melvator.Logger;
 using Melvator.Social;
 using Melvator.Util;
 using Melvator.UI.Screen;

@@ -1,4 +1,3 @@
-using Melvator.Common;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

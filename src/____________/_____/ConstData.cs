@@ -73,6 +73,8 @@ namespace Melvator.Data {
             NpcQuestReward = JsonStore.Load<NpcQuestRewardData>();
             MelvatorReward = JsonStore.Load<MelvatorRewardData>();
             MelvatorReward.CreateIndex("MelvatorId");
+            AdvQuest = JsonStore.Load<AdvQuestData>();
+            AdvReward = JsonStore.Load<AdvRewardData>();
         }
         
         /// <summary>

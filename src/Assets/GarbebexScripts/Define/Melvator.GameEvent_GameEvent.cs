@@ -67,7 +67,7 @@ namespace Melvator.GameEvent
         public static void OnCheckAdvIndicator(object sender, CheckAdvIndicatorEventArgs e){ GameEventHandler<CheckAdvIndicatorEventArgs> handler = CheckAdvIndicator; if (handler != null) handler(sender, e); }
 
         public static event GameEventHandler<CommonEventArgs> SwitchFarm;
-        public static void OnSwitchFarm(object sender, CommonEventArgs e){ GameEventHandler<CommonEventArgs> handler = SwitchFarm; if (handler != null) handler(sender, e); }
+        public static void OnSwitchFarm(object sender = null, CommonEventArgs e = null){ GameEventHandler<CommonEventArgs> handler = SwitchFarm; if (handler != null) handler(sender, e); }
 
         public static event GameEventHandler<CommonEventArgs> LazyLoadStart;
         public static void OnLazyLoadStart(object sender, CommonEventArgs e){ GameEventHandler<CommonEventArgs> handler = LazyLoadStart; if (handler != null) handler(sender, e); }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Melvator.UI.Constant;
 using Melvator.Types;
-using Melvator.UI.Common.Manager;
 using Melvator.Net;
 using Melvator.Net.MainNet;
 using Melvator.Farm;

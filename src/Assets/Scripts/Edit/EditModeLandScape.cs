@@ -1,13 +1,10 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Melvator.Enum;
 using Melvator.UI.Constant;
 using Melvator.Types;
 using Melvator.Net.MainNet;
-using Melvator.UI.Common;
 using Melvator.UI.Screen;
-using UnityEngine.UI;
 using Melvator.Util;
 using Melvator.UnityUtils;
 using Melvator.UI.FloatingUI;

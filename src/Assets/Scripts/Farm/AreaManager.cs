@@ -5,8 +5,8 @@ using Melvator.Util;
 using Melvator.Data;
 using Melvator.Sound;
 
-using Coordinate = Melvator.Util.Coordinate;
-using Define = Melvator.Util.Define;
+using Coordinate = Melvator.Farm.Coordinate;
+using Define = Melvator.Define;
 
 namespace Melvator.Farm {
     public class AreaManager : MonoBehaviour {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Melvator.Data;
 using Melvator.Dependency;
-using Melvator.Exception;
 using Melvator.Farm;
 using Melvator.Json;
 using Melvator.Localization;

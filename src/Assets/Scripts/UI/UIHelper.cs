@@ -74,7 +74,7 @@ namespace Melvator.UI
             L.InitGameScript(locale, ResourceHelper.LoadText("AimitTip.qlt"));
         }
 
-        public static void InitFontAndBasicText(Action callback)
+        public static void InitFontAndBasicText(System.Action callback)
         {
             string locale = GameSettings.Locale;
 
@@ -84,7 +84,7 @@ namespace Melvator.UI
             L.InitGameScript(locale, Encoding.UTF8.GetString(text.bytes));
         }
 
-        public static IEnumerator LoadFont(string locale, Action callback)
+        public static IEnumerator LoadFont(string locale, System.Action callback = null)
         {
             Font font = null;
             yield return Assets.LoadFont(locale, (Font loadFont) => font = loadFont);
@@ -112,12 +112,12 @@ namespace Melvator.UI
             }
         }
 
-        public static void SetIcon(UISprite sprite, string spriteName, float scale, bool folowOriginSize = false)
+        public static void SetIcon(UISprite sprite, string spriteName, float scale = 1f, bool folowOriginSize = false)
         {
             SetSprite(StaticObjects.Instance.UIAtlas, sprite, spriteName, scale, folowOriginSize);
         }
 
-        public static bool SetItemIcon(UISprite sprite, string dataId, float scale, bool folowOriginSize = false)
+        public static bool SetItemIcon(UISprite sprite, string dataId, float scale = 1f, bool folowOriginSize = false)
         {
             if (ConstData.Instance.ItemMapping.ContainsKey(dataId))
             {
@@ -139,7 +139,7 @@ namespace Melvator.UI
             return SetSprite(StaticObjects.Instance.UIAtlas, sprite, data.Id, scale);
         }
 
-        public static bool SetFacilityIcon(UISprite sprite, string dataId, float scale)
+        public static bool SetFacilityIcon(UISprite sprite, string dataId, float scale = 1f)
         {
             string path = string.Format("Facility.{0}", dataId);
             return TrySetIconWithTexture(StaticObjects.Instance.FacilityAtlas, sprite, path, scale, false);
@@ -152,7 +152,7 @@ namespace Melvator.UI
             return TrySetIconWithTexture(null, sprite, path, scale);
         }
 
-        public static bool SetDecoIcon(UISprite sprite, string dataId, float scale, bool followSpriteSize = false, bool IgnoreBoxColliderSize = false)
+        public static bool SetDecoIcon(UISprite sprite, string dataId, float scale = 1f, bool followSpriteSize = false, bool IgnoreBoxColliderSize = false)
         {
             string path = string.Format("Facility.{0}", dataId);
             return TrySetIconWithTexture(StaticObjects.Instance.DecoAtlas, sprite, path, scale, followSpriteSize, IgnoreBoxColliderSize);

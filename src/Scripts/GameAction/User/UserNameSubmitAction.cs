@@ -17,7 +17,7 @@ namespace Melvator.GameAction.User
         public bool DoingTutorial { get; set; }        
         public TutorialSyncInfo TutorialInfo { get; set; }       
 
-        public UserNameSubmitAction(BaseSessionContext context, string text, TutorialSyncInfo tutorialInfo) : base(context)
+        public UserNameSubmitAction(BaseSessionContext context, string text, TutorialSyncInfo tutorialInfo = null) : base(context)
         {
             this.Text = text;
             this.TutorialInfo = tutorialInfo;

@@ -7,7 +7,7 @@ namespace Melvator
     {
         public class QuestEventArgs : CommonEventArgs
         {
-            public QuestEventArgs(string type, string dataId, bool isNew, bool isComplete, bool openUI) : base(dataId)
+            public QuestEventArgs(string type, string dataId, bool isNew, bool isComplete, bool openUI = false) : base(dataId)
             {
                 Type = type;
                 IsNew = isNew;

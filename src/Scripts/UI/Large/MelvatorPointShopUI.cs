@@ -11,7 +11,6 @@ using Melvator.Action;
 using Melvator.UI.Medium;
 using Melvator.UI.Slot;
 using Melvator.UI.Screen;
-using Melvator.GameAction.Farm;
 using Melvator.GameAction.ShopMelvator;
 using ActionHelper = Melvator.Action.ActionHelper<Melvator.Response.ResponseBase>;
 

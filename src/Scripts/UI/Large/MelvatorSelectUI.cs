@@ -13,7 +13,6 @@ using Melvator.UI.Slot;
 using Melvator.UnityUtils;
 
 using ActionHelper = Melvator.Action.ActionHelper<Melvator.Response.ResponseBase>;
-using ShowLandInfo = Melvator.GameAction.Farm.ShowLandInfo;
 
 namespace Melvator.UI.Large
 {

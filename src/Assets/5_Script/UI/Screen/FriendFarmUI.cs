@@ -426,7 +426,7 @@ namespace Melvator.UI.Screen
                 return;
             }
 
-            var help = User.Instance.VisitingUserReceivedHelpRequest.Find(x => x.HelpRequestType == HelpRequestType.FruitTree && x.UserId == null);
+            var help = User.Instance.VisitingUserReceivedHelpRequest.Find(x => x.HelpRequestType == HelpRequestType.Tree && x.UserId == null);
 
             if (help == null)
             {
@@ -475,7 +475,7 @@ namespace Melvator.UI.Screen
         {
             BtnHelpTree.SetActive(false);
 
-            var list = User.Instance.VisitingUserReceivedHelpRequest != null ? User.Instance.VisitingUserReceivedHelpRequest.FindAll(x => x.HelpRequestType == HelpRequestType.FruitTree && x.UserId == null) : null;
+            var list = User.Instance.VisitingUserReceivedHelpRequest != null ? User.Instance.VisitingUserReceivedHelpRequest.FindAll(x => x.HelpRequestType == HelpRequestType.Tree && x.UserId == null) : null;
             if (list == null)
             {
                 return;

@@ -12,7 +12,6 @@ using Melvator.Types;
 using Melvator.UI.Screen;
 using Melvator.Util;
 using Melvator.GameEvent;
-using Melvator.Common;
 
 namespace Melvator.GameAction
 {

@@ -25,7 +25,7 @@ namespace Melvator.UI.Slot {
 
         private InviteRewardData data;
 
-        public void Init(string id, bool isProgress) {
+        public void Init(string id, bool isProgress = false) {
             if (!ConstData.Instance.InviteReward.TryGetValue(id, out data)) {
                 gameObject.SetActive(false);
                 return;

@@ -12,7 +12,6 @@ using Melvator.Local;
 using Melvator.AnimationEvent;
 using Melvator.Farm.Expedition;
 using Melvator.UI.small;
-using Melvator.UI.GameAction;
 using Melvator.Types;
 
 using Melvator.UI.Medium;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Melvator.Data;
+using Melvator.Farm;
 using Melvator.Model;
 using Melvator.Util;
 using Melvator.Types;
@@ -70,13 +71,13 @@ namespace Melvator.UI.FloatingUI
       if (null == _currentObject) return;
       // 창고와 너무 붙으면 보기 안좋으니까 창고로부터 offset을 더해서 창고와 띄워줌
 
-      float posX = Input.mousePosition.x / Screen.width;
+      float posX = Input.mousePosition.x / UnityEngine.Screen.width;
       if (posX > 0.35f)
         _posOffset.x = -0.6f;
       else
         _posOffset.x = 0.6f;
 
-      float posY = Input.mousePosition.y / Screen.height;
+      float posY = Input.mousePosition.y / UnityEngine.Screen.height;
       if (posY < 0.2f)
         _posOffset.y = 0.6f;
       else if (posY > 0.8f)

@@ -142,7 +142,7 @@ namespace Melvator.UI.Large
 		void UpdateHouseProgressBar()
 		{			
 			if(HouseProgressBar != null)
-				HouseProgressBar.value = (float)GetHouseProgress() / SettingData.GetSettingValueAsFloat("MyHouseExp");
+				HouseProgressBar.value = (float)GetHouseProgress() / SettingData.GetSettingValueAsFloat("MyHouseExp", 40f);
 		}
 		
 		bool CheckComplete(Dictionary<string, AchievementModel> achievement)
@@ -244,7 +244,7 @@ namespace Melvator.UI.Large
 
         private int GetHouseProgress()
         {
-			int myHouseExp = SettingData.GetSettingValueAsInteger("MyHouseExp");
+			int myHouseExp = SettingData.GetSettingValueAsInteger("MyHouseExp", 40);
 			int completed = 0;
 			
 			foreach (KeyValuePair<string, AchievementModel> achievementModel in User.Instance.Achievement)

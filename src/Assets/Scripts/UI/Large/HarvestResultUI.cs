@@ -5,6 +5,7 @@ using UnityEngine;
 
 using Melvator.UI.Slot;
 using Melvator.UI.Small;
+using Melvator.Util;
 using Melvator.Farm;
 using Melvator.Struct;
 using Melvator.Data;

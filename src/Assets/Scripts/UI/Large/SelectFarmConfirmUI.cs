@@ -1,5 +1,6 @@
 using UnityEngine;
 using Melvator.Util;
+using Melvator.Farm;
 using Melvator.UI.small;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Melvator.Social;

@@ -46,7 +46,7 @@ namespace Melvator.UI.Large {
 		
 		public void Close() {
 			if (userInfo != null && userInfo.UserId == User.Instance.UserId) {
-				Facility trophyFacility = Farm.Instance.Terrain.Facilities.Values.Where(x => x.DataId == Define.TrophyId).FirstOrDefault();
+				Facility trophyFacility = Farm.Farm.Instance.Terrain.Facilities.Values.Where(x => x.DataId == Define.TrophyId).FirstOrDefault();
 				if (trophyFacility != null) {
 					BasicObj trophyObj = trophyFacility.GetComponent<BasicObj>();
 					if (trophyObj != null) trophyObj.SetInfo();

@@ -92,7 +92,7 @@ namespace Melvator.UI.Large
 
             this.LabelResult.text = L.Format("GachaResult.Result", L.Facility(decoId), earnedCount);
 
-            UIHelper.SetDecoIcon(IconDeco, decoId, 1.6666666f, needTrim: false);            
+            UIHelper.SetDecoIcon(IconDeco, decoId, 1.6666666f, followSpriteSize: false);            
 
             Profile.SetImageByMapping(this, MiniImage, this.gachaData.MiniImgFilename);
             LabelThemeName.text = L.Get(string.Format("GachaId.{0}", gachaId));

@@ -117,7 +117,7 @@ namespace Melvator.UI.Large
                 User.Instance.EventEarnCurrency(slot.gameObject, "10100000", slot.amount, true);
                 UpdateGameMoney();
                 //Adbrix 구매 이벤트
-                IgaworksUnityWrapper.Adbrix.buy(slot.productId);
+                IgaworksUnity.IgaworksUnityWrapper.Adbrix.buy(slot.productId);
 
             }, null);
         }

@@ -21,7 +21,7 @@ namespace Melvator.UI.Medium
 			UIManager.Instance.Close(this);
 		}
 		
-		public void Init(string title, string text, bool isQuit)
+		public void Init(string title, string text, bool isQuit = false)
 		{
 			this.isQuit = isQuit;
 			this.LabelTitle.text = title;

@@ -406,7 +406,7 @@ namespace Melvator.UI.Screen {
         /// <param name="target">対象オブジェクト</param>
         /// <param name="count">減算数</param>
         /// <param name="delay">遅延時間</param>
-        public static void SpendItem(string itemId, GameObject target, int count, float delay) {
+        public static void SpendItem(string itemId, GameObject target, int count, float delay = 0f) {
             if (null == target) {
                 return;
             }

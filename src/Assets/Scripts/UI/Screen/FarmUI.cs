@@ -266,6 +266,22 @@ namespace Melvator.UI.Screen {
             }
         }
 
+        /// <summary>
+        /// Shows the player's level, exp and money again after they changed outside the usual events.
+        /// </summary>
+        public void FindAllExpText(bool isIncrease)
+        {
+            this.userState.Refresh();
+        }
+
+        /// <summary>
+        /// Starts the event modules' remaining-time labels again.
+        /// </summary>
+        public void FindAllCountdownText()
+        {
+            this.SetEventModules();
+        }
+
         public void SetWeeklyEvent()
         {
             EventQuestWeeklyInfo info = Farm.User.Instance.EventQuestWeekly;

@@ -293,7 +293,7 @@ namespace Melvator.UI.Screen
             Effect.SetActive(false);
         }
 
-        public void SetData(string questType, string questId, bool isNew, bool isComplete, bool isProgress)
+        public void SetData(string questType, string questId, bool isNew, bool isComplete, bool isProgress = false)
         {
             Init();
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Melvator.Common;
 using Melvator.Farm;
 using Melvator.GameAction;
 using Melvator.Model;

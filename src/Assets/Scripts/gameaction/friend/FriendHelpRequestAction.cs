@@ -41,7 +41,7 @@ namespace Melvator.GameAction.Friend
                 HelpParamValue = this.ObjectId,
                 IsProvideUserInfo = false
             };
-            User.Instance.ReceivedHelpRequests.Add(info);
+            Farm.User.Instance.ReceivedHelpRequests.Add(info);
             return ResultType.OK;
         }
         #endregion

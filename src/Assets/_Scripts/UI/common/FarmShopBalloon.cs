@@ -22,7 +22,7 @@ namespace Melvator.UI
         float offsetY;
         float offsetX;
 
-		public void SetTarget(GameObject go, string text, string desc = "", bool isVertical = true)
+		public void SetTarget(GameObject go, string text = null, string desc = "", bool isVertical = true)
 		{
 			this.gameObject.SetActive(true);
 

@@ -16,7 +16,7 @@ namespace Melvator.UI
 
         float offsetY;
 
-        public void SetTarget(GameObject go, string dataId, string time = "", bool isVertical = true)
+        public void SetTarget(GameObject go, string dataId = null, string time = "", bool isVertical = true)
         {
             this.gameObject.SetActive((go != null));
 

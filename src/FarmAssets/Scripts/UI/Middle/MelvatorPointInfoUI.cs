@@ -177,7 +177,7 @@ namespace Melvator.UI.Medium
         /// <returns><c>true</c>, if event is active, <c>false</c> otherwise.</returns>
         private bool IsEventActive()
         {
-            if (User.Instance.HarvestInfo == null || User.Instance.HarvestInfo.State == Types.HarvestState.Close || User.Instance.CurrentHarvest == null)
+            if (User.Instance.HarvestInfo == null || User.Instance.HarvestInfo.State == Struct.EventState.Inactive || User.Instance.CurrentHarvest == null)
             {
                 return false;
             }

@@ -12,5 +12,10 @@ namespace Melvator.Struct
             get;
             set;
         }
+
+        public string ToJSON ()
+        {
+            return LanneRo.Convert.JsonConverter.ToJSON (this);
+        }
     }
 }

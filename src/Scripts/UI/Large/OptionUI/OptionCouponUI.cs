@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Melvator.Action;
-using Melvator.Common;
 using Melvator.Farm;
 using Melvator.GameAction.Coupon;
 using Melvator.GameAction.Social;

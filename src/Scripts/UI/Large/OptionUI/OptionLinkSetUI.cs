@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Melvator.Common;
 using Melvator.Farm;
 using Melvator.Helper.SDKHelper;
 using Melvator.UI.small;

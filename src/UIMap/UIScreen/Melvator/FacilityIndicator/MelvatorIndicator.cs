@@ -1,5 +1,5 @@
 using UnityEngine;
-using ShopMelvator;
+using static ShopMelvator;
 using Melvator.Types;
 using Melvator.Data;
 using Melvator.Action;

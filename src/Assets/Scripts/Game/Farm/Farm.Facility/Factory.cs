@@ -442,7 +442,7 @@ namespace Melvator.Farm
                     maxRemains = remains + Model.Producing.Skip(completeCount + 1).Take(Model.Producing.Count - completeCount - 2).Sum(x => Model.CalcProductionTime(User.Instance, x));
                 }
                 // 푸쉬 알림 등록
-                if (GameSettings.IsNoticeFactoryItem && Data.Track == Track.None)
+                if (GameSettings.IsNoticeFactoryItem && Data.Track != FactoryTrackType.Second)
                     LocalPushNotification.ScheduleProductionComplete(itemId, ObjectId, maxRemains);
 
                 StartCoroutine(CoroutineProducing);

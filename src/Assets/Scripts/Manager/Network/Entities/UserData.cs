@@ -620,7 +620,7 @@ namespace Melvator.Schema
         /// <param name="response">レスポンスの設定先</param>
         /// <param name="isNeedToSetLevelRewardResponse">true: リワードの受け取り対象の場合
         /// レベル上昇時の報酬をレスポンスにセットする</param>
-        public int EarnExp(int exp, BaseSessionContext context, ResponseBase response, bool isNeedToSetLevelRewardResponse)
+        public int EarnExp(int exp, BaseSessionContext context, ResponseBase response, bool isNeedToSetLevelRewardResponse = false)
         {
             ConstData constData = ConstData.Instance;
             if (!constData.Player.ContainsKey((int)Info.Level) || !constData.Player.ContainsKey((int)Info.Level + 1))
@@ -710,7 +710,7 @@ namespace Melvator.Schema
         /// <param name="sender">イベント発行者</param>
         /// <param name="earnExp">経験値の増分</param>
         /// <param name="earnLevel">レベルの増分</param>
-        public void EventEarnExp(object sender, int earnExp, int earnLevel)
+        public void EventEarnExp(object sender, int earnExp, int earnLevel = 0)
         {
             if (earnExp > 0)
             {
@@ -850,7 +850,7 @@ namespace Melvator.Schema
         /// <param name="type">ミッション種別</param>
         /// <param name="paramId">ミッションパラメータID</param>
         /// <param name="count">カウント</param>
-        public void CheckMission(MissionType type, string paramId, int count)
+        public void CheckMission(MissionType type, string paramId, int count = 1)
         {
             CheckAchievement(type, paramId, count);
             CheckAchievementDaily(type, paramId, count);
@@ -1660,7 +1660,7 @@ namespace Melvator.Schema
                 return;
             }
             EventNewbieData data;
-            if (!ConstData.Instance.EventNewbie.TryGetValue(EventNewbie.Step + 1, out data) || data.Type != EventType.MissionPending)
+            if (!ConstData.Instance.EventNewbie.TryGetValue(EventNewbie.Step + 1, out data) || data.Type != NewbieDataType.Mission)
             {
                 return;
             }

@@ -213,7 +213,7 @@ namespace Melvator.UI.Screen {
             this.LabelMelvatorLevelName.text = string.Format("Lv.{0} {1}", melvatorModel.Level, melvatorModel.Name);
 
             this.LabelSkillName.text = L.Get (string.Format ("Melvator.Skill.{0}", this.dataNow.Type),true);
-            int power = this.dataNow.Power != null && this.dataNow.Power.Count > 0 ? this.dataNow.Power[0] : 0;
+            int power = this.dataNow.Power != null && this.dataNow.Power.Count > 0 ? (int)this.dataNow.Power[0] : 0;
             LabelSkillProb.text = string.Format("{0}%", power);
             this.count = this.IconSkill.childCount;
             for (int i=0;i<this.count;i++) {

@@ -197,7 +197,7 @@ namespace Melvator.Farm
                     }
 
                     EllipsoidParticleEmitter emittermodel = effectPrefab.GetComponent<EllipsoidParticleEmitter>() as EllipsoidParticleEmitter;
-                    minEnergy = emittermodel.minEnergy;
+                    minEnergy = emittermodel != null ? emittermodel.minEnergy : 0f;
 
                     if (DataId.Equals(Define.ObstacleBushId))
                     {

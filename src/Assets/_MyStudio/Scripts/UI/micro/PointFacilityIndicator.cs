@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using Melvator.Farm;
-using Melvator.Farm.Facility;
+using static Melvator.Farm.Facility;
 using Melvator.Event;
 
 namespace Melvator.UI.Screen

@@ -30,7 +30,7 @@ namespace Melvator.GameAction.HappySeconds
 		/// </summary>
 		public override ResponseBase Execute ()
 		{
-			User user = User.Instance;
+			Farm.User user = Farm.User.Instance;
 			
 			if (Helper.HappySecondsObject.Instance.VisitRemains > 0) {
 				return ResultType.Invalid;

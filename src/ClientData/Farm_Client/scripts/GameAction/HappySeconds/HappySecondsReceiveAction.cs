@@ -12,7 +12,6 @@ using Melvator.Util;
 using Melvator.Farm;
 using Melvator.Struct;
 using Melvator.Log;
-using Melvator.Log.Data;
 
 namespace Melvator.GameAction.HappySeconds
 {
@@ -46,7 +45,7 @@ namespace Melvator.GameAction.HappySeconds
 		{
 			ResponseBase res = new ResponseBase ();
 			
-			User user = User.Instance;
+			Farm.User user = Farm.User.Instance;
 			long now = Timer.GetTimestamp ();
 			HappySecondsInfo info = user.ReceivedHappySeconds.FirstOrDefault (x => x.Key == Key).Value;
 

@@ -9,7 +9,7 @@ using Melvator.Struct;
 
 namespace Melvator.GameAction.Login
 {
-	using SocialInfo = Melvator.Struct.SocialInfo;
+	using SocialInfo = Melvator.SocialInfo;
 	
 	/// <summary>
 	/// 別のソーシャル連携して再ログインする

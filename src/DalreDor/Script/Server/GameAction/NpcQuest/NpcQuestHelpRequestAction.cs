@@ -47,7 +47,7 @@ namespace Melvator.GameAction.NpcQuest
 				UserId = string.Empty,
 			};
 
-			User.Instance.ReceivedHelpRequests.Add(helpRequestInfo);
+			Farm.User.Instance.ReceivedHelpRequests.Add(helpRequestInfo);
 
 			return Types.ResultType.RunOnServer;
 		}

@@ -239,7 +239,7 @@ namespace Melvator.UI.Large
 			OnToggleTab(tab);
 		}
 
-		public static string SetRankLabel(RankShowType showType, int rankCount, int rankPercent)
+		public static string SetRankLabel(RankShowType showType, int rankCount, int rankPercent = 0)
 		{
 			if (showType == RankShowType.None)
 				return L.Get("Harvest.Result.NoScore");

@@ -30,7 +30,7 @@ namespace Melvator.UI.Large
 
         public void Init(string dataId)
         {
-            List<SalesInformationData> salesInfos = (from x in Data.ConstData.Instance.SalesInformation
+            List<SalesInformationData> salesInfos = (from x in Data.ConstData.Instance.SalesInformation.Values
                                            where x.ShopType == ShopType.Melvator && x.ObjectId != Define.MelvatorFactoryId
                                            select x).ToList();
 

@@ -10,7 +10,6 @@ using Melvator.UI.Screen;
 using Melvator.UI.small;
 using Melvator.Util;
 using Melvator.Data;
-using Melvator.UI.Deco;
 using Melvator.Iap;
 using Melvator.Model;
 using Melvator.Manager;

@@ -605,7 +605,7 @@ namespace Melvator.Farm
 				int x, z;
 				Coordinate.WorldToIndex(road.position, out x, out z);
 				
-				Farm.Instance.Terrain.Tiles.MarkWorld(this, x, z);
+				Farm.Instance.Terrain.Tiles.MarkWorld(this, x, z, false);
 			}
 		}
 		

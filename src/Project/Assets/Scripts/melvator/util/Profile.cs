@@ -9,7 +9,7 @@ namespace Melvator.Util {
       SetProfile(coroutineHandler, profile, url, string.Empty, true);
     }
 
-    public static void SetProfile(MonoBehaviour coroutineHandler, GameObject profile, string url, string friendUid, bool isProvideUserInfo)
+    public static void SetProfile(MonoBehaviour coroutineHandler, GameObject profile, string url, string friendUid, bool isProvideUserInfo = true)
     {
       Reset(profile);
 

@@ -51,7 +51,7 @@ namespace Melvator.Farm.Gacha
 			for (int i = Qltons.Count -1; i >= 0; i--)
 			{
 				var melvator = Qltons[i];
-				if(melvator != null && melvator.Type != FarmMelvator.MelvatorType.Base)
+				if(melvator != null && melvator.Type != Melvator.Types.MelvatorType.Base)
 				{
 					continue;
 				}
@@ -69,7 +69,7 @@ namespace Melvator.Farm.Gacha
 			{
 				var melvator = Qltons[i];
 				if (melvator == null || melvator.gameObject.activeSelf == false ||
-				    melvator.Type != FarmMelvator.MelvatorType.Base)
+				    melvator.Type != Melvator.Types.MelvatorType.Base)
 				{
 					continue;
 				}

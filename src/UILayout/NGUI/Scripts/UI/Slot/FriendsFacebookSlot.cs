@@ -12,6 +12,7 @@ namespace Melvator.UI.Slot
 	using Melvator.Util;
 	using System.Collections;
 	using Melvator.Analytics;
+	using Melvator.Data;
 	using System.Linq;
 	using Melvator.Types;
 	using Melvator.Social;

@@ -3,7 +3,6 @@
 using System.Linq;
 using System.Collections;
 using UnityEngine;
-using Melvator.Common;
 using Melvator.Data;
 using Melvator.Farm;
 using Melvator.Model;
@@ -109,7 +108,7 @@ namespace Melvator.UI.Slot
             }
 
             var state = facility.GetBuildState();
-            var isBuild = state == FacilityState.InProgress || state == FacilityState.Complete;
+            var isBuild = facility.Level > 0;
 
             // 연구소 레벨 표시
             LabelLevel.text = facility.UpgradeInfo.TotalLevel.ToString();

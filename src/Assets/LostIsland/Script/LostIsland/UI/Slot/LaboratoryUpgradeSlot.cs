@@ -1,7 +1,6 @@
 #region using
 
 using UnityEngine;
-using Melvator.Common;
 using Melvator.Farm;
 using Melvator.Data;
 using Melvator.Model;
@@ -9,7 +8,6 @@ using Melvator.Struct;
 using Melvator.Types;
 using Melvator.UI;
 using Melvator.UI.Middle;
-using L = Melvator.Common.L;
 
 #endregion
 

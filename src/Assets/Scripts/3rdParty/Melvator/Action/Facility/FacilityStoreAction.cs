@@ -63,7 +63,7 @@ namespace Melvator.GameAction.Facility
     [ActionInfo(RequestType.Facility_StoreAll, typeof(ResponseBase))]
     public class FacilityStoreAllAction : ActionBase
     {
-        public FacilityStoreAllAction(BaseSessionContext context, List<string> objectIds)
+        public FacilityStoreAllAction(BaseSessionContext context, List<string> objectIds = null)
             : base(context)
         {
             ObjectIds = objectIds;

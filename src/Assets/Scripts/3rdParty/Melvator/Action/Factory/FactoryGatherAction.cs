@@ -73,7 +73,7 @@ namespace Melvator.GameAction.Factory
             this.Context.User.EventEarnItem(GameObject, dataId, givenItemCount);
 
             string remark = string.Format("Factory:{0} elapsed:{1}", factory.DataId, elapsed);
-            Log.Logger.Instance.WriteRdbChangeItemLog(Context, dataId, oldCount, givenItemCount, this.Context.User.GetItemCount(dataId), remark);
+            Melvator.Log.Logger.Instance.WriteRdbChangeItemLog(Context, dataId, oldCount, givenItemCount, this.Context.User.GetItemCount(dataId), remark);
 
             this.Context.User.CheckMission(Types.MissionType.ItemGather, dataId, 1);
             this.Context.User.CheckMission(Types.MissionType.ItemRequest, dataId, 1);

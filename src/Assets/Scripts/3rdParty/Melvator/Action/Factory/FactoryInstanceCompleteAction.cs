@@ -82,7 +82,7 @@ namespace Melvator.GameAction.Factory
             int elapsed = (int)(now - factory.ProducingFactoryAt[0]);
 
             string remark = string.Format("Factory:{0} elapsed:{1} cash:{2}", factory.DataId, elapsed, cash);
-            Log.Logger.Instance.WriteRdbChangeItemLog(Context, productionDataId, oldCount, givenItemCount, user.GetItemCount(productionDataId), remark);
+            Melvator.Log.Logger.Instance.WriteRdbChangeItemLog(Context, productionDataId, oldCount, givenItemCount, user.GetItemCount(productionDataId), remark);
 
             var exp = dataItem.ProductionExp;
             exp = exp + Calculator.GetBonusExp(exp, factory.UpgradeInfo);

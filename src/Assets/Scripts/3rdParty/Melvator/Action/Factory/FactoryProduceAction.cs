@@ -106,13 +106,13 @@ namespace Melvator.GameAction.Factory
             // factory.ProducingFactoryAt 이 argument out of range 에러가 난 경우
             if (factory.ProducingFactoryAt == null)
             {
-                Log.Logger.Instance.LogWarningFormat("GetProducingAt", "factory.ProducingFactoryAt null");
+                Melvator.Log.Logger.Instance.LogWarningFormat("GetProducingAt", "factory.ProducingFactoryAt null");
                 return now;
             }
 
             if (factory.Producing.Count != factory.ProducingFactoryAt.Count)
             {
-                Log.Logger.Instance.LogWarningFormat("GetProducingAt", "factory.ProducingFactoryAt Count {0} {1}", factory.Producing.Count, factory.ProducingFactoryAt.Count);
+                Melvator.Log.Logger.Instance.LogWarningFormat("GetProducingAt", "factory.ProducingFactoryAt Count {0} {1}", factory.Producing.Count, factory.ProducingFactoryAt.Count);
             }
 
             long recent = factory.ProducingFactoryAt.LastOrDefault();

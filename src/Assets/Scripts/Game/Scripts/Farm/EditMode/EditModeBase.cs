@@ -15,7 +15,6 @@ using Melvator.Sound;
 using Melvator.UI.FloatingUI;
 using Melvator.Action;
 using Melvator.GameAction;
-using Melvator.GameAction.Farm;
 using Melvator.GameAction.DOO;
 using Melvator.UI.Screen;
 using Melvator.GameAction.Facility;

@@ -66,7 +66,7 @@ namespace Melvator.Farm
             }
             set
             {
-                if (null == field)
+                if (null == this.field)
                 {
                     return;
                 }
@@ -83,10 +83,10 @@ namespace Melvator.Farm
                 {
                     selfangle.y = 0;
                 }
-                if (null != field)
+                if (null != this.field)
                 {
-                    field.transform.eulerAngles = selfangle;
-                    field.transform.localScale = selfscale;
+                    this.field.transform.eulerAngles = selfangle;
+                    this.field.transform.localScale = selfscale;
                 }
                 Farm.Instance.EditModeMgr.UpdateSelectedMarks(this);
             }
@@ -178,9 +178,9 @@ namespace Melvator.Farm
 
                 if( cropLevel == GrowStep.Empty )
                 {
-                    if( null != field )
+                    if( null != this.field )
                     {
-                        field.SetActive( true );
+                        this.field.SetActive( true );
                         if( FieldBatchedMgr.Instance.ChangeMaterial( BaseTextureId, FieldRenderer, UseType.FieldNormal ) == false)
                         {
                             return;
@@ -201,7 +201,7 @@ namespace Melvator.Farm
                         cropId = this.Model.Producing[0];
                     }
 
-                    field.SetActive(true);
+                    this.field.SetActive(true);
                     if (FieldBatchedMgr.Instance.ChangeMaterial(cropId, FieldRenderer, UseType.FieldNormal) == false)
                     {
                         return;

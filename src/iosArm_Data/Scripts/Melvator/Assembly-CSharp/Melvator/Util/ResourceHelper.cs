@@ -61,7 +61,7 @@ namespace Melvator.Util
 			}
 		}
 
-		public static void SaveText(string path, string content, Action errorCallback = null)
+		public static void SaveText(string path, string content, System.Action errorCallback = null)
 		{
 			try
 			{
@@ -86,7 +86,7 @@ namespace Melvator.Util
 			}
 		}
 		
-		public static void SplitAndSaveQuestData(Action errorCallback = null)
+		public static void SplitAndSaveQuestData(System.Action errorCallback = null)
 		{
 			try
 			{

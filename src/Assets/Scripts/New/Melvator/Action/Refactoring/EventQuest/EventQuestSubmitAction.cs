@@ -5,7 +5,6 @@ using Melvator.Model;
 using Melvator.Network;
 using Melvator.Response;
 using Melvator.Schema;
-using Melvator.Type;
 using Melvator.Types;
 using Melvator.Util;
 

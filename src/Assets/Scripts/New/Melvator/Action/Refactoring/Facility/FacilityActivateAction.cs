@@ -7,7 +7,6 @@ using Melvator.Network;
 using Melvator.Response;
 using Melvator.Schema;
 using Melvator.Struct;
-using Melvator.Type;
 using Melvator.Types;
 using Melvator.Util;
 

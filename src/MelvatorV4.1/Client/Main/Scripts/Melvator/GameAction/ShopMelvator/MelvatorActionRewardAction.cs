@@ -30,7 +30,7 @@ namespace Melvator.GameAction.ShopMelvator
             }
 
             Melvator.Model.MelvatorModel melvator = user.Qltons[ObjectId];
-            if (melvator.State == MelvatorActionState.Idle)
+            if (melvator.State == MelvatorState.Idle)
             {
                 return ResultType.Invalid;
             }

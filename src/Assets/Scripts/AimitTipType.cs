@@ -1,0 +1,9 @@
+namespace Melvator
+{
+    public enum AimitTipType
+    {
+        Normal,
+        Quest,
+        Cheer,
+    }
+}

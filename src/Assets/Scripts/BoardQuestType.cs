@@ -1,0 +1,8 @@
+namespace Melvator
+{
+    public enum BoardQuestType
+    {
+        Normal,
+        Jewel,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Melvator.Data
+{
+    public enum NewbieDataType
+    {
+        Mission,
+        Reward,
+    }
+}

@@ -1,0 +1,15 @@
+namespace Melvator.Data
+{
+    public enum ShopType
+    {
+        Facility,
+        FacilitySpecial,
+        Livestock,
+        FruitTree,
+        Deco,
+        UseDeco,
+        RoadFence,
+        Melvator,
+        NonSale,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Melvator
+{
+    public enum HappySecondsType
+    {
+        Main,
+    }
+}

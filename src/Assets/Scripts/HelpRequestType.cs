@@ -1,0 +1,9 @@
+namespace Melvator
+{
+    public enum HelpRequestType
+    {
+        Tree,
+        NpcQuest,
+        Adventure,
+    }
+}

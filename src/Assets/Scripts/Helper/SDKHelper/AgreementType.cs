@@ -1,0 +1,8 @@
+namespace Melvator.Helper.SDKHelper
+{
+    public enum AgreementType
+    {
+        UsePolicy,
+        PrivacyPolicy,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Melvator.Helper.SDKHelper
+{
+    /// <summary>
+    /// An error that the SDK or the store answers.
+    /// </summary>
+    public class Error
+    {
+        public int code;
+        public string message;
+    }
+}

@@ -1,0 +1,11 @@
+namespace Melvator.Helper.SDKHelper
+{
+    public enum PlatformType
+    {
+        DEFAULT,
+        ENISH,
+        FACEBOOK,
+        TWITTER,
+        SOLLEVIK,
+    }
+}

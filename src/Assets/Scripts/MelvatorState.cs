@@ -1,0 +1,10 @@
+namespace Melvator
+{
+    public enum MelvatorState
+    {
+        normal,
+        Idle,
+        Rest,
+        Adventure,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Melvator
+{
+    public enum SkillType
+    {
+        ItemNeed,
+        ItemLand,
+        ItemLS,
+        ItemOLS,
+        ItemObstacle,
+        ItemStorage,
+        Adv,
+    }
+}

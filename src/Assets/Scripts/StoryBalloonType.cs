@@ -1,0 +1,10 @@
+namespace Melvator
+{
+    public enum StoryBalloonType
+    {
+        Say,
+        Shout,
+        Thinking,
+        Horror,
+    }
+}

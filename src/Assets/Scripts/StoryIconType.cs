@@ -1,0 +1,6 @@
+namespace Melvator
+{
+    public enum StoryIconType
+    {
+    }
+}

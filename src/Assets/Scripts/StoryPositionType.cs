@@ -1,0 +1,8 @@
+namespace Melvator
+{
+    public enum StoryPositionType
+    {
+        Left,
+        Right,
+    }
+}

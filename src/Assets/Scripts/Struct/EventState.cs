@@ -1,0 +1,11 @@
+namespace Melvator.Struct
+{
+    public enum EventState
+    {
+        None,
+        Teaser,
+        Main,
+        Result,
+        Inactive,
+    }
+}

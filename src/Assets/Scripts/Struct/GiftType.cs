@@ -1,0 +1,9 @@
+namespace Melvator.Struct
+{
+    public enum GiftType
+    {
+        User,
+        Npc,
+        SendByUser,
+    }
+}

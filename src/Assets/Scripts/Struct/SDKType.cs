@@ -1,0 +1,8 @@
+namespace Melvator.Struct
+{
+    public enum SDKType
+    {
+        DEFAULT,
+        GLOBAL,
+    }
+}

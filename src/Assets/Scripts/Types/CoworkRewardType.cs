@@ -1,0 +1,9 @@
+namespace Melvator.Types
+{
+    public enum CoworkRewardType
+    {
+        Personal,
+        Global,
+        AfterGlobal,
+    }
+}

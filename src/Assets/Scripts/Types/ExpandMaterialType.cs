@@ -1,0 +1,10 @@
+namespace Melvator.Types
+{
+    public enum ExpandMaterialType
+    {
+        LandExpand,
+        ObstacleRemove,
+        WarehouseExpand,
+        QltonhouseExpand,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Melvator.Types
+{
+    public enum FacilityUpgradeType
+    {
+        ReduceTime,
+        IncreaseSlot,
+        IncreaseExpReward,
+        IncreaseGameMoneyReward,
+    }
+}

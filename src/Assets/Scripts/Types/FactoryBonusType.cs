@@ -1,0 +1,6 @@
+namespace Melvator.Types
+{
+    public enum FactoryBonusType
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Melvator.Types
+{
+    public enum FactoryTrackType
+    {
+        First,
+        Second,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Melvator.Types
+{
+    public enum GachaBuyType
+    {
+        Free,
+        Ticket,
+        Cash,
+        CashMany,
+    }
+}

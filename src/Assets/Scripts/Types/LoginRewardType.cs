@@ -1,0 +1,9 @@
+namespace Melvator.Types
+{
+    public enum LoginRewardType
+    {
+        Normal,
+        NewUser,
+        ReturnedUser,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Melvator.Types
+{
+    public enum PrivateBoardType
+    {
+        Normal,
+        Secret,
+        Notice,
+        Hidden,
+    }
+}

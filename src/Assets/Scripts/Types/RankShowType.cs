@@ -1,0 +1,10 @@
+namespace Melvator.Types
+{
+    public enum RankShowType
+    {
+        None,
+        Count,
+        Percent,
+        NoShow,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Melvator.Types
+{
+    public enum RarityType
+    {
+        Normal,
+        Rare,
+        Srare,
+    }
+}

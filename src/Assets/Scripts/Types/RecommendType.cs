@@ -1,0 +1,7 @@
+namespace Melvator.Types
+{
+    public enum RecommendType
+    {
+        None,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Melvator.Types
+{
+    public enum SeveralRankType
+    {
+        BoardQuest,
+        Help,
+        GetHappySeconds,
+        UserShopSell,
+        AdvScore,
+    }
+}

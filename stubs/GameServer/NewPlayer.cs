@@ -1,0 +1,68 @@
+// Stand-in for the game server: a new player made plainly from the shipped data
+// (UserInitData "0" and the facilities that FarmInitData places).
+using System.Collections.Generic;
+using Melvator;
+using Melvator.Data;
+using Melvator.Model;
+using Melvator.Schema;
+using Melvator.Types;
+using Melvator.Util;
+
+namespace GameServer
+{
+    public static class NewPlayer
+    {
+        public static UserSchema Create(string userId)
+        {
+            var user = new UserSchema { UserId = userId };
+            UserInitData init = ConstData.Instance.UserInit["0"];
+            user.Info.Level = init.Level;
+            user.Info.GameMoney = init.GameMoney;
+            user.Info.FreeCash = init.Cash;
+
+            foreach (string warehouseId in ConstData.Instance.Warehouse.Keys)
+            {
+                user.Warehouse[warehouseId] = new WarehouseModel();
+            }
+            foreach (CountData item in init.Items)
+            {
+                user.EarnItem(item.DataId, item.Count, true);
+            }
+
+            user.Obstacles = new Dictionary<string, HashSet<KeyValuePair<int, int>>>();
+            long now = Timer.GetTimestamp();
+            foreach (var farmInit in JsonStore.Load<FarmInitData>())
+            {
+                FacilityData data = ConstData.Instance.Facility[farmInit.Key];
+                foreach (FarmInitPositionData position in farmInit.Value.Positions)
+                {
+                    if (data.Type == FacilityType.Obstacle)
+                    {
+                        if (!user.Obstacles.ContainsKey(data.Id))
+                        {
+                            user.Obstacles[data.Id] = new HashSet<KeyValuePair<int, int>>();
+                        }
+                        user.Obstacles[data.Id].Add(new KeyValuePair<int, int>(position.Col, position.Row));
+                        continue;
+                    }
+
+                    var model = new FacilityModel { DataId = data.Id, CreateAt = now, Rotate = position.Rotate };
+                    model.SetColRow(position.Col, position.Row, true);
+                    if (data.Type == FacilityType.Factory)
+                    {
+                        model.SlotCount = SettingData.GetSettingValueAsInteger("FacilitySlotDefaultCount", 2) + (data.Id == Define.FeedFactoryId ? 1 : 0);
+                    }
+                    // special buildings start broken (repaired by the player); the treasure box opens for free
+                    if (data.Type != FacilityType.BasicObj && data.Type != FacilityType.Treasure)
+                    {
+                        model.Activate();
+                    }
+                    user.Facility[user.NewFacilityObjectId()] = model;
+                }
+            }
+
+            user.CreateQuest();
+            return user;
+        }
+    }
+}

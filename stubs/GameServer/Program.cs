@@ -1,0 +1,235 @@
+// Stand-in for the game server: a plain HTTP server on 127.0.0.1 that lets the client run.
+// It serves data/config/* and data/Data/* by their paths, and answers the packets of the client's
+// NetworkBehaviour (POST /Request): Login, RequestGuestAccessKey, FirstSync, DataCheckInfo, the pollings and
+// Reconnect get what the client needs; every other request gets Result OK and an empty response of the type that
+// the action's [ActionInfo] names. It keeps nothing but the sessions it hands out; the game rules stay in the client.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using CodeStage.AntiCheat.ObscuredTypes;
+using Newtonsoft.Json;
+using Melvator;
+using Melvator.Attribute;
+using Melvator.GameAction;
+using Melvator.Network;
+using Melvator.Response;
+using Melvator.Struct;
+using Melvator.Types;
+using Melvator.Util;
+using EventInfo = Melvator.Struct.EventInfo;
+using Timer = Melvator.Util.Timer;
+
+namespace GameServer
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            int port = args.Length > 0 ? int.Parse(args[0]) : 6601;
+            string dataPath = args.Length > 1 ? Path.GetFullPath(args[1]) : Server.FindDataPath();
+            UnityEngine.Application.persistentDataPath = dataPath;
+            var server = new Server(port, dataPath);
+            server.Start();
+            Console.WriteLine("GameServer on {0}, data {1}", server.BaseUrl, dataPath);
+            Thread.Sleep(Timeout.Infinite);
+        }
+    }
+
+    public class Server
+    {
+        private readonly Dictionary<string, string> userIdBySession = new Dictionary<string, string>();
+        private readonly Dictionary<RequestType, Type> responseTypes;
+        private readonly string dataPath;
+        private readonly HttpListener listener = new HttpListener();
+
+        public Server(int port, string dataPath)
+        {
+            this.dataPath = dataPath;
+            this.BaseUrl = string.Format("http://127.0.0.1:{0}", port);
+
+            JsonConvert.DefaultSettings = () => new JsonSerializerSettings
+            {
+                Converters = new List<JsonConverter>
+                {
+                    new ObscuredIntConvert(), new ObscuredLongConvert(), new ObscuredUIntConvert(),
+                    new ObscuredFloatConvert(), new ObscuredBoolConvert(), new ObscuredStringConvert(),
+                },
+            };
+            this.responseTypes = typeof(ActionBase).Assembly.GetTypes()
+                .Select(t => t.GetCustomAttribute<ActionInfoAttribute>(false))
+                .Where(a => a != null)
+                .GroupBy(a => a.RequestType)
+                .ToDictionary(g => g.Key, g => g.First().ResultType);
+            this.listener.Prefixes.Add(this.BaseUrl + "/");
+        }
+
+        public string BaseUrl { get; private set; }
+
+        public void Start()
+        {
+            this.listener.Start();
+            new Thread(this.Serve) { IsBackground = true }.Start();
+        }
+
+        public void Stop()
+        {
+            this.listener.Close();
+        }
+
+        private void Serve()
+        {
+            while (this.listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = this.listener.GetContext();
+                }
+                catch (HttpListenerException)
+                {
+                    return;
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
+                try
+                {
+                    lock (this.userIdBySession)
+                    {
+                        this.Handle(context);
+                    }
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine(e);
+                    context.Response.StatusCode = 500;
+                }
+                context.Response.Close();
+            }
+        }
+
+        public static string FindDataPath()
+        {
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            {
+                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                {
+                    string candidate = Path.Combine(dir.FullName, "data");
+                    if (Directory.Exists(Path.Combine(candidate, "config")))
+                    {
+                        return candidate;
+                    }
+                }
+            }
+            throw new DirectoryNotFoundException("data/ with config/ not found; pass it as the second argument");
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            string path = context.Request.Url.AbsolutePath;
+            Console.WriteLine("{0} {1}", context.Request.HttpMethod, path);
+            if (context.Request.HttpMethod == "POST" && path == NetworkBehaviour.RequestPath)
+            {
+                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                var packet = JsonConvert.DeserializeObject<RequestPacket>(body);
+                string sessionId = context.Request.Headers[NetworkBehaviour.SessionHeader];
+                var responses = packet.Requests.Select(r => new BatchedResponse
+                {
+                    PacketNumber = r.PacketNumber,
+                    ResponseJson = JsonConvert.SerializeObject(Answer(r, sessionId)),
+                }).ToList();
+                Write(context, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(responses)));
+                return;
+            }
+
+            string file = Path.GetFullPath(Path.Combine(this.dataPath, path.TrimStart('/')));
+            if (context.Request.HttpMethod == "GET" && file.StartsWith(this.dataPath) && File.Exists(file))
+            {
+                Write(context, File.ReadAllBytes(file));
+                return;
+            }
+            context.Response.StatusCode = 404;
+        }
+
+        private static void Write(HttpListenerContext context, byte[] bytes)
+        {
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+        }
+
+        private ResponseBase Answer(BatchedRequest request, string sessionId)
+        {
+            ResponseBase response = NetworkBehaviour.CreateResponse(this.responseTypes[request.RequestType], ResultType.OK);
+            string userId;
+            this.userIdBySession.TryGetValue(sessionId ?? string.Empty, out userId);
+            switch (request.RequestType)
+            {
+                case RequestType.RequestGuestAccessKey:
+                    ((ResponseGuestAccessKey)response).GuestAccessKey = Guid.NewGuid().ToString("N");
+                    break;
+                case RequestType.Login:
+                    var social = JsonConvert.DeserializeObject<SocialInfo>(request.Paramaters["SocialInfo"]);
+                    var login = (ResponseLogin)response;
+                    login.UserId = string.Format("{0}:{1}", social.SocialType, social.Uid);
+                    login.SessionId = Guid.NewGuid().ToString("N");
+                    login.ServerTime = Timer.GetTimestamp();
+                    this.userIdBySession[login.SessionId] = login.UserId;
+                    break;
+                case RequestType.FirstSync:
+                    if (userId == null)
+                    {
+                        return NetworkBehaviour.CreateResponse(this.responseTypes[request.RequestType], ResultType.NotExistsUser);
+                    }
+                    var firstSync = (ResponseFirstSync)response;
+                    firstSync.UserSchema = NewPlayer.Create(userId);
+                    firstSync.Assets = "{}";
+                    firstSync.AssetsServerURL = this.BaseUrl + "/Assets";
+                    firstSync.HarvestInfo = new EventInfo();
+                    firstSync.EventCoworkInfo = new EventInfo();
+                    firstSync.CacheFiles = new List<FileCacheInfo>();
+                    firstSync.GiftBox = new Dictionary<long, GiftInfo>();
+                    firstSync.DecoIds = new List<string>();
+                    firstSync.SearchCode = userId.GetHashCode().ToString("X8");
+                    break;
+                case RequestType.DataCheckInfo:
+                    var hashes = JsonConvert.DeserializeObject<Dictionary<string, MasterFileInfo>>(request.Paramaters["MasterDataHashInfo"]) ?? new Dictionary<string, MasterFileInfo>();
+                    var dataInfo = (ResponseDataInfo)response;
+                    dataInfo.UpdateFiles = new Dictionary<string, FileCacheInfo>();
+                    foreach (string file in Directory.GetFiles(Path.Combine(this.dataPath, "Data"), "*.qlt"))
+                    {
+                        string name = Path.GetFileName(file);
+                        string text = File.ReadAllText(file);
+                        string hash = ResourceHelper.GetMd5Hash(text);
+                        MasterFileInfo local;
+                        if (!hashes.TryGetValue(name, out local) || local.hash != hash)
+                        {
+                            dataInfo.UpdateFiles[name] = new FileCacheInfo { Name = name, Url = string.Format("{0}/Data/{1}", this.BaseUrl, name), ETag = hash, Size = text.Length };
+                        }
+                    }
+                    break;
+                case RequestType.FirstPolling:
+                    var firstPolling = (ResponseFirstPolling)response;
+                    firstPolling.ServerTime = Timer.GetTimestamp();
+                    break;
+                case RequestType.Polling:
+                    var polling = (ResponsePolling)response;
+                    polling.ServerTime = Timer.GetTimestamp();
+                    polling.HarvestInfo = new EventInfo();
+                    polling.CoworkInfo = new EventInfo();
+                    break;
+                case RequestType.Reconnect:
+                    var reconnect = (ResponseReconnect)response;
+                    reconnect.ServerTime = Timer.GetTimestamp();
+                    reconnect.SessionId = sessionId;
+                    break;
+            }
+            return response;
+        }
+    }
+}
