@@ -73,6 +73,7 @@ namespace UnityEngine
         private static GameObject CopyHierarchy(GameObject source, Dictionary<object, object> map)
         {
             GameObject copy = new GameObject(source.name, false);
+            copy.isPlaceholder = source.isPlaceholder;
             copy.m_ActiveSelf = source.activeSelf;
             copy.layer = source.layer;
             copy.tag = source.tag;

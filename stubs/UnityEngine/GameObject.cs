@@ -13,6 +13,9 @@ namespace UnityEngine
         internal bool dontDestroyOnLoad;
         // A prefab placeholder answered by Resources: it lives outside the scene, so nothing on it runs.
         internal bool isAsset;
+        // A placeholder prefab, a copy of one, or an object the prefab fill made: a component that the prefab's
+        // object would have carried is added when the game first asks for it (see GetComponent).
+        internal bool isPlaceholder;
 
         public GameObject()
             : this("New Game Object")
@@ -177,6 +180,31 @@ namespace UnityEngine
 
         public Component GetComponent(Type type)
         {
+            Component found = FindComponent(type);
+            if (!ReferenceEquals(found, null))
+            {
+                return found;
+            }
+            if (isPlaceholder && CanStandIn(type))
+            {
+                return AddComponent(type);
+            }
+            return null;
+        }
+
+        // A placeholder answers for a component the prefab's object would have had: any engine or NGUI component,
+        // or the game's script if it has none yet.
+        private bool CanStandIn(Type type)
+        {
+            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.ContainsGenericParameters || Serialization.IsEngineBase(type))
+            {
+                return false;
+            }
+            return !IsGameScript(type) || !ComponentList.Exists(c => IsGameScript(c.GetType()));
+        }
+
+        private Component FindComponent(Type type)
+        {
             foreach (Component c in ComponentList)
             {
                 if (type.IsInstanceOfType(c) && !c.destroyed)
@@ -185,6 +213,12 @@ namespace UnityEngine
                 }
             }
             return null;
+        }
+
+        private static bool IsGameScript(Type type)
+        {
+            return typeof(MonoBehaviour).IsAssignableFrom(type) && type.Assembly != Serialization.EngineAssembly
+                && !type.IsAbstract && !type.ContainsGenericParameters;
         }
 
         public T[] GetComponents<T>()
@@ -201,16 +235,21 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            return (T)(object)FindInChildren(typeof(T), includeInactive);
+            Component found = FindInChildren(typeof(T), includeInactive);
+            if (ReferenceEquals(found, null) && isPlaceholder && CanStandIn(typeof(T)))
+            {
+                found = AddComponent(typeof(T));
+            }
+            return (T)(object)found;
         }
 
-        private Component FindInChildren(Type type, bool includeInactive)
+        internal Component FindInChildren(Type type, bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy)
             {
                 return null;
             }
-            Component own = GetComponent(type);
+            Component own = FindComponent(type);
             if (!ReferenceEquals(own, null))
             {
                 return own;

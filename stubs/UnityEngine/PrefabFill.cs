@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine: blank placeholders for what the prefab would have set (not a Unity API).
 // When a component is added, each serialized field that is null and whose type is GameObject or a
 // component class of this assembly gets a new child object named after the field (with that component);
-// arrays and lists of those types get empty ones. Inside a prefab (a placeholder asset, see Resources), the
-// fields of the game's own component types are filled the same way, as the prefab's children would be.
+// arrays and lists of those types get empty ones. Inside a prefab (a placeholder, see Resources, or a copy of one),
+// the fields of the game's own component types are filled the same way, as the prefab's children would be, and
+// refer to the prefab's object of that script when it has one already.
 // Nothing else is filled.
 using System;
 using System.Collections.Generic;
@@ -12,7 +13,7 @@ namespace UnityEngine
 {
     internal static class PrefabFill
     {
-        private const int MaxDepth = 3;
+        private const int MaxDepth = 5;
 
         internal static void Fill(Component component, int depth)
         {
@@ -20,7 +21,15 @@ namespace UnityEngine
             {
                 return;
             }
-            bool inPrefab = component.transform.root.gameObject.isAsset;
+            Transform prefabRoot = null;
+            for (Transform t = component.transform; t != null; t = t.parent)
+            {
+                if (t.gameObject.isAsset || t.gameObject.isPlaceholder)
+                {
+                    prefabRoot = t;
+                }
+            }
+            bool inPrefab = prefabRoot != null;
             foreach (FieldInfo field in Serialization.ScriptFields(component.GetType()))
             {
                 if (!Serialization.IsSerialized(field) || field.GetValue(component) != null)
@@ -28,9 +37,15 @@ namespace UnityEngine
                     continue;
                 }
                 Type type = field.FieldType;
-                if (IsFillable(type, inPrefab))
+                if (inPrefab && type.Assembly != Serialization.EngineAssembly && IsFillable(type, true)
+                    && prefabRoot.gameObject.FindInChildren(type, true) != null)
                 {
-                    GameObject child = new GameObject(field.Name);
+                    // the prefab's one object of that script, which its fields refer to
+                    field.SetValue(component, prefabRoot.gameObject.FindInChildren(type, true));
+                }
+                else if (IsFillable(type, inPrefab))
+                {
+                    GameObject child = new GameObject(field.Name) { isPlaceholder = true };
                     child.transform.SetParent(component.transform, false);
                     object value = child;
                     if (type == typeof(Transform))

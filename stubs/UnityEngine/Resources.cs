@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine: Resources. Text assets are read from files under RootPath (a Unity path has no
 // extension, so "Text/Init" matches Text/Init.txt, .json, .bytes, .qlt ...). There is no art: a prefab is
 // answered by a blank GameObject outside the scene that carries the game's script of the prefab's name, if the
-// game has one, and an art asset by a blank object of its type.
+// game has one (else the game's script that the game first asks it for), and an art asset by a blank object of its type.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -122,7 +122,7 @@ namespace UnityEngine
             if (type == typeof(GameObject) || type == typeof(Object))
             {
                 // a prefab carries the script it is named after, when the game has one
-                GameObject prefab = new GameObject(name, true);
+                GameObject prefab = new GameObject(name, true) { isPlaceholder = true };
                 Type script = FindScript(Path.GetFileNameWithoutExtension(name));
                 if (script != null)
                 {
