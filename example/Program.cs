@@ -8,15 +8,9 @@ using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
-using Melvator.Data;
 using Melvator.Farm;
-using Melvator.Farm.Gacha;
-using Melvator.Network;
-using Melvator.Sound;
 using Melvator.UI;
-using Melvator.UI.small;
 using Melvator.UnityUtils;
-using Melvator.Util;
 
 public static class Program
 {
@@ -32,33 +26,7 @@ public static class Program
             GameSettings.Locale = "English";
         }
 
-        // the scene
-        var farmObj = new GameObject("Farm");
-        farmObj.SetActive(false);
-        var farm = farmObj.AddComponent<Farm>();
-        farm.Grid.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-        farm.EventBoard = SceneChild<UIEventBoard>(farm, "EventBoard", true);
-        farm.aimit = SceneChild<Aimit>(farm, "Aimit", true);
-        farm.pelican = SceneChild<Pelican>(farm, "Pelican", true);
-        farm.AdvManager = SceneChild<AdvManager>(farm, "AdvManager", true);
-        farm.MonthlyQuestObject = SceneChild<EventQuestMonthlyObject>(farm, "MonthlyQuestObject", true);
-        farm.AreaManager = SceneChild<AreaManager>(farm, "AreaManager", true);
-        farm.MelvatorManager = SceneChild<MelvatorManager>(farm, "MelvatorManager", true);
-        farm.UnityAdsManager = SceneChild<UnityAdsManager>(farm, "UnityAdsManager", true);
-        farm.NpcQuestManager = SceneChild<NpcQuestManager>(farm, "NpcQuestManager", true);
-        farm.RoadsideShop.AddComponent<UIFacility>();
-        farm.Board.AddComponent<BoardQuestObject>();
-        new GameObject("StaticObjects").AddComponent<StaticObjects>().FarmObj = farmObj;
-        new GameObject("UI Root").AddComponent<UIRoot>().gameObject.AddComponent<UIManager>();
-        new GameObject("NetworkBehaviour").AddComponent<NetworkBehaviour>();
-        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<MainCamera>();
-        new GameObject("SoundManager").AddComponent<SoundManager>();
-        var title = new GameObject("Title").AddComponent<Title>();
-        title.PrefabPopup = SceneChild<MainPopupUI>(title, "PrefabPopup").gameObject;
-        title.PolicyPopup = SceneChild<PolicyPopupUI>(title, "PolicyPopup").gameObject;
-        title.LanguagePopup = SceneChild<LanguagePopupUI>(title, "LanguagePopup").gameObject;
-        title.PolicyPopup.AddComponent<TweenScale>();
-        title.LanguagePopup.AddComponent<TweenScale>();
+        var title = Scene.Build();
 
         string shown = null;
         bool loaded = EngineLoop.RunUntil(() =>
@@ -85,14 +53,5 @@ public static class Program
             Console.WriteLine("Facility {0}: {1} at {2},{3}", facility.ObjectId, L.Get("Facility." + facility.DataId), facility.Col, facility.Row);
         }
         return 0;
-    }
-
-    // An object of the scene under its parent, inactive until the game shows it unless it is active.
-    private static T SceneChild<T>(Component parent, string name, bool active = false) where T : Component
-    {
-        var child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        child.SetActive(active);
-        return child.AddComponent<T>();
     }
 }

@@ -1,0 +1,59 @@
+// The host's part: the game's scene ("Farm") as Unity would open it: the farm with its objects, the shared objects,
+// the UI root, the network, the camera, the sound, and the title with its popups.
+using UnityEngine;
+using Melvator.Farm;
+using Melvator.Farm.Gacha;
+using Melvator.Network;
+using Melvator.Sound;
+using Melvator.UI;
+using Melvator.UI.small;
+using Melvator.UnityUtils;
+using Melvator.Util;
+
+public static class Scene
+{
+    /// <summary>
+    /// Creates the scene's objects; the title starts at the next frame.
+    /// </summary>
+    public static Title Build()
+    {
+        var farmObj = new GameObject("Farm");
+        farmObj.SetActive(false);
+        var farm = farmObj.AddComponent<Farm>();
+        farm.Grid.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+        farm.EventBoard = Child<UIEventBoard>(farm, "EventBoard", true);
+        farm.aimit = Child<Aimit>(farm, "Aimit", true);
+        farm.pelican = Child<Pelican>(farm, "Pelican", true);
+        farm.AdvManager = Child<AdvManager>(farm, "AdvManager", true);
+        farm.MonthlyQuestObject = Child<EventQuestMonthlyObject>(farm, "MonthlyQuestObject", true);
+        farm.AreaManager = Child<AreaManager>(farm, "AreaManager", true);
+        farm.MelvatorManager = Child<MelvatorManager>(farm, "MelvatorManager", true);
+        farm.UnityAdsManager = Child<UnityAdsManager>(farm, "UnityAdsManager", true);
+        farm.NpcQuestManager = Child<NpcQuestManager>(farm, "NpcQuestManager", true);
+        farm.RoadsideShop.AddComponent<UIFacility>();
+        farm.Board.AddComponent<BoardQuestObject>();
+
+        new GameObject("StaticObjects").AddComponent<StaticObjects>().FarmObj = farmObj;
+        new GameObject("UI Root").AddComponent<UIRoot>().gameObject.AddComponent<UIManager>();
+        new GameObject("NetworkBehaviour").AddComponent<NetworkBehaviour>();
+        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<MainCamera>();
+        new GameObject("SoundManager").AddComponent<SoundManager>();
+
+        var title = new GameObject("Title").AddComponent<Title>();
+        title.PrefabPopup = Child<MainPopupUI>(title, "PrefabPopup", false).gameObject;
+        title.PolicyPopup = Child<PolicyPopupUI>(title, "PolicyPopup", false).gameObject;
+        title.LanguagePopup = Child<LanguagePopupUI>(title, "LanguagePopup", false).gameObject;
+        title.PolicyPopup.AddComponent<TweenScale>();
+        title.LanguagePopup.AddComponent<TweenScale>();
+        return title;
+    }
+
+    // An object of the scene under its parent; a popup stays inactive until the game shows it.
+    private static T Child<T>(Component parent, string name, bool active) where T : Component
+    {
+        var child = new GameObject(name);
+        child.transform.SetParent(parent.transform, false);
+        child.SetActive(active);
+        return child.AddComponent<T>();
+    }
+}

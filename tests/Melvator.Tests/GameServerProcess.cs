@@ -1,0 +1,78 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace Melvator.Tests
+{
+    /// <summary>
+    /// The game server stand-in in its own process on a free port, serving a copy of data/ whose server info names it.
+    /// </summary>
+    public sealed class GameServerProcess : IDisposable
+    {
+        private readonly Process process;
+
+        public GameServerProcess()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            this.Url = "http://127.0.0.1:" + port;
+
+            string data = Path.Combine(Path.GetTempPath(), "melvator-server-" + port);
+            CopyDirectory(Path.Combine(TestGame.RepositoryPath, "data"), data);
+            string serverInfo = Path.Combine(data, "config", "StaticRoute.Server.1.json");
+            File.WriteAllText(serverInfo, File.ReadAllText(serverInfo).Replace("http://127.0.0.1:6601", this.Url));
+
+            this.process = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" {1} \"{2}\"", Path.Combine(AppContext.BaseDirectory, "GameServer.dll"), port, data))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            });
+            this.process.OutputDataReceived += (sender, e) => { };
+            this.process.BeginOutputReadLine();
+
+            using (var client = new HttpClient())
+            {
+                for (int i = 0; i < 100; i++)
+                {
+                    try
+                    {
+                        client.GetStringAsync(this.Url + "/config/StaticRoute.Server.1.json").Wait();
+                        return;
+                    }
+                    catch (AggregateException)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
+            }
+            throw new TimeoutException("the game server stand-in did not start");
+        }
+
+        public string Url { get; private set; }
+
+        public void Dispose()
+        {
+            this.process.Kill();
+            this.process.WaitForExit();
+        }
+
+        private static void CopyDirectory(string from, string to)
+        {
+            foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(dir.Replace(from, to));
+            }
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                File.Copy(file, file.Replace(from, to), true);
+            }
+        }
+    }
+}
