@@ -1,5 +1,6 @@
 // Stand-in for the game server: a new player made plainly from the shipped data
 // (UserInitData "0" and the facilities that FarmInitData places).
+using System;
 using System.Collections.Generic;
 using Melvator;
 using Melvator.Data;
@@ -15,6 +16,8 @@ namespace GameServer
         public static UserSchema Create(string userId)
         {
             var user = new UserSchema { UserId = userId };
+            string[] social = userId.Split(new[] { ':' }, 2);
+            user.SocialInfo = SocialInfo.Create((SocialType)Enum.Parse(typeof(SocialType), social[0]), social[1]);
             UserInitData init = ConstData.Instance.UserInit["0"];
             user.Info.Level = init.Level;
             user.Info.GameMoney = init.GameMoney;

@@ -24,9 +24,17 @@ namespace UnityEngine
             set { m_Mesh = value; }
         }
 
+        // A placeholder's filter holds a blank mesh, where its prefab had the art.
         public Mesh sharedMesh
         {
-            get { return m_Mesh; }
+            get
+            {
+                if (ReferenceEquals(m_Mesh, null) && gameObject.isPlaceholder)
+                {
+                    m_Mesh = new Mesh();
+                }
+                return m_Mesh;
+            }
             set { m_Mesh = value; }
         }
     }

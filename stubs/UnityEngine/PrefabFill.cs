@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine: blank placeholders for what the prefab would have set (not a Unity API).
 // When a component is added, each serialized field that is null and whose type is GameObject or a
 // component class of this assembly gets a new child object named after the field (with that component);
-// arrays and lists of those types get empty ones. Inside a prefab (a placeholder, see Resources, or a copy of one),
+// serialized arrays and lists get empty ones, as Unity's serializer never leaves them null. Inside a prefab (a placeholder, see Resources, or a copy of one),
 // the fields of the game's own component types are filled the same way, as the prefab's children would be, and
 // refer to the prefab's object of that script when it has one already.
 // Nothing else is filled.
@@ -58,11 +58,11 @@ namespace UnityEngine
                     }
                     field.SetValue(component, value);
                 }
-                else if (type.IsArray && type.GetArrayRank() == 1 && IsFillable(type.GetElementType(), inPrefab))
+                else if (type.IsArray && type.GetArrayRank() == 1)
                 {
                     field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
                 }
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && IsFillable(type.GetGenericArguments()[0], inPrefab))
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
                 {
                     field.SetValue(component, Activator.CreateInstance(type));
                 }

@@ -209,6 +209,13 @@ namespace UnityEngine
                         break;
                     }
                 }
+                if (ReferenceEquals(next, null) && current.gameObject.isPlaceholder)
+                {
+                    // a placeholder answers for a child that its prefab would have had
+                    GameObject child = new GameObject(part) { isPlaceholder = true };
+                    child.transform.SetParent(current, false);
+                    next = child.transform;
+                }
                 if (ReferenceEquals(next, null))
                 {
                     return null;

@@ -1,13 +1,10 @@
 using System.IO;
 using System.Linq;
-using CodeStage.AntiCheat.ObscuredTypes;
-using UnityEngine;
 using Melvator.Farm;
 using Melvator.Network;
 using Melvator.Social;
-using Melvator.Types;
-using Melvator.UnityUtils;
 using Melvator.Util;
+using Melvator.Types;
 using Xunit;
 
 namespace Melvator.Tests
@@ -19,17 +16,7 @@ namespace Melvator.Tests
         {
             using (var server = new GameServerProcess())
             {
-                TestGame.Reset();
-                foreach (string file in Directory.GetFiles(ResourceHelper.Path, "*.qlt"))
-                {
-                    File.Delete(file);
-                }
-                SocialPlugin.ClearSocialUidAll();
-                ObscuredPrefs.SetString("StaticServerUrl", server.Url);
-                GameSettings.Locale = "English";
-
-                var title = Scene.Build();
-                Assert.True(EngineLoop.RunUntil(() => title == null && Farm.Farm.Instance != null && Farm.Farm.Instance.IsFarmLoaded, 20000));
+                TestFarm.Load(server);
 
                 Assert.False(string.IsNullOrEmpty(NetworkBehaviour.Instance.SessionId));
                 Assert.Equal(server.Url, Define.GameServerURL);

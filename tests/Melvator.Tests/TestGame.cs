@@ -4,7 +4,11 @@ using System.Linq;
 using UnityEngine;
 using Melvator.Context;
 using Melvator.Data;
+using Melvator.Farm;
+using Melvator.GameAction.ShopMelvator;
+using Melvator.Response;
 using Melvator.Schema;
+using Melvator.Types;
 using Melvator.Util;
 using Xunit;
 
@@ -56,6 +60,34 @@ namespace Melvator.Tests
         {
             Reset();
             return new BaseSessionContext(GameServer.NewPlayer.Create("GUEST:test"));
+        }
+
+        /// <summary>
+        /// The farm's empty grid, as the scene's Farm builds it (Farm.InitWorld): the client's landing check reads it.
+        /// </summary>
+        public static void NewFarmGrid()
+        {
+            var farm = new GameObject("Farm").AddComponent<Melvator.Farm.Farm>();
+            farm.Terrain = new FarmTerrain(Define.FarmColSize, Define.FarmRowSize);
+            farm.Terrain.Init();
+        }
+
+        /// <summary>
+        /// A Melvator bought from the shop (500 game money): its object id.
+        /// </summary>
+        public static string BuyMelvator(BaseSessionContext context)
+        {
+            var response = (ResponseObjectId)new ShopMelvatorBuyAction(context, "30001", "en").Execute();
+            Assert.Equal(ResultType.OK, response.Result);
+            return response.objectId;
+        }
+
+        /// <summary>
+        /// Starts the user's random generator from the seed, so that the rules' weighted picks come out the same each run.
+        /// </summary>
+        public static void SeedRandom(UserSchema user, int seed)
+        {
+            user.RandomWrapperState = user.RandomSave(new RandomWrapper(seed));
         }
 
         /// <summary>

@@ -1,0 +1,86 @@
+using Melvator.GameAction.ShopMelvator;
+using Melvator.Model;
+using Melvator.Response;
+using Melvator.Struct;
+using Melvator.Types;
+using Melvator.Util;
+using Xunit;
+
+namespace Melvator.Tests
+{
+    public class MelvatorTests
+    {
+        // a level-1 Melvator holds 100 exp and 100 energy; its work takes 20 energy and gives 10 exp
+        private const string Point = "10700000";
+
+        [Fact]
+        public void FedMelvatorGainsExpAndEnergy()
+        {
+            var context = TestGame.NewPlayer();
+            var user = context.User;
+            string objectId = TestGame.BuyMelvator(context);
+            int treats = user.GetItemCount("30300040");
+
+            Assert.Equal(ResultType.OK, new MelvatorFeedItemAction(context, objectId, "30300040", 1).Execute().Result);
+
+            Assert.Equal(treats - 1, user.GetItemCount("30300040"));
+            Assert.Equal(30, (int)user.Qltons[objectId].Exp);
+            Assert.Equal(30, (int)user.Qltons[objectId].Energy);
+        }
+
+        [Fact]
+        public void MelvatorLevelsUpForPoints()
+        {
+            var context = TestGame.NewPlayer();
+            var user = context.User;
+            string objectId = TestGame.BuyMelvator(context);
+            user.EarnCurrency(Point, 10);
+
+            Assert.Equal(ResultType.OK, new MelvatorLevelUpAction(context, objectId).Execute().Result);
+
+            Assert.Equal(2, (int)user.Qltons[objectId].Level);
+            Assert.Equal(0, user.GetCurrency(Point));
+        }
+
+        [Fact]
+        public void MelvatorWorkBringsAnObstacleTool()
+        {
+            var context = TestGame.NewPlayer();
+            var user = context.User;
+            string objectId = TestGame.BuyMelvator(context);
+            MelvatorModel melvator = user.Qltons[objectId];
+            melvator.EarnEnergy(30, 100);
+            int tools = user.GetItemCount("20700010") + user.GetItemCount("20700020");
+
+            // the first work of an ItemObstacle Melvator brings an axe or a saw
+            var response = (ResponseMelvatorReward)new ShopMelvatorRewardAction(context, objectId).Execute();
+
+            Assert.Equal(ResultType.OK, response.Result);
+            Assert.Equal(tools + 1, user.GetItemCount("20700010") + user.GetItemCount("20700020"));
+            Assert.Equal(10, (int)melvator.Energy);
+            Assert.Equal(10, (int)melvator.Exp);
+            Assert.True(melvator.FinishAt > Timer.GetTimestamp());
+        }
+
+        [Fact]
+        public void FinishedMelvatorActionHandsOverItsReward()
+        {
+            var context = TestGame.NewPlayer();
+            var user = context.User;
+            string objectId = TestGame.BuyMelvator(context);
+            MelvatorModel melvator = user.Qltons[objectId];
+            melvator.EarnEnergy(30, 100);
+            melvator.StartAction(MelvatorState.Adventure, Timer.GetTimestamp());
+            melvator.Reward.Add(new DataInfo { ObjectType = ObjectType.Item, DataId = "20100020", Count = 3 });
+            int corn = user.GetItemCount("20100020");
+
+            var response = (ResponseMelvatorReward)new MelvatorActionRewardAction(context, objectId).Execute();
+
+            Assert.Equal(ResultType.OK, response.Result);
+            Assert.Equal(corn + 3, user.GetItemCount("20100020"));
+            Assert.Equal(10, (int)melvator.Energy);
+            Assert.Equal(10, (int)melvator.Exp);
+            Assert.Equal(MelvatorState.Idle, melvator.State);
+        }
+    }
+}
