@@ -7,6 +7,7 @@ using Melvator.Network;
 using Melvator.Sound;
 using Melvator.UI;
 using Melvator.UI.small;
+using Melvator.Types;
 using Melvator.UnityUtils;
 using Melvator.Util;
 
@@ -23,20 +24,31 @@ public static class Scene
         farm.Grid.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
         farm.EventBoard = Child<UIEventBoard>(farm, "EventBoard", true);
         farm.aimit = Child<Aimit>(farm, "Aimit", true);
+        farm.aimit.outPath = Child<BezierPath>(farm.aimit, "outPath", true);
+        farm.aimit.inPath = Child<BezierPath>(farm.aimit, "inPath", true);
         farm.pelican = Child<Pelican>(farm, "Pelican", true);
         farm.AdvManager = Child<AdvManager>(farm, "AdvManager", true);
+        farm.AdvManager.AdvDock.AddComponent<UIFacility>().prefabType = PrefabUIType.AdvDock;
+        Child<UIFacility>(farm.AdvManager.AdvDock.transform, "AdvRankBoard", true).prefabType = PrefabUIType.AdvRankBoard;
+        farm.AdvManager.AdvBreakDock = Child<AdvBreakDockFacility>(farm.AdvManager, "AdvBreakDock", true);
+        farm.AdvManager.AdvAirship = Child<AdvAirship>(farm.AdvManager, "AdvAirship", true);
+        farm.AdvManager.AdvAirship.gameObject.AddComponent<UIFacility>().prefabType = PrefabUIType.AdvAirship;
         farm.MonthlyQuestObject = Child<EventQuestMonthlyObject>(farm, "MonthlyQuestObject", true);
         farm.AreaManager = Child<AreaManager>(farm, "AreaManager", true);
         farm.MelvatorManager = Child<MelvatorManager>(farm, "MelvatorManager", true);
         farm.UnityAdsManager = Child<UnityAdsManager>(farm, "UnityAdsManager", true);
+        farm.UnityAdsManager.AdsObject.AddComponent<UIFacility>().prefabType = PrefabUIType.Ads;
         farm.NpcQuestManager = Child<NpcQuestManager>(farm, "NpcQuestManager", true);
         farm.RoadsideShop.AddComponent<UIFacility>();
         farm.Board.AddComponent<BoardQuestObject>();
+        farm.Board.AddComponent<UIFacility>().prefabType = PrefabUIType.BoardQuest;
 
         new GameObject("StaticObjects").AddComponent<StaticObjects>().FarmObj = farmObj;
         new GameObject("UI Root").AddComponent<UIRoot>().gameObject.AddComponent<UIManager>();
         new GameObject("NetworkBehaviour").AddComponent<NetworkBehaviour>();
-        new GameObject("Main Camera").AddComponent<Camera>().gameObject.AddComponent<MainCamera>();
+        var camera = new GameObject("Main Camera");
+        camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f); // looking down on the farm
+        camera.AddComponent<Camera>().gameObject.AddComponent<MainCamera>();
         new GameObject("SoundManager").AddComponent<SoundManager>();
 
         var title = new GameObject("Title").AddComponent<Title>();

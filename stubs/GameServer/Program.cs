@@ -1,7 +1,7 @@
 // Stand-in for the game server: a plain HTTP server on 127.0.0.1 that lets the client run.
 // It serves data/config/* and data/Data/* by their paths, and answers the packets of the client's
-// NetworkBehaviour (POST /Request): Login, RequestGuestAccessKey, FirstSync, DataCheckInfo, the pollings and
-// Reconnect get what the client needs; every other request gets Result OK and an empty response of the type that
+// NetworkBehaviour (POST /Request): Login, RequestGuestAccessKey, FirstSync, DataCheckInfo, the pollings,
+// Reconnect, follow/unfollow and the sticker list (none yet) get what the client needs; every other request gets Result OK and an empty response of the type that
 // the action's [ActionInfo] names. It keeps nothing but the sessions it hands out; the game rules stay in the client.
 using System;
 using System.Collections.Generic;
@@ -222,6 +222,15 @@ namespace GameServer
                     polling.ServerTime = Timer.GetTimestamp();
                     polling.HarvestInfo = new EventInfo();
                     polling.CoworkInfo = new EventInfo();
+                    break;
+                case RequestType.Friend_Follow:
+                case RequestType.Friend_Unfollow:
+                    var follow = (ResponseFollowChange)response;
+                    follow.IsFollow = request.RequestType == RequestType.Friend_Follow;
+                    follow.UpdateFriendUserId = JsonConvert.DeserializeObject<string>(request.Paramaters[follow.IsFollow ? "NewFollowUserId" : "UnfollowUserId"]);
+                    break;
+                case RequestType.SeveralRank_FetchResult:
+                    ((ResponseSeveralRankResult)response).List = new List<SeveralRankResultInfo>();
                     break;
                 case RequestType.Reconnect:
                     var reconnect = (ResponseReconnect)response;

@@ -52,7 +52,8 @@ namespace UnityEngine
 
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         private int resumeFrame;
-        private double resumeTime;
+        private float waitStart;
+        private float waitSeconds;
         private Coroutine waitFor;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -65,7 +66,8 @@ namespace UnityEngine
 
         internal bool IsReady()
         {
-            return EngineLoop.currentFrame >= resumeFrame && EngineLoop.timeNow + 1e-6 >= resumeTime
+            // the time waited as the game measures it (Time.time, a float)
+            return EngineLoop.currentFrame >= resumeFrame && Time.time - waitStart >= waitSeconds
                 && (waitFor == null || waitFor.finished);
         }
 
@@ -122,11 +124,12 @@ namespace UnityEngine
         {
             // Whatever is yielded waits at least for the next frame.
             resumeFrame = EngineLoop.currentFrame + (EngineLoop.inFrame ? 1 : 0);
-            resumeTime = 0;
+            waitStart = Time.time;
+            waitSeconds = 0;
             waitFor = null;
             if (instruction is WaitForSeconds)
             {
-                resumeTime = EngineLoop.timeNow + ((WaitForSeconds)instruction).m_Seconds;
+                waitSeconds = ((WaitForSeconds)instruction).m_Seconds;
             }
             else if (instruction is Coroutine)
             {

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine: blank placeholders for what the prefab would have set (not a Unity API).
 // When a component is added, each serialized field that is null and whose type is GameObject or a
 // component class of this assembly gets a new child object named after the field (with that component);
-// serialized arrays and lists get empty ones, as Unity's serializer never leaves them null. Inside a prefab (a placeholder, see Resources, or a copy of one),
+// serialized arrays and lists of what Unity serializes get empty ones, as Unity's serializer never leaves them null. Inside a prefab (a placeholder, see Resources, or a copy of one),
 // the fields of the game's own component types are filled the same way, as the prefab's children would be, and
 // refer to the prefab's object of that script when it has one already.
 // Nothing else is filled.
@@ -58,15 +58,22 @@ namespace UnityEngine
                     }
                     field.SetValue(component, value);
                 }
-                else if (type.IsArray && type.GetArrayRank() == 1)
+                else if (type.IsArray && type.GetArrayRank() == 1 && IsSerializedElement(type.GetElementType()))
                 {
                     field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
                 }
-                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && IsSerializedElement(type.GetGenericArguments()[0]))
                 {
                     field.SetValue(component, Activator.CreateInstance(type));
                 }
             }
+        }
+
+        // Unity serializes lists of primitives, enums, strings, its own types and [Serializable] classes and structs.
+        private static bool IsSerializedElement(Type type)
+        {
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type.Assembly == Serialization.EngineAssembly
+                || typeof(Object).IsAssignableFrom(type) || type.IsDefined(typeof(SerializableAttribute), false);
         }
 
         private static bool IsFillable(Type type, bool inPrefab)

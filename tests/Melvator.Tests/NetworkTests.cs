@@ -56,6 +56,15 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => error != null, 5000));
                 Assert.Equal(ResultType.NetworkException, error.Result);
 
+                // a rule that has run locally hears of the server's failure afterwards
+                bool done = false;
+                error = null;
+                new ActionHelper<ResponseBase>(new FieldProduceAction(context, TestGame.ObjectIdOf(context.User, Define.FieldId), "20100010", false))
+                    .StartCoroutine(response => done = true, response => { error = response; return true; });
+                Assert.True(done);
+                Assert.True(EngineLoop.RunUntil(() => error != null, 5000));
+                Assert.Equal(ResultType.NetworkException, error.Result);
+
                 // the server answers an error; unhandled, it shows the standard message
                 Define.GameServerURL = server.Url;
                 var helper = new ActionHelper<ResponseFirstSync>(new FirstSyncAction(context, string.Empty, string.Empty));

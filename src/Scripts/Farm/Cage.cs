@@ -302,7 +302,7 @@ namespace Melvator.Farm
 
 				switch(logic.State)
 				{
-				case FacilityState.None:
+				case FacilityState.Idle:
 					hasRequiredMaterial = true;
 					break;
 

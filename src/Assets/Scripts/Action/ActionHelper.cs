@@ -123,7 +123,7 @@ namespace Melvator.Action
                     yield return null;
                 }
                 NetworkBehaviour.Instance.Dequeue();
-                this.OnServerResponse((T)sent.Response);
+                this.OnServerResponse((T)sent.Response, onError);
                 yield break;
             }
 
@@ -167,7 +167,8 @@ namespace Melvator.Action
             return typed;
         }
 
-        private void OnServerResponse(T response)
+        // The server's answer to a rule that has run locally: an error goes to onError (which may undo the local change).
+        private void OnServerResponse(T response, Func<T, bool> onError)
         {
             if (this.ServerCallback != null)
             {
@@ -175,7 +176,11 @@ namespace Melvator.Action
             }
             if (response.IsError())
             {
-                this.ShowError(response);
+                this.Response = response;
+                if (onError == null || !onError(response))
+                {
+                    this.ShowError(response);
+                }
             }
         }
 

@@ -83,7 +83,7 @@ namespace Melvator.Farm
         public List<string> Followers { get; set; }
         public Dictionary<string, SocialScore> SocialScores { get; set; }
         public Dictionary<string, UserPartInfo> UserInfo { get; set; }
-        public int FriendCountByInvitedMe { get; set; }
+        public int FriendCountByInvitedMe { get; set; } = -1; // not fetched yet
 
         /// <summary>
         /// The happy seconds that the player gave on friends' farms today.

@@ -4,6 +4,6 @@ namespace Melvator.Types
     {
         Main,
         Daily,
-        DailyAchievement,
+        DailyAchievement = Daily,
     }
 }

@@ -167,7 +167,7 @@ namespace Melvator.UI.Screen
 					response =>
 					{
 						UIManager.Instance.HideIndicator();
-						User.Instance.Advertisements = response.advertisements;
+						User.Instance.Advertisements = response.advertisements ?? new List<Struct.AdvertiseInfo>();
 						User.Instance.AdvertisementUpdatedTime = Timer.GetTimestamp();
 						UpdateBook();
 

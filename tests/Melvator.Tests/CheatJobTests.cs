@@ -1,0 +1,121 @@
+using System;
+using System.IO;
+using CodeStage.AntiCheat.ObscuredTypes;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Melvator.Farm;
+using Melvator.Social;
+using Melvator.Struct;
+using Melvator.UI;
+using Melvator.UI.Large;
+using Melvator.UI.Screen;
+using Melvator.UI.small;
+using Melvator.UnityUtils;
+using Melvator.Util;
+using Xunit;
+
+namespace Melvator.Tests
+{
+    public class CheatJobTests
+    {
+        private const string Money = "10100000";
+
+        [Fact]
+        public void CheatsAreUsedOnADeveloperBuild()
+        {
+            bool cheat = SystemOption.EnableCheatView;
+            bool subCheat = SystemOption.EnableSubCheatView;
+            try
+            {
+                using (var server = new GameServerProcess())
+                {
+                    SetAppInfoFlag(server, "EnableCheatView", true);
+                    SetAppInfoFlag(server, "EnableSubCheatView", true);
+                    LoadWithCheatButtons(server);
+                    Tutorial.Tutorial.Instance.ClearAll();
+                    var subMenu = FarmUI.Instance.menu.transform.Find("SubMenu");
+                    Assert.True(subMenu.Find("BtnCheat").gameObject.activeSelf);
+                    Assert.True(subMenu.Find("BtnCheatDeco").gameObject.activeSelf);
+                    int money = User.Instance.GetCurrency(Money);
+
+                    FarmUI.Instance.OnMenuCheat();
+                    Assert.True(UIManager.Instance.IsOpened<CheatUI>());
+                    var ui = UIManager.Instance.Get<CheatUI>();
+                    ui.OnGameMoney10000();
+                    Assert.Equal(money + 10000, User.Instance.GetCurrency(Money));
+
+                    // the full level is the server's: the farm is loaded again from it
+                    ui.OnFullLevel();
+                    Assert.True(EngineLoop.RunUntil(() => Farm.Farm.Instance.IsReconnecting, 1000));
+                    Assert.True(EngineLoop.RunUntil(() => !Farm.Farm.Instance.IsReconnecting && Farm.Farm.Instance.IsFarmLoaded, 5000));
+                    Assert.False(UIManager.Instance.IsOpened<CheatUI>());
+
+                    // no decoration picked: the standard message, nothing given
+                    FarmUI.Instance.OnMenuCheatDeco();
+                    Assert.True(UIManager.Instance.IsOpened<CheatDecoUI>());
+                    UIManager.Instance.Get<CheatDecoUI>().EarnDeco();
+                    Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 1000));
+                    Assert.False(UIManager.Instance.IsOpened<CheatDecoUI>());
+                }
+            }
+            finally
+            {
+                SystemOption.EnableCheatView = cheat;
+                SystemOption.EnableSubCheatView = subCheat;
+            }
+        }
+
+        [Fact]
+        public void CheatButtonsAreHiddenOnAReleaseBuild()
+        {
+            using (var server = new GameServerProcess())
+            {
+                // the shipped app config: no cheat view
+                LoadWithCheatButtons(server);
+
+                var subMenu = FarmUI.Instance.menu.transform.Find("SubMenu");
+                Assert.False(subMenu.Find("BtnCheat").gameObject.activeSelf);
+                Assert.False(subMenu.Find("BtnCheatDeco").gameObject.activeSelf);
+            }
+        }
+
+        // TestFarm.Load's start, with the farm screen's menu holding its cheat buttons as the prefab has them.
+        private static void LoadWithCheatButtons(GameServerProcess server)
+        {
+            TestGame.Reset();
+            foreach (string file in Directory.GetFiles(ResourceHelper.Path, "*.qlt"))
+            {
+                File.Delete(file);
+            }
+            SocialPlugin.ClearSocialUidAll();
+            ObscuredPrefs.SetString("StaticServerUrl", server.Url);
+            GameSettings.Locale = "English";
+            var farmUI = Resources.Load<FarmUI>("Assets/FarmUIPreload");
+            var subMenu = Child(farmUI.menu.gameObject, "SubMenu");
+            Child(subMenu, "BtnCheat");
+            Child(subMenu, "BtnCheatDeco");
+
+            var title = Scene.Build();
+            Assert.True(EngineLoop.RunUntil(() => title == null && Farm.Farm.Instance != null && Farm.Farm.Instance.IsFarmLoaded, 20000));
+        }
+
+        private static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+
+        // The app config that the stand-in serves (its copy of data/config), as a developer build has it.
+        private static void SetAppInfoFlag(GameServerProcess server, string flag, bool value)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "melvator-server-" + new Uri(server.Url).Port, AppInfo.GetFileName(Version.DeployTarget));
+            var infos = JArray.Parse(File.ReadAllText(file));
+            foreach (var info in infos)
+            {
+                info["Flags"][flag] = value;
+            }
+            File.WriteAllText(file, infos.ToString());
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using UnityEngine;
+using Melvator.Farm;
+using Melvator.Model;
+using Melvator.UI;
+using Melvator.UI.FloatingUI;
+using Melvator.UI.Large;
+using Melvator.UI.Screen;
+using Melvator.UI.small;
+using Melvator.Util;
+using System.Linq;
+using Xunit;
+
+namespace Melvator.Tests
+{
+    public class FarmShopJobTests
+    {
+        [Fact]
+        public void OvenIsBoughtFromTheShopPlacedAndItsConstructionFinished()
+        {
+            using (var server = new GameServerProcess())
+            {
+                TestFarm.Load(server);
+                Tutorial.Tutorial.Instance.ClearAll();
+                int money = User.Instance.Info.GameMoney;
+
+                // the shop opens from the bottom bar; the oven is dragged from it onto a free place
+                FarmUI.Instance.bottom.OnClickShop();
+                Assert.True(FarmUI.Instance.bottom.IsActive);
+                var oven = Place(Define.OvenId, 12, 14);
+                Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(oven.ObjectId), 1000));
+                Assert.Equal(money - 200, (int)User.Instance.Info.GameMoney);
+                Assert.Same(oven, Farm.Farm.Instance.Terrain.Facilities[oven.ObjectId]);
+                Assert.Equal(12, oven.Model.Col);
+                Assert.Equal(14, oven.Model.Row);
+                Assert.Equal(FacilityState.InProgress, oven.BuildState);
+                EngineLoop.RunFrames(10);
+
+                // its construction is finished at once for cash from its progress: the first click only warns
+                int cash = User.Instance.Info.Cash;
+                oven.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                var complete = FloatingUI.Instance.progress.btnComplete.gameObject;
+                Assert.True(complete.activeSelf);
+                complete.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Assert.Equal(FacilityState.InProgress, oven.BuildState);
+                complete.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Assert.True(EngineLoop.RunUntil(() => oven.BuildState == FacilityState.Idle, 1000));
+                Assert.Equal(cash - 1, User.Instance.Info.Cash);
+                Assert.Equal(1, (int)oven.Model.Level);
+            }
+        }
+
+        [Fact]
+        public void ShopRefusesWhatCannotBeBoughtOrPlaced()
+        {
+            using (var server = new GameServerProcess())
+            {
+                TestFarm.Load(server);
+                Tutorial.Tutorial.Instance.ClearAll();
+                FarmUI.Instance.bottom.OnClickShop();
+                int money = User.Instance.Info.GameMoney;
+
+                // over the house there is no room: the oven goes back, the shop comes up again
+                var onHouse = Place(Define.OvenId, 10, 10);
+                EngineLoop.RunFrames(10);
+                Assert.True(onHouse == null);
+                Assert.True(FarmUI.Instance.bottom.IsActive);
+
+                // one feed mill is the most a farm has: the second is refused with a message
+                var secondMill = Place(Define.FeedFactoryId, 12, 14);
+                EngineLoop.RunFrames(10);
+                Assert.True(secondMill == null);
+                Assert.Contains(L.Get("ResultType.FacilityCountMax", true), Messages());
+
+                // the jewel factory opens at level 5
+                var jewels = Place(Define.JewelFactoryId, 12, 14);
+                EngineLoop.RunFrames(10);
+                Assert.True(jewels == null);
+                Assert.Contains(L.Get("ResultType.UnlockLevel", true), Messages());
+
+                // too little money: the screen to buy the rest opens; closed, the oven goes back
+                User.Instance.Info.GameMoney = 100; // the money has been spent
+                var unpaid = Place(Define.OvenId, 12, 14);
+                Assert.True(UIManager.Instance.IsOpened<BuyResourceUI>());
+                UIManager.Instance.Get<BuyResourceUI>().OnClose();
+                EngineLoop.RunFrames(10);
+                Assert.True(unpaid == null);
+                Assert.Equal(100, (int)User.Instance.Info.GameMoney);
+                Assert.Equal(0, User.Instance.GetFacilityCount(Define.OvenId));
+
+                // bought, its construction is not finished without cash: the cash shop opens
+                User.Instance.Info.GameMoney = money; // and earned again
+                var oven = Place(Define.OvenId, 12, 14);
+                Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(oven.ObjectId), 1000));
+                EngineLoop.RunFrames(10);
+                User.Instance.Info.FreeCash = 0; // the cash has been spent
+                oven.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                var complete = FloatingUI.Instance.progress.btnComplete.gameObject;
+                complete.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                complete.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                EngineLoop.RunFrames(10);
+                Assert.True(UIManager.Instance.IsOpened<CashShopUI>());
+                Assert.Equal(FacilityState.InProgress, oven.BuildState);
+            }
+        }
+
+        // The building dragged from the shop (FarmShopSlot.OnDrag makes it) and let go over the tile: the stand-in has
+        // no pointer, so the drag's last place is set and the drag ends (Facility.Dragging then lands it).
+        private static Facility Place(string dataId, int col, int row)
+        {
+            var facility = Farm.Farm.Instance.CreateTempFacility(dataId);
+            EngineLoop.RunFrames(1);
+            facility.floatingCol = col;
+            facility.floatingRow = row;
+            facility.IsDragging = false;
+            EngineLoop.RunFrames(3);
+            return facility;
+        }
+
+        // the floating messages on the screen
+        private static string[] Messages()
+        {
+            return StaticObjects.UIRoot.GetComponentsInChildren<FloatingMessage>().Select(x => x.text).ToArray();
+        }
+    }
+}

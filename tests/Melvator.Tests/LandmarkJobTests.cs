@@ -1,0 +1,108 @@
+using UnityEngine;
+using Melvator.Farm;
+using Melvator.Model;
+using Melvator.UI;
+using Melvator.UI.FloatingUI;
+using Melvator.UI.Large;
+using Melvator.UI.Slot;
+using Melvator.UI.small;
+using Xunit;
+
+namespace Melvator.Tests
+{
+    public class LandmarkJobTests
+    {
+        private const string Windmill = "79001";
+
+        [Fact]
+        public void LandmarkIsFedWithAStoredOne()
+        {
+            using (var server = new GameServerProcess())
+            {
+                TestFarm.Load(server);
+                Tutorial.Tutorial.Instance.ClearAll();
+                string landmark = PlaceWindmill();
+                string fed = StoreWindmill();
+                string kept = StoreWindmill();
+
+                OpenLevelUp(landmark);
+                var info = UIManager.Instance.Get<LandmarkInfoUI>();
+                Assert.Equal("0/10", info.ExpContainer.LabelExp.text);
+                info.OnBuy();
+                var expUp = UIManager.Instance.Get<LandmarkExpUpUI>();
+                var slots = expUp.GetComponentsInChildren<LandmarkExpUpSlot>();
+                Assert.Equal(2, slots.Length);
+                Assert.False(expUp.BtnOk.isEnabled);
+
+                slots[0].OnClick();
+                Assert.True(slots[0].IconCheck.gameObject.activeSelf);
+                Assert.Equal("1/10 (+1)", expUp.LabelExp.text);
+                Assert.True(expUp.BtnOk.isEnabled);
+                expUp.OnOk();
+
+                // the server takes the fed landmark; the result screen replaces the info screen
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<LandmarkExpUpResultUI>(), 1000));
+                Assert.False(UIManager.Instance.IsOpened<LandmarkInfoUI>());
+                Assert.False(UIManager.Instance.IsOpened<LandmarkLevelUpUI>());
+                Assert.False(User.Instance.Facility.ContainsKey(fed));
+                Assert.True(User.Instance.Facility.ContainsKey(kept));
+                Assert.Equal(1, User.Instance.Facility[landmark].Level);
+            }
+        }
+
+        [Fact]
+        public void LandmarkWithoutStoredOnesOrAtMaxLevelIsNotFed()
+        {
+            using (var server = new GameServerProcess())
+            {
+                TestFarm.Load(server);
+                Tutorial.Tutorial.Instance.ClearAll();
+                string landmark = PlaceWindmill();
+
+                // no stored landmark of its kind: nothing to pick, OK does nothing
+                OpenLevelUp(landmark);
+                UIManager.Instance.Get<LandmarkInfoUI>().OnBuy();
+                var expUp = UIManager.Instance.Get<LandmarkExpUpUI>();
+                Assert.True(expUp.LabelEmpty.activeSelf);
+                Assert.False(expUp.BtnOk.isEnabled);
+                expUp.OnOk();
+                Assert.True(UIManager.Instance.IsOpened<LandmarkExpUpUI>());
+                UIManager.Instance.CloseAll();
+
+                // at the last level (2) the level-up shows the max-level screen
+                User.Instance.Facility[landmark].Level = 2; // fed up to level 2: a long way
+                OpenLevelUp(landmark);
+                Assert.True(UIManager.Instance.IsOpened<LandmarkLevelMaxUI>());
+                Assert.False(UIManager.Instance.IsOpened<LandmarkInfoUI>());
+            }
+        }
+
+        // The deco's info that its click shows, then its level-up button.
+        private static void OpenLevelUp(string landmark)
+        {
+            Farm.Farm.Instance.Terrain.Facilities[landmark].gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            FloatingUI.Instance.DecoInfo.OnClickLevelUp();
+        }
+
+        // A windmill (a landmark) bought in the farm shop and placed (job 8: a long way), drawn as the farm draws it.
+        private static string PlaceWindmill()
+        {
+            string objectId = User.Instance.NewFacilityObjectId();
+            var model = new FacilityModel { DataId = Windmill, Level = 1 };
+            model.SetColRow(7, 12);
+            User.Instance.Facility[objectId] = model;
+            var deco = Farm.Farm.Instance.CreateFacility(objectId, model);
+            Farm.Farm.Instance.Terrain.AddFacility(objectId, deco, model.Col, model.Row);
+            EngineLoop.RunFrames(10);
+            return objectId;
+        }
+
+        // A windmill in the storage (from the gacha, job 44: a long way).
+        private static string StoreWindmill()
+        {
+            string objectId = User.Instance.NewFacilityObjectId();
+            User.Instance.Facility[objectId] = new FacilityModel { DataId = Windmill, Level = 1, IsStored = true };
+            return objectId;
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using UnityEngine;
+using Melvator.Farm;
+using Melvator.UI;
+using Melvator.UI.Large;
+using Melvator.UI.Screen;
+using Melvator.UI.Slot;
+using Melvator.UI.small;
+using Xunit;
+
+namespace Melvator.Tests
+{
+    public class MelvatorPointShopJobTests
+    {
+        [Fact]
+        public void PointsAreBoughtWithCash()
+        {
+            using (var server = new GameServerProcess())
+            {
+                TestFarm.Load(server);
+                Tutorial.Tutorial.Instance.ClearAll();
+                AddPointSlots();
+                int cash = User.Instance.Info.Cash;
+
+                // below level 15 the points are locked
+                FarmUI.Instance.userState.OnMelvatorPoint();
+                EngineLoop.RunFrames(3);
+                var shop = UIManager.Instance.Get<MelvatorPointShopUI>();
+                Assert.False(shop.Slot[0].Open.activeSelf);
+                Assert.True(shop.Slot[0].LabelUnlockLevel.gameObject.activeSelf);
+                Assert.Equal(L.Format("Need.Level", 15), shop.Slot[0].LabelUnlockLevel.text);
+                shop.OnClose();
+
+                User.Instance.Info.Level = 15; // a long way
+                FarmUI.Instance.userState.OnMelvatorPoint();
+                EngineLoop.RunFrames(3);
+                shop = UIManager.Instance.Get<MelvatorPointShopUI>();
+                Assert.True(shop.Slot[0].Open.activeSelf);
+                Assert.Equal("10", shop.Slot[0].LabelCash.text);
+
+                // a point for 10 cash
+                shop.Slot[0].OnBuy();
+                var buy = UIManager.Instance.Get<BuyResourceUI>();
+                Assert.Equal("10", buy.cashLabel.text);
+                buy.OnBuyMaterial();
+                Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<BuyResourceUI>(), 1000));
+                Assert.Equal(cash - 10, User.Instance.Info.Cash);
+                Assert.Equal(1, User.Instance.GetCurrency("10700000"));
+                Assert.Equal("1", shop.Slot[0].LabelCount.text);
+                EngineLoop.RunFrames(10);
+
+                // the 80-cash point with 40 cash: the cash shop opens instead
+                shop.Slot[3].OnBuy();
+                UIManager.Instance.Get<BuyResourceUI>().OnBuyMaterial();
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CashShopUI>(), 1000));
+                Assert.False(UIManager.Instance.IsOpened<MelvatorPointShopUI>());
+                Assert.Equal(cash - 10, User.Instance.Info.Cash);
+                Assert.Equal(0, User.Instance.GetCurrency("10700030"));
+            }
+        }
+
+        // The shop's prefab holds a slot for each of the four points.
+        private static void AddPointSlots()
+        {
+            var prefab = Assets.Load<GameObject>("UI/Prefab/UI/MelvatorPointShopUI.prefab");
+            for (int i = 0; i < 4; i++)
+            {
+                var slot = new GameObject("Slot" + i);
+                slot.transform.SetParent(prefab.transform, false);
+                prefab.GetComponent<MelvatorPointShopUI>().Slot.Add(slot.AddComponent<MelvatorPointShopSlot>());
+            }
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using UnityEngine;
+using Melvator.Farm;
+using Melvator.UI;
+using Melvator.UI.Large;
+using Melvator.UI.Screen;
+using Melvator.UI.small;
+using Xunit;
+
+namespace Melvator.Tests
+{
+    public class ProfileJobTests
+    {
+        [Fact]
+        public void ProfileNameAndCommentAreSubmitted()
+        {
+            using (var server = new GameServerProcess())
+            {
+                var ui = OpenProfile(server, "Farmer");
+                var user = User.Instance;
+
+                // the name as typed, without its line break
+                ui.inputName.value = "Farmer Joe\n";
+                ui.OnSubmitName();
+                Assert.Equal("Farmer Joe", ui.inputName.value);
+                Assert.StartsWith("10/", ui.labelNameLength.text);
+                Assert.True(EngineLoop.RunUntil(() => user.Info.Name == "Farmer Joe", 5000));
+                Assert.Equal(L.Get("Profile.Name.Changed"), UIManager.Instance.Get<AlertUI>().LabelText.text);
+                Assert.Equal("Farmer Joe", FarmUI.Instance.userState.labelName.text);
+                UIManager.Instance.Get<AlertUI>().OnClose();
+
+                ui.inputComment.value = "Come and buy my wheat";
+                ui.OnSubmitComment();
+                Assert.True(EngineLoop.RunUntil(() => user.Info.Comment == "Come and buy my wheat", 5000));
+                Assert.Equal(L.Get("Profile.Comment.Changed"), UIManager.Instance.Get<AlertUI>().LabelText.text);
+                UIManager.Instance.Get<AlertUI>().OnClose();
+
+                ui.OnClose();
+                Assert.False(UIManager.Instance.IsOpened<ProfileUI>());
+            }
+        }
+
+        [Fact]
+        public void UnchangedNameIsNotSentAndAFailedOneIsKept()
+        {
+            using (var server = new GameServerProcess())
+            {
+                var ui = OpenProfile(server, "Farmer");
+                var user = User.Instance;
+
+                // the same name (or none) is not sent
+                Define.GameServerURL = "http://127.0.0.1:1";
+                ui.OnSubmitName();
+                ui.inputName.value = string.Empty;
+                ui.OnSubmitName();
+                EngineLoop.RunFrames(60);
+                Assert.False(UIManager.Instance.IsOpened<CommonUI>());
+
+                // the server can't be reached: the message shows and the name stays
+                ui.inputName.value = "Farmer Joe";
+                ui.OnSubmitName();
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 5000));
+                Assert.False(UIManager.Instance.IsOpened<AlertUI>());
+                Assert.Equal("Farmer", user.Info.Name);
+            }
+        }
+
+        /// <summary>
+        /// The farm loaded, the player (named so) opens the profile from the state bar.
+        /// </summary>
+        private static ProfileUI OpenProfile(GameServerProcess server, string name)
+        {
+            TestFarm.Load(server);
+            Tutorial.Tutorial.Instance.ClearAll();
+            User.Instance.Info.Name = name; // the name given at the tutorial's name entry
+            FarmUI.Instance.userState.OnProfile();
+            Assert.True(UIManager.Instance.IsOpened<ProfileUI>());
+            var ui = UIManager.Instance.Get<ProfileUI>();
+            EngineLoop.RunFrames(2);
+            Assert.Equal(name, ui.inputName.value);
+            Assert.Equal("1", ui.labelLevel.text);
+            return ui;
+        }
+    }
+}

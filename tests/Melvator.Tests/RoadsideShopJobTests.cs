@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Melvator.Farm;
+using Melvator.Model;
+using Melvator.Types;
+using Melvator.UI;
+using Melvator.UI.Screen;
+using Melvator.UI.Slot;
+using Melvator.UI.small;
+using Melvator.Util;
+using Xunit;
+
+namespace Melvator.Tests
+{
+    public class RoadsideShopJobTests
+    {
+        private const string Wheat = "20100010";
+        private const string Corn = "20100020";
+
+        [Fact]
+        public void GoodsAreListedInTheRoadsideShopAndTheSaleIsCollected()
+        {
+            using (var server = new GameServerProcess())
+            {
+                LoadFarmWithTheShop(server);
+                var ui = OpenShopAtLevel6();
+                var user = User.Instance;
+                Assert.True(user.UserShop[0].IsEmpty);
+
+                // an empty slot opens the goods to choose from; half of the wheat at the default price
+                var select = SelectVegetables(ui);
+                Assert.Contains(select.dataList, x => x.DataId == Wheat && x.Count == 10);
+                select.OnClickItem(ItemSlot(select, Wheat));
+                Assert.Equal("x5", select.LabelAmountCount.text);
+                Assert.Equal("x15", select.LabelPriceCount.text);
+                Assert.True(select.BtnEntry.isEnabled);
+                // sent: the screen closes (the server's answer would carry the filled slot; the stand-in's carries none)
+                select.OnEntry();
+                Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<RoadSideShopSelectUI>(), 5000));
+                Assert.True(UIManager.Instance.IsOpened<RoadSideShopUI>());
+                Assert.False(ui.HasProgressingSlot());
+
+                // a friend buys the goods: the polling tells the sale and the shop's indicator shows
+                var indicator = Farm.Farm.Instance.RoadsideShop.GetComponent<UIFacility>().Indicator;
+                user.UpdateUserShopIndicator(new Dictionary<int, UserShopModel> { { 0, new UserShopModel { ItemID = Wheat, Quantity = 5, Price = 15, BuyerUserId = "friend" } } });
+                Assert.True(indicator.Icon.activeSelf);
+
+                // the sold slot is collected
+                ui.userShopSlot[0].OnSelectSlot();
+                Assert.True(EngineLoop.RunUntil(() => user.UserShop[0].IsEmpty, 5000));
+                Assert.False(indicator.Icon.activeSelf);
+                Assert.False(ui.HasProgressingSlot());
+                ui.Close();
+                Assert.False(UIManager.Instance.IsOpened<RoadSideShopUI>());
+            }
+        }
+
+        [Fact]
+        public void ShopIsLockedBelowLevel6AndTheLastCropIsSoldOnlyAfterTwoWarnings()
+        {
+            using (var server = new GameServerProcess())
+            {
+                LoadFarmWithTheShop(server);
+                Click(Farm.Farm.Instance.RoadsideShop);
+                EngineLoop.RunFrames(30);
+                Assert.False(UIManager.Instance.IsOpened<RoadSideShopUI>());
+                Assert.Contains(L.Format("Tooltip.Open.RequireUserLevel", 6), Messages());
+
+                var ui = OpenShopAtLevel6();
+                var user = User.Instance;
+                user.SpendItem(Corn, 5); // the player has planted all corn but one
+                var select = SelectVegetables(ui);
+                select.OnClickItem(ItemSlot(select, Corn));
+                Assert.Equal("x1", select.LabelAmountCount.text);
+
+                // the last corn: asked twice, then sent; the server can't be reached and says so
+                Define.GameServerURL = "http://127.0.0.1:1";
+                select.OnEntry();
+                var warning = UIManager.Instance.Get<CommonUI>();
+                Assert.Equal(L.Format("LastUse.Text", L.Item(Corn)), warning.labelText.text);
+                warning.btnOK.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                var again = UIManager.Instance.Get<CommonUI>();
+                Assert.Equal(L.Format("LastUse.Confirmed.Text", L.Item(Corn)), again.labelText.text);
+                again.btnOK.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                string networkError = L.Get("ResultType.NetworkException", true);
+                Assert.True(EngineLoop.RunUntil(() => StaticObjects.UIRoot.GetComponentsInChildren<CommonUI>().Any(x => x.labelTitle.text == networkError), 5000));
+                Assert.True(UIManager.Instance.IsOpened<RoadSideShopSelectUI>());
+                Assert.Equal(1, user.GetItemCount(Corn));
+            }
+        }
+
+        private static void LoadFarmWithTheShop(GameServerProcess server)
+        {
+            TestFarm.Load(server);
+            Tutorial.Tutorial.Instance.ClearAll();
+            // the shop's prefab gives its click the roadside shop's screen (the host's scene leaves its type None)
+            Farm.Farm.Instance.RoadsideShop.GetComponent<UIFacility>().prefabType = PrefabUIType.RoadsideShop;
+        }
+
+        /// <summary>
+        /// The player at level 6 opens the roadside shop from its object: its one slot is loaded.
+        /// </summary>
+        private static RoadSideShopUI OpenShopAtLevel6()
+        {
+            User.Instance.Info.Level = 6; // the level the shop unlocks at
+            EngineLoop.RunFrames(10);
+            Click(Farm.Farm.Instance.RoadsideShop);
+            Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RoadSideShopUI>(), 100));
+            var ui = UIManager.Instance.Get<RoadSideShopUI>();
+            Assert.True(EngineLoop.RunUntil(() => ui.userShopSlot.Count == 1, 5000));
+            return ui;
+        }
+
+        /// <summary>
+        /// The first slot (empty) opens the goods; its default tab lists the vegetable warehouse.
+        /// </summary>
+        private static RoadSideShopSelectUI SelectVegetables(RoadSideShopUI ui)
+        {
+            ui.userShopSlot[0].OnSelectSlot();
+            Assert.True(UIManager.Instance.IsOpened<RoadSideShopSelectUI>());
+            var select = UIManager.Instance.Get<RoadSideShopSelectUI>();
+            EngineLoop.RunFrames(2);
+            select.DefaultTab.name = "50003"; // the prefab names its tabs after their warehouses
+            select.OnTabClicked(select.DefaultTab);
+            return select;
+        }
+
+        /// <summary>
+        /// The list's item of the item (the stand-in's list makes no items: its template has no size).
+        /// </summary>
+        private static GameObject ItemSlot(RoadSideShopSelectUI select, string itemId)
+        {
+            var slot = new GameObject("RoadSideItemSlot").AddComponent<RoadSideItemSlot>();
+            slot.SetIndex(select.dataList.FindIndex(x => x.DataId == itemId));
+            return slot.gameObject;
+        }
+
+        private static void Click(GameObject go)
+        {
+            go.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
+            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+        }
+
+        private static string[] Messages()
+        {
+            return StaticObjects.UIRoot.GetComponentsInChildren<FloatingMessage>().Select(x => x.text).ToArray();
+        }
+    }
+}

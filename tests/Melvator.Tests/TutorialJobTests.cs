@@ -1,0 +1,94 @@
+using System.Linq;
+using UnityEngine;
+using Melvator.Farm;
+using Melvator.Model;
+using Melvator.Tutorial;
+using Melvator.UI;
+using Melvator.UI.FloatingUI;
+using Melvator.UI.Medium;
+using Melvator.UI.Screen;
+using Xunit;
+
+namespace Melvator.Tests
+{
+    public class TutorialJobTests
+    {
+        private const string Wheat = "20100010";
+        private const string Feed = "20400010";
+        private const string Bread = "20300010";
+
+        [Fact]
+        public void NewPlayerGoesThroughTheMainTutorialOnTheFarm()
+        {
+            using (var server = new GameServerProcess())
+            {
+                TestFarm.Load(server);
+                var tutorial = Tutorial.Tutorial.Instance;
+                var mill = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<Factory>().First();
+                var fields = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<Field>().ToList();
+
+                // no chicken on the new farm is nothing to feed, and the feed mill stands already: the feed is next
+                Assert.True(EngineLoop.RunUntil(() => tutorial.CurrentStep == TutorialStep.ProduceChickenFeed, 100));
+                Assert.Equal(1, User.Instance.TutorialStep[(int)TutorialStep.FeedingChickens]);
+                Assert.Equal(1, User.Instance.TutorialStep[(int)TutorialStep.BuildingFeedMill]);
+
+                // meanwhile the rest of the farm waits: a field doesn't answer
+                fields[0].gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Assert.False(FloatingUI.Instance.menu.IsTarget(fields[0].ObjectId));
+
+                // the feed is queued at the mill, at once (the tutorial doesn't wait for the server)
+                mill.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Drop(mill, Feed);
+                Assert.Single(mill.Model.Producing);
+                Assert.True(EngineLoop.RunUntil(() => tutorial.CurrentStep == TutorialStep.AddingFields, 100));
+
+                // three fields are sown
+                fields[0].gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Assert.True(FloatingUI.Instance.menu.IsTarget(fields[0].ObjectId));
+                foreach (var field in fields.Take(3))
+                {
+                    field.gameObject.SendMessage("OnMenuDragOver", Wheat, SendMessageOptions.RequireReceiver);
+                }
+                Assert.True(EngineLoop.RunUntil(() => tutorial.CurrentStep == TutorialStep.BuildingOven, 100));
+
+                // the oven from the shop: placed, built at once for cash, and baking bread
+                FarmUI.Instance.bottom.OnClickShop();
+                var oven = Farm.Farm.Instance.CreateTempFacility(Define.OvenId);
+                EngineLoop.RunFrames(1);
+                oven.floatingCol = 12; // the drag from the shop ends over a free place (the stand-in has no pointer)
+                oven.floatingRow = 14;
+                oven.IsDragging = false;
+                Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(oven.ObjectId), 100));
+                oven.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                var complete = FloatingUI.Instance.progress.btnComplete.gameObject;
+                complete.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                complete.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Assert.True(EngineLoop.RunUntil(() => oven.BuildState == FacilityState.Idle, 100));
+                oven.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Drop((Factory)oven, Bread);
+                Assert.True(EngineLoop.RunUntil(() => tutorial.CurrentStep == TutorialStep.InputName, 100));
+
+                // last, the farm's name: a blank one is refused, a name ends the tutorial
+                Assert.True(UIManager.Instance.IsOpened<TutorialInputNameUI>());
+                var name = UIManager.Instance.Get<TutorialInputNameUI>();
+                name.input.value = " ";
+                name.Ok();
+                Assert.True(name.labelError.gameObject.activeSelf);
+                Assert.True(UIManager.Instance.IsOpened<TutorialInputNameUI>());
+                name.input.value = "Melfarm";
+                name.Ok();
+                Assert.True(EngineLoop.RunUntil(() => tutorial.CurrentStep == TutorialStep.End, 1000));
+                Assert.False(UIManager.Instance.IsOpened<TutorialInputNameUI>());
+                Assert.Equal("Melfarm", (string)User.Instance.Info.Name);
+                Assert.Equal(1, User.Instance.TutorialStep[(int)TutorialStep.InputName]);
+            }
+        }
+
+        // the recipe dragged from the factory's menu over the factory, where the drag ends
+        private static void Drop(Factory factory, string itemId)
+        {
+            factory.gameObject.SendMessage("OnMenuDragOver", itemId, SendMessageOptions.RequireReceiver);
+            factory.gameObject.SendMessage("OnMenuDragEnd", itemId, SendMessageOptions.RequireReceiver);
+        }
+    }
+}
