@@ -48,7 +48,7 @@ public static class Program
         var user = User.Instance;
         Console.WriteLine("Farm loaded: {0}", user.UserId);
         Console.WriteLine("Level {0}, game money {1}, cash {2}", user.Info.Level, user.Info.GameMoney, user.Info.Cash);
-        foreach (var facility in Farm.Instance.Terrain.Facilities.Values.OrderBy(x => int.Parse(x.ObjectId)))
+        foreach (var facility in Farm.Instance.Terrain.Facilities.Values.Where(x => !(x is Obstacle)).OrderBy(x => int.Parse(x.ObjectId)))
         {
             Console.WriteLine("Facility {0}: {1} at {2},{3}", facility.ObjectId, L.Get("Facility." + facility.DataId), facility.Col, facility.Row);
         }

@@ -40,6 +40,11 @@ public static class Scene
         farm.UnityAdsManager.AdsObject.AddComponent<UIFacility>().prefabType = PrefabUIType.Ads;
         farm.NpcQuestManager = Child<NpcQuestManager>(farm, "NpcQuestManager", true);
         farm.RoadsideShop.AddComponent<UIFacility>();
+        // the obstacles laid on the farm (Farm.InitObstacles: x is the row and z the column, at a big one's centre)
+        Obstacle(farm, "60001", 12f, 2f);
+        Obstacle(farm, "60001", 14f, 2f);
+        Obstacle(farm, "60002", 5f, 27f);
+        Obstacle(farm, "60003", 11f, 27f);
         farm.Board.AddComponent<BoardQuestObject>();
         farm.Board.AddComponent<UIFacility>().prefabType = PrefabUIType.BoardQuest;
 
@@ -58,6 +63,14 @@ public static class Scene
         title.PolicyPopup.AddComponent<TweenScale>();
         title.LanguagePopup.AddComponent<TweenScale>();
         return title;
+    }
+
+    private static void Obstacle(Farm farm, string dataId, float x, float z)
+    {
+        var obstacle = new GameObject(dataId);
+        obstacle.transform.SetParent(farm.ObstacleGroup.transform, false);
+        obstacle.transform.localPosition = new Vector3(x, 0f, z);
+        obstacle.AddComponent<Obstacle>();
     }
 
     // An object of the scene under its parent; a popup stays inactive until the game shows it.
