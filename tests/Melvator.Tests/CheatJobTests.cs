@@ -31,7 +31,7 @@ namespace Melvator.Tests
                 {
                     SetAppInfoFlag(server, "EnableCheatView", true);
                     SetAppInfoFlag(server, "EnableSubCheatView", true);
-                    LoadWithCheatButtons(server);
+                    TestFarm.Load(server);
                     Tutorial.Tutorial.Instance.ClearAll();
                     var subMenu = FarmUI.Instance.menu.transform.Find("SubMenu");
                     Assert.True(subMenu.Find("BtnCheat").gameObject.activeSelf);
@@ -71,7 +71,7 @@ namespace Melvator.Tests
             using (var server = new GameServerProcess())
             {
                 // the shipped app config: no cheat view
-                LoadWithCheatButtons(server);
+                TestFarm.Load(server);
 
                 var subMenu = FarmUI.Instance.menu.transform.Find("SubMenu");
                 Assert.False(subMenu.Find("BtnCheat").gameObject.activeSelf);
@@ -79,32 +79,7 @@ namespace Melvator.Tests
             }
         }
 
-        // TestFarm.Load's start, with the farm screen's menu holding its cheat buttons as the prefab has them.
-        private static void LoadWithCheatButtons(GameServerProcess server)
-        {
-            TestGame.Reset();
-            foreach (string file in Directory.GetFiles(ResourceHelper.Path, "*.qlt"))
-            {
-                File.Delete(file);
-            }
-            SocialPlugin.ClearSocialUidAll();
-            ObscuredPrefs.SetString("StaticServerUrl", server.Url);
-            GameSettings.Locale = "English";
-            var farmUI = Resources.Load<FarmUI>("Assets/FarmUIPreload");
-            var subMenu = Child(farmUI.menu.gameObject, "SubMenu");
-            Child(subMenu, "BtnCheat");
-            Child(subMenu, "BtnCheatDeco");
 
-            var title = Scene.Build();
-            Assert.True(EngineLoop.RunUntil(() => title == null && Farm.Farm.Instance != null && Farm.Farm.Instance.IsFarmLoaded, 20000));
-        }
-
-        private static GameObject Child(GameObject parent, string name)
-        {
-            var child = new GameObject(name);
-            child.transform.SetParent(parent.transform, false);
-            return child;
-        }
 
         // The app config that the stand-in serves (its copy of data/config), as a developer build has it.
         private static void SetAppInfoFlag(GameServerProcess server, string flag, bool value)

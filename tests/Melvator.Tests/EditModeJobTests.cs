@@ -18,7 +18,7 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                var flower = Place(Flower, 12, 14);
+                var flower = TestFarm.Place(Flower, 12, 14);
                 Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(flower.ObjectId), 1000));
                 EngineLoop.RunFrames(10);
 
@@ -39,19 +39,6 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => mill.IsFloating && FloatingUI.Instance.building.IsActive(), 200));
                 Assert.False(store.activeSelf);
             }
-        }
-
-        // The decoration dragged from the shop (FarmShopSlot.OnDrag makes it) and let go over the tile: the stand-in
-        // has no pointer, so the drag's last place is set and the drag ends (Facility.Dragging then lands it).
-        private static Facility Place(string dataId, int col, int row)
-        {
-            var facility = Farm.Farm.Instance.CreateTempFacility(dataId);
-            EngineLoop.RunFrames(1);
-            facility.floatingCol = col;
-            facility.floatingRow = row;
-            facility.IsDragging = false;
-            EngineLoop.RunFrames(3);
-            return facility;
         }
     }
 }

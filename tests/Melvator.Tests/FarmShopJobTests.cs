@@ -26,7 +26,7 @@ namespace Melvator.Tests
                 // the shop opens from the bottom bar; the oven is dragged from it onto a free place
                 FarmUI.Instance.bottom.OnClickShop();
                 Assert.True(FarmUI.Instance.bottom.IsActive);
-                var oven = Place(Define.OvenId, 12, 14);
+                var oven = TestFarm.Place(Define.OvenId, 12, 14);
                 Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(oven.ObjectId), 1000));
                 Assert.Equal(money - 200, (int)User.Instance.Info.GameMoney);
                 Assert.Same(oven, Farm.Farm.Instance.Terrain.Facilities[oven.ObjectId]);
@@ -60,26 +60,26 @@ namespace Melvator.Tests
                 int money = User.Instance.Info.GameMoney;
 
                 // over the house there is no room: the oven goes back, the shop comes up again
-                var onHouse = Place(Define.OvenId, 10, 10);
+                var onHouse = TestFarm.Place(Define.OvenId, 10, 10);
                 EngineLoop.RunFrames(10);
                 Assert.True(onHouse == null);
                 Assert.True(FarmUI.Instance.bottom.IsActive);
 
                 // one feed mill is the most a farm has: the second is refused with a message
-                var secondMill = Place(Define.FeedFactoryId, 12, 14);
+                var secondMill = TestFarm.Place(Define.FeedFactoryId, 12, 14);
                 EngineLoop.RunFrames(10);
                 Assert.True(secondMill == null);
                 Assert.Contains(L.Get("ResultType.FacilityCountMax", true), Messages());
 
                 // the jewel factory opens at level 5
-                var jewels = Place(Define.JewelFactoryId, 12, 14);
+                var jewels = TestFarm.Place(Define.JewelFactoryId, 12, 14);
                 EngineLoop.RunFrames(10);
                 Assert.True(jewels == null);
                 Assert.Contains(L.Get("ResultType.UnlockLevel", true), Messages());
 
                 // too little money: the screen to buy the rest opens; closed, the oven goes back
                 User.Instance.Info.GameMoney = 100; // the money has been spent
-                var unpaid = Place(Define.OvenId, 12, 14);
+                var unpaid = TestFarm.Place(Define.OvenId, 12, 14);
                 Assert.True(UIManager.Instance.IsOpened<BuyResourceUI>());
                 UIManager.Instance.Get<BuyResourceUI>().OnClose();
                 EngineLoop.RunFrames(10);
@@ -89,7 +89,7 @@ namespace Melvator.Tests
 
                 // bought, its construction is not finished without cash: the cash shop opens
                 User.Instance.Info.GameMoney = money; // and earned again
-                var oven = Place(Define.OvenId, 12, 14);
+                var oven = TestFarm.Place(Define.OvenId, 12, 14);
                 Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(oven.ObjectId), 1000));
                 EngineLoop.RunFrames(10);
                 User.Instance.Info.FreeCash = 0; // the cash has been spent
@@ -103,18 +103,6 @@ namespace Melvator.Tests
             }
         }
 
-        // The building dragged from the shop (FarmShopSlot.OnDrag makes it) and let go over the tile: the stand-in has
-        // no pointer, so the drag's last place is set and the drag ends (Facility.Dragging then lands it).
-        private static Facility Place(string dataId, int col, int row)
-        {
-            var facility = Farm.Farm.Instance.CreateTempFacility(dataId);
-            EngineLoop.RunFrames(1);
-            facility.floatingCol = col;
-            facility.floatingRow = row;
-            facility.IsDragging = false;
-            EngineLoop.RunFrames(3);
-            return facility;
-        }
 
         // the floating messages on the screen
         private static string[] Messages()

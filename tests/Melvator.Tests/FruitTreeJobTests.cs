@@ -28,7 +28,7 @@ namespace Melvator.Tests
                 // the shop opens from the bottom bar; the tree is dragged from it onto a free place
                 FarmUI.Instance.bottom.OnClickShop();
                 Assert.True(FarmUI.Instance.bottom.IsActive);
-                var tree = (FruitTree)Plant(12, 14);
+                var tree = (FruitTree)TestFarm.Place("80001", 12, 14);
                 Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(tree.ObjectId), 1000));
                 Assert.Equal(money - 30, (int)User.Instance.Info.GameMoney);
                 Assert.Equal(new[] { Apple, Apple, Apple }, tree.Model.Producing);
@@ -58,7 +58,7 @@ namespace Melvator.Tests
                 int trees = User.Instance.GetFacilityCount("80001");
 
                 // over the house there is no room: the tree goes back, the shop comes up again
-                var onHouse = Plant(10, 10);
+                var onHouse = TestFarm.Place("80001", 10, 10);
                 EngineLoop.RunFrames(10);
                 Assert.True(onHouse == null);
                 Assert.Equal(trees, User.Instance.GetFacilityCount("80001"));
@@ -66,7 +66,7 @@ namespace Melvator.Tests
 
                 // too little money: the screen to buy the rest opens; closed, the tree goes back
                 User.Instance.Info.GameMoney = 10; // the money has been spent
-                var unpaid = Plant(12, 14);
+                var unpaid = TestFarm.Place("80001", 12, 14);
                 Assert.True(UIManager.Instance.IsOpened<BuyResourceUI>());
                 UIManager.Instance.Get<BuyResourceUI>().OnClose();
                 EngineLoop.RunFrames(10);
@@ -76,7 +76,7 @@ namespace Melvator.Tests
 
                 // growing, it is finished at once only for cash: without, the cash shop opens
                 User.Instance.Info.GameMoney = 1000; // and earned again
-                var tree = (FruitTree)Plant(12, 14);
+                var tree = (FruitTree)TestFarm.Place("80001", 12, 14);
                 Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(tree.ObjectId), 1000));
                 EngineLoop.RunFrames(10);
                 User.Instance.Info.FreeCash = 0; // the cash has been spent
@@ -90,18 +90,6 @@ namespace Melvator.Tests
             }
         }
 
-        // The tree dragged from the shop (FarmShopSlot.OnDrag makes it) and let go over the tile: the stand-in has no
-        // pointer, so the drag's last place is set and the drag ends (Facility.Dragging then lands it).
-        private static Facility Plant(int col, int row)
-        {
-            var tree = Farm.Farm.Instance.CreateTempFacility("80001");
-            EngineLoop.RunFrames(1);
-            tree.floatingCol = col;
-            tree.floatingRow = row;
-            tree.IsDragging = false;
-            EngineLoop.RunFrames(3);
-            return tree;
-        }
 
         // A tap on the tree before the server has confirmed its planting is ignored: the player taps until it answers.
         private static void Tap(FruitTree tree, System.Func<bool> answered)

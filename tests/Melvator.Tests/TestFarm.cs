@@ -28,5 +28,20 @@ namespace Melvator.Tests
             var title = Scene.Build();
             Assert.True(EngineLoop.RunUntil(() => title == null && Farm.Farm.Instance != null && Farm.Farm.Instance.IsFarmLoaded, 20000));
         }
+
+        /// <summary>
+        /// A building dragged from the shop (FarmShopSlot.OnDrag makes it) and let go over the tile: the stand-in has no
+        /// pointer, so the drag's last place is set and the drag ends (Facility.Dragging then lands it).
+        /// </summary>
+        public static Farm.Facility Place(string dataId, int col, int row)
+        {
+            var facility = Farm.Farm.Instance.CreateTempFacility(dataId);
+            EngineLoop.RunFrames(1);
+            facility.floatingCol = col;
+            facility.floatingRow = row;
+            facility.IsDragging = false;
+            EngineLoop.RunFrames(3);
+            return facility;
+        }
     }
 }

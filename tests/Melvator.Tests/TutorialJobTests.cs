@@ -53,11 +53,7 @@ namespace Melvator.Tests
 
                 // the oven from the shop: placed, built at once for cash, and baking bread
                 FarmUI.Instance.bottom.OnClickShop();
-                var oven = Farm.Farm.Instance.CreateTempFacility(Define.OvenId);
-                EngineLoop.RunFrames(1);
-                oven.floatingCol = 12; // the drag from the shop ends over a free place (the stand-in has no pointer)
-                oven.floatingRow = 14;
-                oven.IsDragging = false;
+                var oven = TestFarm.Place(Define.OvenId, 12, 14);
                 Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(oven.ObjectId), 100));
                 oven.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 var complete = FloatingUI.Instance.progress.btnComplete.gameObject;

@@ -298,6 +298,18 @@ namespace Melvator.UI
             return true;
         }
 
+        /// <summary>
+        /// Lays out a list whose slots were just made, and scrolls it back to its start, each on the next frame.
+        /// </summary>
+        public static IEnumerator RepositionList(UIGrid grid, UIScrollView scrollView)
+        {
+            yield return null;
+            grid.Reposition();
+
+            yield return null;
+            scrollView.ResetPosition();
+        }
+
         public static void ChangeFont(GameObject ui)
         {
             if (ui == null)

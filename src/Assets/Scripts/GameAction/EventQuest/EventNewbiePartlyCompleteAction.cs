@@ -28,18 +28,10 @@ namespace Melvator.GameAction.EventQuest
             EventNewbieInfo eventNewbie = user.EventNewbie;
             response.EventNewbie = eventNewbie;
 
-            if (eventNewbie == null)
-            {
-                response.Result = ResultType.ExceedTimeLimit;
-                return response;
-            }
-
             EventNewbieData mission;
-            if (eventNewbie.IsCompleted
-                || !ConstData.Instance.EventNewbie.TryGetValue(eventNewbie.Step + 1, out mission)
-                || mission.Type != NewbieDataType.Mission)
+            response.Result = FindMission(eventNewbie, out mission);
+            if (response.Result != ResultType.OK)
             {
-                response.Result = ResultType.AlreadyCompleted;
                 return response;
             }
             if (eventNewbie.Count < mission.Count)
@@ -53,6 +45,26 @@ namespace Melvator.GameAction.EventQuest
 
             response.Result = ResultType.OK;
             return response;
+        }
+
+        /// <summary>
+        /// The current mission of the newbie event: ExceedTimeLimit when the event isn't on, AlreadyCompleted when no
+        /// mission is left.
+        /// </summary>
+        internal static ResultType FindMission(EventNewbieInfo eventNewbie, out EventNewbieData mission)
+        {
+            mission = null;
+            if (eventNewbie == null)
+            {
+                return ResultType.ExceedTimeLimit;
+            }
+            if (eventNewbie.IsCompleted
+                || !ConstData.Instance.EventNewbie.TryGetValue(eventNewbie.Step + 1, out mission)
+                || mission.Type != NewbieDataType.Mission)
+            {
+                return ResultType.AlreadyCompleted;
+            }
+            return ResultType.OK;
         }
     }
 }

@@ -41,18 +41,10 @@ namespace Melvator.GameAction.EventQuest
             EventNewbieInfo eventNewbie = user.EventNewbie;
             response.EventNewbie = eventNewbie;
 
-            if (eventNewbie == null)
-            {
-                response.Result = ResultType.ExceedTimeLimit;
-                return response;
-            }
-
             EventNewbieData mission;
-            if (eventNewbie.IsCompleted
-                || !ConstData.Instance.EventNewbie.TryGetValue(eventNewbie.Step + 1, out mission)
-                || mission.Type != NewbieDataType.Mission)
+            response.Result = EventNewbiePartlyCompleteAction.FindMission(eventNewbie, out mission);
+            if (response.Result != ResultType.OK)
             {
-                response.Result = ResultType.AlreadyCompleted;
                 return response;
             }
             if (mission.MissionType != MissionType.EventQuestSubmit || mission.DataId != this.ItemId
@@ -62,48 +54,16 @@ namespace Melvator.GameAction.EventQuest
                 return response;
             }
 
-            ItemData itemData;
-            if (!ConstData.Instance.Item.TryGetValue(this.ItemId, out itemData))
+            response.Result = EventQuestSubmitHelper.Submit(this, this.ItemId, this.Count, "event_newbie_submit", response);
+            if (response.Result == ResultType.OK)
             {
-                response.Result = ResultType.NotExistsData;
-                return response;
+                eventNewbie.Count += this.Count;
+                if (eventNewbie.Count >= mission.Count)
+                {
+                    eventNewbie.Step++;
+                    eventNewbie.Count = 0;
+                }
             }
-            if (!user.CheckSpendItem(this.ItemId, this.Count))
-            {
-                response.Result = ResultType.NotEnoughItem;
-                return response;
-            }
-
-            user.SpendItem(this.ItemId, this.Count);
-            user.EventSpendItem(this.GameObject, this.ItemId, this.Count);
-
-            eventNewbie.Count += this.Count;
-            if (eventNewbie.Count >= mission.Count)
-            {
-                eventNewbie.Step++;
-                eventNewbie.Count = 0;
-            }
-
-            user.CheckAchievement(MissionType.EventQuestSubmit, this.ItemId, this.Count);
-            user.CheckAchievementDaily(MissionType.EventQuestSubmit, this.ItemId, this.Count);
-            user.CheckQuest(MissionType.EventQuestSubmit, this.ItemId, this.Count);
-
-            int gameMoney = itemData.GameMoneyDefault * this.Count;
-            if (gameMoney > 0)
-            {
-                user.EarnCurrency("10100000", gameMoney, string.Format("event_newbie_submit {0}", this.ItemId));
-                user.EventEarnCurrency(this.GameObject, "10100000", gameMoney, true);
-                response.EarnedGameMoney = gameMoney;
-            }
-            int exp = itemData.ProductionExp * this.Count;
-            if (exp > 0)
-            {
-                response.EarnedLevel = user.EarnExp(exp, this.Context, response, false);
-                user.EventEarnExp(this.GameObject, exp, response.EarnedLevel);
-                response.EarnedExp = exp;
-            }
-
-            response.Result = ResultType.OK;
             return response;
         }
     }

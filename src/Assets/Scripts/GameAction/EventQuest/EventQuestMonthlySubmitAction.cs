@@ -71,43 +71,11 @@ namespace Melvator.GameAction.EventQuest
                 return response;
             }
 
-            ItemData itemData;
-            if (!ConstData.Instance.Item.TryGetValue(this.ItemId, out itemData))
+            response.Result = EventQuestSubmitHelper.Submit(this, this.ItemId, this.Count, "event_monthly_submit", response);
+            if (response.Result == ResultType.OK)
             {
-                response.Result = ResultType.NotExistsData;
-                return response;
+                eventQuest.OnProgress(this.MissionIdx, this.Count);
             }
-            if (!user.CheckSpendItem(this.ItemId, this.Count))
-            {
-                response.Result = ResultType.NotEnoughItem;
-                return response;
-            }
-
-            user.SpendItem(this.ItemId, this.Count);
-            user.EventSpendItem(this.GameObject, this.ItemId, this.Count);
-
-            eventQuest.OnProgress(this.MissionIdx, this.Count);
-
-            user.CheckAchievement(MissionType.EventQuestSubmit, this.ItemId, this.Count);
-            user.CheckAchievementDaily(MissionType.EventQuestSubmit, this.ItemId, this.Count);
-            user.CheckQuest(MissionType.EventQuestSubmit, this.ItemId, this.Count);
-
-            int gameMoney = itemData.GameMoneyDefault * this.Count;
-            if (gameMoney > 0)
-            {
-                user.EarnCurrency("10100000", gameMoney, string.Format("event_monthly_submit {0}", this.ItemId));
-                user.EventEarnCurrency(this.GameObject, "10100000", gameMoney, true);
-                response.EarnedGameMoney = gameMoney;
-            }
-            int exp = itemData.ProductionExp * this.Count;
-            if (exp > 0)
-            {
-                response.EarnedLevel = user.EarnExp(exp, this.Context, response, false);
-                user.EventEarnExp(this.GameObject, exp, response.EarnedLevel);
-                response.EarnedExp = exp;
-            }
-
-            response.Result = ResultType.OK;
             return response;
         }
     }

@@ -71,7 +71,7 @@ namespace Melvator.UI.Large
             }
 
             Refresh();
-            StartCoroutine(RepositionCoroutine());
+            StartCoroutine(UIHelper.RepositionList(Grid, ScrollView));
         }
 
         /// <summary>
@@ -103,15 +103,6 @@ namespace Melvator.UI.Large
                 Facility facility = factories[i];
                 slots[i].SetInfo(this, i, decoObjectId, decoDataId, facility, isDisabledSelect, facility.ObjectId == selectedObjectId);
             }
-        }
-
-        private IEnumerator RepositionCoroutine()
-        {
-            yield return null;
-            Grid.Reposition();
-
-            yield return null;
-            ScrollView.ResetPosition();
         }
 
         public void OnOk()

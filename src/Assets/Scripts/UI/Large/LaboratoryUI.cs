@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Melvator.Data;
@@ -68,16 +67,7 @@ namespace Melvator.UI.Large
                 }
             }
 
-            StartCoroutine(RepositionCoroutine());
-        }
-
-        private IEnumerator RepositionCoroutine()
-        {
-            yield return null;
-            Grid.Reposition();
-
-            yield return null;
-            ScrollView.ResetPosition();
+            StartCoroutine(UIHelper.RepositionList(Grid, ScrollView));
         }
 
         public override void OnBackBtn()

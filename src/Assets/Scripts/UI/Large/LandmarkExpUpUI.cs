@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Melvator.Data;
@@ -80,7 +79,7 @@ namespace Melvator.UI.Large
 
             LabelEmpty.SetActive(candidates.Count == 0);
             Refresh();
-            StartCoroutine(RepositionCoroutine());
+            StartCoroutine(UIHelper.RepositionList(Grid, ScrollView));
         }
 
         /// <summary>
@@ -122,15 +121,6 @@ namespace Melvator.UI.Large
             LabelExp.text = needExp > 0 ? string.Format("{0}/{1} (+{2})", exp, needExp, EarnedExp) : string.Format("+{0}", EarnedExp);
             ProgressExp.value = needExp > 0 ? Mathf.Clamp01((float)exp / needExp) : 1f;
             BtnOk.isEnabled = selectedIds.Count > 0;
-        }
-
-        private IEnumerator RepositionCoroutine()
-        {
-            yield return null;
-            Grid.Reposition();
-
-            yield return null;
-            ScrollView.ResetPosition();
         }
 
         public void OnOk()

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Melvator.Struct;
@@ -49,16 +48,7 @@ namespace Melvator.UI.Screen
             }
 
             LabelEmpty.SetActive(count == 0);
-            StartCoroutine(RepositionCoroutine());
-        }
-
-        private IEnumerator RepositionCoroutine()
-        {
-            yield return null;
-            Grid.Reposition();
-
-            yield return null;
-            ScrollView.ResetPosition();
+            StartCoroutine(UIHelper.RepositionList(Grid, ScrollView));
         }
 
         public override void OnBackBtn()
