@@ -1,5 +1,6 @@
 // Stand-in for NGUI: EventDelegate, a call kept in NGUI's event lists (onClick, onChange, onFinished...):
-// either a Callback delegate or a target MonoBehaviour and the name of one of its methods without parameters.
+// either a Callback delegate or a target MonoBehaviour and the name of one of its methods without parameters
+// (or, as a prefab sets it, with one GameObject parameter and the object to pass).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -12,6 +13,7 @@ public class EventDelegate
 
     [SerializeField] private MonoBehaviour mTarget;
     [SerializeField] private string mMethodName;
+    [SerializeField] private GameObject mParameter;
 
     public bool oneShot = false;
 
@@ -31,6 +33,13 @@ public class EventDelegate
     public EventDelegate(MonoBehaviour target, string methodName)
     {
         Set(target, methodName);
+    }
+
+    // A call that a prefab's view sets up (see PrefabView).
+    internal EventDelegate(MonoBehaviour target, string methodName, GameObject parameter)
+    {
+        Set(target, methodName);
+        mParameter = parameter;
     }
 
     public bool isValid
@@ -88,6 +97,17 @@ public class EventDelegate
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         for (Type t = mTarget.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
         {
+            if (!ReferenceEquals(mParameter, null))
+            {
+                MethodInfo withParameter = t.GetMethod(mMethodName, flags, null, new[] { typeof(GameObject) }, null);
+                if (withParameter != null)
+                {
+                    Action<GameObject> call = (Action<GameObject>)Delegate.CreateDelegate(typeof(Action<GameObject>), mTarget, withParameter);
+                    GameObject parameter = mParameter;
+                    return () => call(parameter);
+                }
+                continue;
+            }
             MethodInfo method = t.GetMethod(mMethodName, flags, null, Type.EmptyTypes, null);
             if (method != null && method.ReturnType == typeof(void))
             {

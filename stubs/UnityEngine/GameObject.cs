@@ -203,7 +203,7 @@ namespace UnityEngine
             return !IsGameScript(type) || !ComponentList.Exists(c => IsGameScript(c.GetType()));
         }
 
-        private Component FindComponent(Type type)
+        internal Component FindComponent(Type type)
         {
             foreach (Component c in ComponentList)
             {

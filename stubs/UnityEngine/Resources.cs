@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine: Resources. Text assets are read from files under RootPath (a Unity path has no
 // extension, so "Text/Init" matches Text/Init.txt, .json, .bytes, .qlt ...). There is no art: a prefab is
 // answered by a blank GameObject outside the scene that carries the game's script of the prefab's name, if the
-// game has one (else the game's script that the game first asks it for), and an art asset by a blank object of its type.
+// game has one (else the game's script that the game first asks it for), built from the prefab's view when the
+// project ships one (X.prefab, see PrefabView), and an art asset by a blank object of its type.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -113,6 +114,11 @@ namespace UnityEngine
                 GameObject prefab = Load(path, typeof(GameObject)) as GameObject;
                 return prefab.GetComponent(type) ?? prefab.AddComponent(type);
             }
+            string view = Path.Combine(RootPath, path.Replace('/', Path.DirectorySeparatorChar) + ".prefab");
+            if (type == typeof(GameObject) && File.Exists(view))
+            {
+                return PrefabView.Build(name, view, FindScript(name));
+            }
             return MakeBlank(name, type);
         }
 
@@ -185,7 +191,7 @@ namespace UnityEngine
             foreach (string file in Directory.GetFiles(directory))
             {
                 if (Path.GetFileNameWithoutExtension(file) != baseName || file.EndsWith(".meta", StringComparison.OrdinalIgnoreCase)
-                    || file.EndsWith(".cs", StringComparison.OrdinalIgnoreCase))
+                    || file.EndsWith(".cs", StringComparison.OrdinalIgnoreCase) || file.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase))
                 {
                     continue;
                 }

@@ -26,10 +26,6 @@ namespace Melvator.Tests
                 prefab.tabs.Add(TestScreens.Child(prefab.gameObject, "TabMain"));
                 prefab.tabs.Add(TestScreens.Child(prefab.gameObject, "TabDaily"));
                 prefab.ScrollList.TemplatePrefab.AddComponent<AchievementSlot>();
-                var reward = TestScreens.Prefab<RewardReceiveUI>();
-                TestScreens.AddWidgets(reward, reward.Bg, 4);
-                TestScreens.AddWidgets(reward, reward.ItemIcon, 4);
-                TestScreens.AddWidgets(reward, reward.LabelCount, 4);
 
                 // three obstacles cleared: the first level of achievement 3 is reached
                 User.Instance.CheckAchievement(MissionType.DestroyObstacle, null, 3);
