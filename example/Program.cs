@@ -1,7 +1,7 @@
 // The host's part: what Unity does when it opens the game's scene, and no more. It sets the persistent-data folder
 // and the setting that points the game at the game server stand-in, creates the scene's objects with their
 // components, runs frames until the farm is loaded (or a frame limit), and prints what the game shows: the title's
-// progress text, then the player's level, money and facilities.
+// progress text and its popups, then the player's level, money and facilities.
 //   dotnet run --project example [-- serverUrl maxFrames persistentDataPath]
 using System;
 using System.IO;
@@ -10,6 +10,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.UI;
+using Melvator.UI.small;
 using Melvator.UnityUtils;
 
 public static class Program
@@ -29,12 +30,19 @@ public static class Program
         var title = Scene.Build();
 
         string shown = null;
+        string shownPopup = null;
         bool loaded = EngineLoop.RunUntil(() =>
         {
             if (title != null && title.ProgressStr != shown)
             {
                 shown = title.ProgressStr;
                 Console.WriteLine("Title: {0}", shown);
+            }
+            MainPopupUI popup = title != null && title.PrefabPopup != null && title.PrefabPopup.activeSelf ? title.PrefabPopup.GetComponent<MainPopupUI>() : null;
+            if (popup != null && popup.LabelTitle.text + popup.LabelText.text != shownPopup)
+            {
+                shownPopup = popup.LabelTitle.text + popup.LabelText.text;
+                Console.WriteLine("Title popup: {0}: {1} [{2}]", popup.LabelTitle.text, popup.LabelText.text, popup.LabelBtnOk.text);
             }
             return Farm.Instance != null && Farm.Instance.IsFarmLoaded && title == null;
         }, maxFrames);

@@ -58,6 +58,9 @@ public static class Scene
 
         var title = new GameObject("Title").AddComponent<Title>();
         title.PrefabPopup = Child<MainPopupUI>(title, "PrefabPopup", false).gameObject;
+        title.PrefabPopup.AddComponent<TweenScale>();
+        title.PrefabPopup.AddComponent<TweenAlpha>();
+        title.PrefabPopup.AddComponent<TweenPosition>();
         title.PolicyPopup = Child<PolicyPopupUI>(title, "PolicyPopup", false).gameObject;
         title.LanguagePopup = Child<LanguagePopupUI>(title, "LanguagePopup", false).gameObject;
         title.PolicyPopup.AddComponent<TweenScale>();

@@ -54,7 +54,7 @@ namespace Melvator.Tests
                 Tutorial.Tutorial.Instance.ClearAll();
 
                 // the server can't be reached when the app comes back after ten minutes: the reconnect fails
-                Define.GameServerURL = "http://127.0.0.1:1";
+                server.Dispose();
                 EngineLoop.Pause(true);
                 PlayerPrefs.SetString("PausedAt", (Timer.GetTimestamp() - 600).ToString());
                 EngineLoop.Pause(false);

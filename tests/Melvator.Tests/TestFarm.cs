@@ -16,17 +16,34 @@ namespace Melvator.Tests
     {
         public static void Load(GameServerProcess server)
         {
+            var title = Start(server.Url);
+            Assert.True(EngineLoop.RunUntil(() => title == null && Farm.Farm.Instance != null && Farm.Farm.Instance.IsFarmLoaded, 20000));
+        }
+
+        /// <summary>
+        /// The scene of a new device whose static server is the one at the URL; the title starts at the next frame.
+        /// </summary>
+        public static Melvator.UI.Title Start(string serverUrl)
+        {
             TestGame.Reset();
             foreach (string file in Directory.GetFiles(ResourceHelper.Path, "*.qlt"))
             {
                 File.Delete(file);
             }
             SocialPlugin.ClearSocialUidAll();
-            ObscuredPrefs.SetString("StaticServerUrl", server.Url);
+            ObscuredPrefs.SetString("StaticServerUrl", serverUrl);
             GameSettings.Locale = "English";
 
-            var title = Scene.Build();
-            Assert.True(EngineLoop.RunUntil(() => title == null && Farm.Farm.Instance != null && Farm.Farm.Instance.IsFarmLoaded, 20000));
+            return Scene.Build();
+        }
+
+        /// <summary>
+        /// A touch on a button, a tab or a slot of a screen, as NGUI sends it.
+        /// </summary>
+        public static void Click(GameObject go)
+        {
+            Assert.True(go.activeInHierarchy, go.name + " is not shown");
+            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
 
         /// <summary>
