@@ -15,7 +15,10 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using Newtonsoft.Json;
 using Melvator;
 using Melvator.Attribute;
+using Melvator.Data;
 using Melvator.GameAction;
+using Melvator.GameAction.Event;
+using Melvator.Helper;
 using Melvator.Network;
 using Melvator.Response;
 using Melvator.Struct;
@@ -232,6 +235,28 @@ namespace GameServer
                 case RequestType.SeveralRank_FetchResult:
                     ((ResponseSeveralRankResult)response).List = new List<SeveralRankResultInfo>();
                     break;
+                case RequestType.Harvest_Submit:
+                    HarvestSubmit(request, (ResponseEventHarvestSubmit)response);
+                    break;
+                case RequestType.Harvest_FetchRanking:
+                case RequestType.Cowork_FetchRanking:
+                    // nobody is ranked: the stand-in keeps no players
+                    var ranking = (ResponseEventHarvestRanking)response;
+                    ranking.GroupUserInfo = new List<EventUserPartInfo>();
+                    ranking.WorldUserInfo = new List<EventUserPartInfo>();
+                    break;
+                case RequestType.NewYear_GetReward:
+                    // the reward drawn from EventNewYearWeight; the characters left are the player's, which the stand-in doesn't keep
+                    var newYear = (ResponseEventNewYear)response;
+                    var draw = new WeightedSelector<EventNewYearWeightData>();
+                    foreach (EventNewYearWeightData weight in EventConstData.Instance.EventNewYearWeight.Values)
+                    {
+                        draw.Add(weight, weight.Weight);
+                    }
+                    EventNewYearWeightData reward = draw.Select();
+                    newYear.Reward = new DataInfo { ObjectType = reward.RewardType, DataId = reward.RewardId, Count = reward.RewardCount };
+                    newYear.EventNewYear = new Dictionary<int, int>();
+                    break;
                 case RequestType.Reconnect:
                     var reconnect = (ResponseReconnect)response;
                     reconnect.ServerTime = Timer.GetTimestamp();
@@ -239,6 +264,26 @@ namespace GameServer
                     break;
             }
             return response;
+        }
+
+        // The points of the crops handed in, as the festival's data counts them (the boost decorations on the farm are
+        // the player's, which the stand-in doesn't keep), and the EP rewards they reach from none before.
+        private static void HarvestSubmit(BatchedRequest request, ResponseEventHarvestSubmit submit)
+        {
+            var eventInfo = JsonConvert.DeserializeObject<EventInfo>(request.Paramaters["EventInfo"]);
+            var items = JsonConvert.DeserializeObject<List<DataInfo>>(request.Paramaters["Items"]);
+            BonusInfo submitInfo;
+            BonusInfo boostDecoInfo;
+            List<EPInfo> points = Melvator.Util.Event.GetEP(null, items, eventInfo.Number, out submitInfo, out boostDecoInfo);
+            submit.SubmitInfo = submitInfo;
+            submit.BoostDecoInfo = boostDecoInfo;
+            submit.EPInfo = new EPDetail { EPBasic = points.Sum(x => x.EPBasic), EPSubmit = points.Sum(x => x.EPSubmit), EPBoostDeco = points.Sum(x => x.EPBoostDeco) };
+            submit.EP = submit.EPInfo.GetEPTotal();
+            submit.SubmitItemCount = items.Sum(x => x.Count);
+            foreach (HarvestEPRewardData reward in EventConstData.Instance.HarvestEPReward.Values.Where(x => x.EventId == eventInfo.Number && x.NeedEP <= submit.EP).OrderBy(x => x.NeedEP))
+            {
+                submit.EPInfo.Rewards.Add(new DataInfo { ObjectType = reward.RewardType, DataId = reward.RewardId, Count = reward.RewardCount });
+            }
         }
     }
 }

@@ -1,9 +1,11 @@
+using System.Linq;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.Struct;
 using Melvator.Types;
 using Melvator.UI;
 using Melvator.UI.Large;
+using Melvator.UI.Slot;
 using Melvator.UI.small;
 using Xunit;
 
@@ -33,37 +35,49 @@ namespace Melvator.Tests
                 var info = UIManager.Instance.Get<HarvestInfoUI>();
                 EngineLoop.RunFrames(2);
                 Assert.Equal(L.Format("Event.Rank", "12"), info.LabelRankWorld.text);
-                info.OnToggleTab(Tab("Ranking"));
+                TestFarm.Click(info.Tabs.Single(x => x.name == "Ranking"));
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.CurrentHarvest.RankWorld == 0, 1000));
                 Assert.Equal(L.Get("Harvest.Result.NoScore"), info.LabelRankWorld.text);
+                Assert.True(info.LabelTabs.Single(x => x.name == "LabelRanking").activeSelf);
+                Assert.False(info.LabelTabs.Single(x => x.name == "LabelInformation").activeSelf);
 
-                // four wheat are handed in; the points they earn are the server's (the stand-in's answer has none, so the
-                // result screen shows nothing more)
-                info.OnShowSubmit();
+                // the reward tab lists the EP rewards of the festival's data
+                TestFarm.Click(info.Tabs.Single(x => x.name == "Reward"));
+                EngineLoop.RunFrames(2);
+                Assert.Equal(2, info.RewardUI.TableContent.GetComponentsInChildren<HarvestEPRewardSlot>().Length);
+
+                // four wheat are handed in: 10 points each (HarvestSettingData), which reach the 30-point reward
+                TestFarm.Click(info.BtnSubmit);
                 var submit = UIManager.Instance.Get<HarvestSubmitUI>();
                 Assert.NotNull(submit);
                 Assert.False(UIManager.Instance.IsOpened<HarvestInfoUI>());
                 EngineLoop.RunFrames(2);
                 Assert.False(submit.BtnSubmit.activeSelf);
-                submit.OnSelectSubmitItems(Wheat);
+                TestFarm.Click(submit.ItemSlot.Single(x => x.LabelName.text == L.Item(Wheat)).gameObject);
                 var select = UIManager.Instance.Get<HarvestSubmitSelectUI>();
-                select.CurrentCount = 4;
-                select.OnOK();
-                Assert.True(submit.BtnSubmit.activeSelf);
-                submit.OnSubmit();
+                select.CurrentCount = 4; // the plus button held
+                TestFarm.Click(select.transform.Find("BtnOK").gameObject);
+                Assert.Equal("40", submit.LabelEPTotal.text);
+                TestFarm.Click(submit.BtnSubmit);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<HarvestSubmitResultUI>(), 1000));
                 Assert.Equal(6, User.Instance.GetItemCount(Wheat));
+                var result = UIManager.Instance.Get<HarvestSubmitResultUI>();
+                Assert.True(EngineLoop.RunUntil(() => result.BtnOk.activeSelf, 1000));
+                Assert.Equal("40", result.LabelEP.text);
+                Assert.Equal(40, User.Instance.CurrentHarvest.EP);
+                Assert.Single(result.GridReward.GetComponentsInChildren<HarvestSubmitItemSlot>());
+                TestFarm.Click(result.BtnOk);
+                Assert.False(UIManager.Instance.IsOpened<HarvestSubmitResultUI>());
 
                 // the festival ends while the submit screen is open: nothing is handed in
-                UIManager.Instance.CloseAll();
                 submit = UIManager.Instance.Open<HarvestSubmitUI>();
                 EngineLoop.RunFrames(2);
-                submit.OnSelectSubmitItems(Wheat);
+                TestFarm.Click(submit.ItemSlot.Single(x => x.LabelName.text == L.Item(Wheat)).gameObject);
                 select = UIManager.Instance.Get<HarvestSubmitSelectUI>();
                 select.CurrentCount = 2;
-                select.OnOK();
+                TestFarm.Click(select.transform.Find("BtnOK").gameObject);
                 User.Instance.HarvestInfo.State = EventState.Result;
-                submit.OnSubmit();
+                TestFarm.Click(submit.BtnSubmit);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertUI>(), 100));
                 Assert.False(UIManager.Instance.IsOpened<HarvestSubmitUI>());
                 Assert.Equal(6, User.Instance.GetItemCount(Wheat));
@@ -72,13 +86,14 @@ namespace Melvator.Tests
                 UIManager.Instance.CloseAll();
                 Farm.Farm.Instance.EventBoard.OnClick();
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<HarvestResultUI>(), 100));
-                var result = UIManager.Instance.Get<HarvestResultUI>();
+                var final = UIManager.Instance.Get<HarvestResultUI>();
                 EngineLoop.RunFrames(2);
-                Assert.Equal(L.Get("Event.Rank.NotYet"), result.LabelRankWorld.text);
-                result.OnToggleTab(Tab("Ranking"));
-                Assert.True(EngineLoop.RunUntil(() => result.LabelRankWorld.text == L.Get("Harvest.Result.NoScore"), 1000));
-                Assert.False(result.LabelLoadError.gameObject.activeSelf);
-                Assert.True(result.LabelNoGroup.gameObject.activeSelf);
+                Assert.Equal(L.Get("Event.Rank.NotYet"), final.LabelRankWorld.text);
+                TestFarm.Click(final.transform.Find("Tabs/Ranking").gameObject);
+                Assert.True(EngineLoop.RunUntil(() => final.LabelRankWorld.text == L.Get("Harvest.Result.NoScore"), 1000));
+                Assert.False(final.LabelLoadError.gameObject.activeSelf);
+                Assert.True(final.LabelNoGroup.gameObject.activeSelf);
+                TestFarm.Click(final.transform.Find("RankTabs/TabWorld").gameObject);
             }
         }
 
@@ -99,9 +114,18 @@ namespace Melvator.Tests
                 var info = UIManager.Instance.Get<CoworkInfoUI>();
                 EngineLoop.RunFrames(2);
                 Assert.Equal(L.Format("Event.Rank", "12"), info.LabelRank.text);
-                info.OnToggleTab(Tab("Ranking"));
+                // the first event has no last result to show
+                Assert.False(info.Tabs.Single(x => x.name == "LastResult").activeSelf);
+                TestFarm.Click(info.Tabs.Single(x => x.name == "Ranking"));
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.CurrentCowork.Rank == 0, 1000));
                 Assert.Equal(L.Get("Harvest.Result.NoScore"), info.LabelRank.text);
+
+                // the reward tab: the personal EP rewards, then the rewards of all players' EP
+                TestFarm.Click(info.Tabs.Single(x => x.name == "Reward"));
+                EngineLoop.RunFrames(2);
+                Assert.Single(info.RewardUI.TablePersonal.GetComponentsInChildren<HarvestEPRewardSlot>());
+                TestFarm.Click(info.RewardUI.transform.Find("TabGlobal").gameObject);
+                Assert.True(info.RewardUI.ContainerGlobal.activeSelf);
             }
         }
 
@@ -110,15 +134,6 @@ namespace Melvator.Tests
         {
             User.Instance.CurrentHarvest = new HarvestInfo();
             Assert.True(EngineLoop.RunUntil(() => User.Instance.CurrentHarvest == null, 1000));
-        }
-
-
-        // A tab of the screen, chosen.
-        private static GameObject Tab(string name)
-        {
-            var tab = new GameObject(name);
-            tab.AddComponent<UIToggle>().value = true;
-            return tab;
         }
     }
 }
