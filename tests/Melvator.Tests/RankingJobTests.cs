@@ -17,7 +17,6 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                TestScreens.Prefab<SeveralRankUI>().SlotTemplate.AddComponent<SeveralRankSlot>();
                 var trophy = Farm.Farm.Instance.Terrain.Facilities.Values.First(x => x.DataId == Define.TrophyId);
                 // the trophy repaired (the new player's is broken; its repair takes money and time)
                 User.Instance.Facility[trophy.ObjectId].Activate();
@@ -31,11 +30,11 @@ namespace Melvator.Tests
                 // the roadside shop's ranking opens at level 6: it stays shut
                 var locked = slots[(int)Types.SeveralRankType.UserShopSell];
                 Assert.True(locked.LabelRequire.gameObject.activeSelf);
-                locked.OnClick();
+                TestFarm.Click(locked.gameObject);
                 Assert.False(UIManager.Instance.IsOpened<SeveralRankDetailUI>());
 
                 // the order-board ranking is fetched: nobody is ranked yet, the player's own row shows
-                slots[(int)Types.SeveralRankType.BoardQuest].OnClick();
+                TestFarm.Click(slots[(int)Types.SeveralRankType.BoardQuest].gameObject);
                 Assert.True(UIManager.Instance.IsOpened<SeveralRankDetailUI>());
                 Assert.False(UIManager.Instance.IsOpened<SeveralRankUI>());
                 var detail = UIManager.Instance.Get<SeveralRankDetailUI>();
@@ -43,7 +42,7 @@ namespace Melvator.Tests
                 Assert.True(detail.LabelNoList.activeSelf);
                 Assert.False(detail.LabelError.activeSelf);
 
-                detail.Back();
+                TestFarm.Click(detail.BtnBack);
                 Assert.True(UIManager.Instance.IsOpened<SeveralRankUI>());
                 Assert.False(UIManager.Instance.IsOpened<SeveralRankDetailUI>());
             }

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.Types;
 using Melvator.UI;
 using Melvator.UI.Large;
+using Melvator.UI.Medium;
 using Melvator.UI.Screen;
 using Melvator.UI.Slot;
 using Melvator.UI.small;
@@ -21,9 +23,6 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                var prefab = TestScreens.Prefab<EventNewYearUI>();
-                TestScreens.AddWidgets(prefab, prefab.Icon, 12);
-                TestScreens.AddWidgets(prefab, prefab.LabelOwnCount, 12);
                 // two of the twelve characters dropped from the decorations during the event
                 User.Instance.EventNewYear = new Dictionary<int, int> { { 0, 2 }, { 5, 1 } };
 
@@ -32,18 +31,29 @@ namespace Melvator.Tests
                 var ui = UIManager.Instance.Get<EventNewYearUI>();
                 EngineLoop.RunFrames(1);
                 Assert.True(UIManager.Instance.IsOpened<EventNewYearUI>());
+                Assert.Equal(12, ui.LabelOwnCount.Count);
                 Assert.Equal("2" + L.Get("Unit.Count", true), ui.LabelOwnCount[0].text);
                 Assert.Equal("0" + L.Get("Unit.Count", true), ui.LabelOwnCount[1].text);
                 Assert.Equal(1f, ui.Icon[5].alpha);
                 Assert.Equal(0.35f, ui.Icon[1].alpha);
 
                 // ten characters are missing: refused, nothing is sent or taken
-                ui.OnReward();
+                var reward = ui.transform.Find("BtnReward").gameObject;
+                TestFarm.Click(reward);
                 Assert.True(UIManager.Instance.IsOpened<AlertUI>());
                 Assert.Equal(L.Get("Event.NewYear.Reward.Failed", true), UIManager.Instance.Get<AlertUI>().LabelText.text);
                 EngineLoop.RunFrames(10);
                 Assert.Equal(2, User.Instance.EventNewYear[0]);
                 Assert.True(UIManager.Instance.IsOpened<EventNewYearUI>());
+
+                // all twelve: the server draws the reward (EventNewYearWeight) and tells the characters left
+                UIManager.Instance.Close(UIManager.Instance.Get<AlertUI>());
+                User.Instance.EventNewYear = Enumerable.Range(0, 12).ToDictionary(x => x, x => 1);
+                TestFarm.Click(reward);
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RewardReceiveUI>(), 1000));
+                Assert.Contains(UIManager.Instance.Get<RewardReceiveUI>().ItemIcon[0].spriteName, new[] { "10100000", "10400000" });
+                Assert.Empty(User.Instance.EventNewYear);
+                Assert.Equal("0" + L.Get("Unit.Count", true), ui.LabelOwnCount[0].text);
             }
         }
 
@@ -61,6 +71,8 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => ui.LabelCount.gameObject.activeSelf && !ui.LabelLoadingText.gameObject.activeSelf, 1000));
                 Assert.Equal(L.Format("Invite.InviteCount", 0), ui.LabelCount.text);
                 Assert.Equal(0, User.Instance.FriendCountByInvitedMe);
+                // the page to apply for the invite rewards is on this machine's server
+                Assert.StartsWith(server.Url + "/", SystemOption.FriendInviteApplyURL);
             }
         }
 
@@ -71,7 +83,6 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                TestScreens.Prefab<SpecialBonusUI>().slotPrefab.AddComponent<SpecialBonusSlot>();
 
                 // no event open: the button does nothing
                 FarmUI.Instance.OnCashShopEventBtn();
@@ -87,6 +98,13 @@ namespace Melvator.Tests
                 // the reward of the setting CashShopEventRewardId: an axe
                 var slot = Assert.Single(ui.grid.GetComponentsInChildren<SpecialBonusSlot>());
                 Assert.Equal("20700010", slot.iconItem.spriteName);
+
+                // once the screen has come up, its button opens the cash shop
+                Assert.False(ui.BtnOpenShop.isEnabled);
+                Assert.True(EngineLoop.RunUntil(() => ui.BtnOpenShop.isEnabled, 200));
+                TestFarm.Click(ui.BtnOpenShop.gameObject);
+                Assert.False(UIManager.Instance.IsOpened<SpecialBonusUI>());
+                Assert.True(UIManager.Instance.IsOpened<CashShopUI>());
             }
         }
     }
