@@ -9,7 +9,7 @@ using System.Threading;
 namespace Melvator.Tests
 {
     /// <summary>
-    /// The game server stand-in in its own process on a free port, serving a copy of data/ whose server info names it.
+    /// The game server stand-in in its own process on a free port, serving a copy of data/ whose config (the server info, the pages) names it.
     /// </summary>
     public sealed class GameServerProcess : IDisposable
     {
@@ -25,8 +25,10 @@ namespace Melvator.Tests
 
             string data = Path.Combine(Path.GetTempPath(), "melvator-server-" + port);
             CopyDirectory(Path.Combine(TestGame.RepositoryPath, "data"), data);
-            string serverInfo = Path.Combine(data, "config", "StaticRoute.Server.1.json");
-            File.WriteAllText(serverInfo, File.ReadAllText(serverInfo).Replace("http://127.0.0.1:6601", this.Url));
+            foreach (string config in Directory.GetFiles(Path.Combine(data, "config")))
+            {
+                File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:6601", this.Url));
+            }
 
             this.process = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" {1} \"{2}\"", Path.Combine(AppContext.BaseDirectory, "GameServer.dll"), port, data))
             {
@@ -58,8 +60,11 @@ namespace Melvator.Tests
 
         public void Dispose()
         {
-            this.process.Kill();
-            this.process.WaitForExit();
+            if (!this.process.HasExited)
+            {
+                this.process.Kill();
+                this.process.WaitForExit();
+            }
         }
 
         private static void CopyDirectory(string from, string to)
