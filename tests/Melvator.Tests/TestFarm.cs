@@ -33,6 +33,7 @@ namespace Melvator.Tests
             SocialPlugin.ClearSocialUidAll();
             ObscuredPrefs.SetString("StaticServerUrl", serverUrl);
             GameSettings.Locale = "English";
+            Define.GameServerURL = string.Empty; // as the app starts: the title sets it from the server info
 
             return Scene.Build();
         }

@@ -39,9 +39,10 @@ namespace Melvator.Tests
 
         public static void Reset()
         {
-            if (!isDataCopied)
+            string persistent = Path.Combine(Path.GetTempPath(), "melvator-tests-" + Environment.ProcessId);
+            // copied again after a start that found no server to fetch it from
+            if (!isDataCopied || !File.Exists(Path.Combine(persistent, "Data", "UserInitData.qlt")))
             {
-                string persistent = Path.Combine(Path.GetTempPath(), "melvator-tests-" + Environment.ProcessId);
                 Directory.CreateDirectory(Path.Combine(persistent, "Data"));
                 foreach (string file in Directory.GetFiles(Path.Combine(RepositoryPath, "data", "Data")))
                 {
