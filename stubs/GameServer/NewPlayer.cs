@@ -21,6 +21,7 @@ namespace GameServer
             UserInitData init = ConstData.Instance.UserInit["0"];
             user.Info.Level = init.Level;
             user.Info.GameMoney = init.GameMoney;
+            user.Status.TotalGameMoney = init.GameMoney; // the money earned in all counts the money the player starts with
             user.Info.FreeCash = init.Cash;
 
             foreach (string warehouseId in ConstData.Instance.Warehouse.Keys)

@@ -13,9 +13,12 @@ using System.Text;
 using System.Threading;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Melvator;
 using Melvator.Attribute;
+using Melvator.Data;
 using Melvator.GameAction;
+using Melvator.Helper;
 using Melvator.Network;
 using Melvator.Response;
 using Melvator.Struct;
@@ -229,6 +232,37 @@ namespace GameServer
                     follow.IsFollow = request.RequestType == RequestType.Friend_Follow;
                     follow.UpdateFriendUserId = JsonConvert.DeserializeObject<string>(request.Paramaters[follow.IsFollow ? "NewFollowUserId" : "UnfollowUserId"]);
                     break;
+                // the friends recommended and the senders of gift-coin letters: the users that the data knows
+                case RequestType.Friend_Recommend:
+                    ((ResponseUserPartInfoList)response).InfoList = this.NpcFarms().Values.ToList();
+                    break;
+                case RequestType.GiftLetter_Fetch:
+                    ((ResponseGiftCoinLetterList)response).UserInfoList = this.NpcFarms();
+                    break;
+                // a gacha draw: a weighted pick from the gacha's items
+                case RequestType.Gacha_Buy:
+                    var buy = (ResponseGachaBuy)response;
+                    var gacha = ConstData.Instance.Gacha[JsonConvert.DeserializeObject<string>(request.Paramaters["DataId"])];
+                    bool free = JsonConvert.DeserializeObject<GachaBuyType>(request.Paramaters["Type"]) == GachaBuyType.Free;
+                    GachaItemData drawn = Draw(gacha, free ? gacha.SrareWeightFree : gacha.SrareWeight, free ? gacha.RareWeightFree : gacha.RareWeight, free ? gacha.NormalWeightFree : gacha.NormalWeight);
+                    buy.FacilityId = drawn.DataId;
+                    buy.Count = drawn.Count;
+                    break;
+                case RequestType.Gacha_BuyMany:
+                    var buyMany = (ResponseGachaBuyMany)response;
+                    var gachaMany = ConstData.Instance.Gacha[JsonConvert.DeserializeObject<string>(request.Paramaters["GachaId"])];
+                    buyMany.FacilityIds = new List<string>();
+                    buyMany.Counts = new List<int>();
+                    // the last draw of the row (the better odds) comes first: the result screen shows the first one large
+                    for (int i = gachaMany.ManyCount - 1; i >= 0; i--)
+                    {
+                        int srare = gachaMany.SrareWeightMany[i];
+                        int rare = gachaMany.RareWeightMany[i];
+                        GachaItemData item = Draw(gachaMany, srare, rare, 100 - srare - rare);
+                        buyMany.FacilityIds.Add(item.DataId);
+                        buyMany.Counts.Add(item.Count);
+                    }
+                    break;
                 case RequestType.SeveralRank_FetchResult:
                     ((ResponseSeveralRankResult)response).List = new List<SeveralRankResultInfo>();
                     break;
@@ -239,6 +273,35 @@ namespace GameServer
                     break;
             }
             return response;
+        }
+
+        // The users that the data knows: the NPC farms, with their names from the NPC texts.
+        private Dictionary<string, UserPartInfo> NpcFarms()
+        {
+            var names = JObject.Parse(File.ReadAllText(Path.Combine(this.dataPath, "Data", "NPC.qlt")))["en"];
+            return ConstData.Instance.FarmNpc.Values.ToDictionary(npc => npc.Id, npc => new UserPartInfo
+            {
+                UserId = npc.Id,
+                Level = npc.Level,
+                ProfileUrl = npc.ProfileUrl,
+                Name = (string)names["NPC." + npc.Id],
+            });
+        }
+
+        // A capsule of the gacha: its rarity by the weights, then one of the gacha's items of that rarity by theirs.
+        private static GachaItemData Draw(GachaData gacha, int srareWeight, int rareWeight, int normalWeight)
+        {
+            var rarities = new WeightedSelector<RarityType>();
+            rarities.Add(RarityType.Srare, srareWeight);
+            rarities.Add(RarityType.Rare, rareWeight);
+            rarities.Add(RarityType.Normal, normalWeight);
+            RarityType rarity = rarities.Select();
+            var items = new WeightedSelector<GachaItemData>();
+            foreach (GachaItemData item in ConstData.Instance.GachaItem.FindAll(x => x.GachaId == gacha.Id && x.Rarity == rarity))
+            {
+                items.Add(item, item.Weight);
+            }
+            return items.Select();
         }
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine: Animator. There are no animation controllers here: Play sets the current
-// state's name, parameters keep their values, and triggers are only remembered.
+// state's name, parameters keep their values, and triggers are remembered. A prefab's view may name the
+// controller's transitions ("from trigger to"; from "*" is from any state; without a trigger the state goes on
+// when it ends, at once, since states have no length here): a trigger then moves the state along them.
 using System;
 using System.Collections.Generic;
 
@@ -7,6 +9,7 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
+        [SerializeField] private List<string> transitions = new List<string>();
         private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         private readonly HashSet<string> triggers = new HashSet<string>();
@@ -15,16 +18,53 @@ namespace UnityEngine
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             this.stateName = stateName ?? "";
+            Follow(null);
         }
 
         public void PlayInFixedTime(string stateName, int layer, float fixedTime)
         {
             this.stateName = stateName ?? "";
+            Follow(null);
         }
 
         public void SetTrigger(string name)
         {
+            if (Follow(name))
+            {
+                Follow(null);
+                return;
+            }
             triggers.Add(name);
+        }
+
+        // Takes the transition from the current state on the trigger (null: the one taken when the state ends).
+        private bool Follow(string trigger)
+        {
+            for (int step = 0; step < 10; step++)
+            {
+                string next = null;
+                foreach (string transition in transitions)
+                {
+                    string[] parts = transition.Split(' ');
+                    string from = parts[0];
+                    string on = parts.Length == 3 ? parts[1] : null;
+                    if ((from == stateName || from == "*") && on == trigger)
+                    {
+                        next = parts[parts.Length - 1];
+                        break;
+                    }
+                }
+                if (next == null)
+                {
+                    return step > 0;
+                }
+                stateName = next;
+                if (trigger != null)
+                {
+                    return true;
+                }
+            }
+            return true;
         }
 
         public void SetBool(string name, bool value)

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine: the frame loop that Unity's player runs, for the host to drive (not a Unity API).
 // One Frame(): Start for behaviours that have not started, Update, coroutines, Invoke calls, LateUpdate,
-// the destroys that are due, a pending scene load, then Time advances by FixedStep.
+// the destroys that are due, a pending scene load, then Time advances by FixedStep. The host may touch the screen
+// or press the back key for the next frame (Touch, PressBack).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -45,6 +46,7 @@ namespace UnityEngine
         public static void Frame()
         {
             inFrame = true;
+            Input.BeginFrame();
             try
             {
                 RunStarts();
@@ -76,6 +78,7 @@ namespace UnityEngine
             }
             finally
             {
+                Input.EndFrame();
                 inFrame = false;
                 currentFrame++;
                 timeNow += FixedStep;
@@ -84,6 +87,18 @@ namespace UnityEngine
             {
                 Thread.Sleep(1);
             }
+        }
+
+        // The player touches the screen (mouse button 0 down and up again) during the next frame.
+        public static void Touch()
+        {
+            Input.touchNextFrame = true;
+        }
+
+        // The player presses the back key (Escape) during the next frame.
+        public static void PressBack()
+        {
+            Input.backNextFrame = true;
         }
 
         public static int RunFrames(int count)
@@ -154,6 +169,8 @@ namespace UnityEngine
             destroys.Clear();
             invokes.Clear();
             pendingScene = null;
+            Input.touchNextFrame = false;
+            Input.backNextFrame = false;
             Resources.ClearCache();
             currentFrame = 0;
             timeNow = 0;

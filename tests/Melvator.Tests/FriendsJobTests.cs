@@ -1,4 +1,4 @@
-using System;
+using System.Linq;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.Struct;
@@ -14,9 +14,10 @@ namespace Melvator.Tests
     public class FriendsJobTests
     {
         private static readonly UserPartInfo Friend = new UserPartInfo { UserId = "GUEST:friend", Name = "Friend", Level = 7 };
+        private static readonly UserPartInfo Fan = new UserPartInfo { UserId = "GUEST:fan", Name = "Fan", Level = 3 };
 
         [Fact]
-        public void FriendsAreListedSearchedByCodeAndUnfollowed()
+        public void FriendsAreListedRecommendedSearchedAndAFollowerIsFollowedOnTheirFarm()
         {
             using (var server = new GameServerProcess())
             {
@@ -25,64 +26,107 @@ namespace Melvator.Tests
 
                 // the follow tab lists the followed friend
                 Assert.Equal(string.Format("{0}/30", L.Format("FriendsUITab.Follow", 1)), ui.FollowNum.text);
-                Assert.Same(user.UserInfo[Friend.UserId], Assert.Single(ui.CurrentList));
+                Assert.Equal("Friend", Assert.Single(Slots(ui, FriendsUITab.Follow)).labelName.text);
+
+                // the recommendations: the server's (the stand-in knows the NPC farm of the data)
+                Tab(ui, FriendsUITab.Recommend);
+                Assert.True(EngineLoop.RunUntil(() => Slots(ui, FriendsUITab.Recommend).Length == 1, 100));
+                Assert.Equal(L.Get("NPC.100000001"), Slots(ui, FriendsUITab.Recommend)[0].labelName.text);
+
+                // nobody asked for help or visited yet
+                foreach (var tab in new[] { FriendsUITab.Help, FriendsUITab.VisitedUser })
+                {
+                    Tab(ui, tab);
+                    var nobody = ui.contents.transform.Find(tab.ToString() + "/Default").gameObject;
+                    Assert.True(EngineLoop.RunUntil(() => nobody.activeSelf, 100));
+                }
 
                 // the search tab shows the player's own code; a code is searched (the stand-in finds nobody)
-                ui.OnToggleTabToSearch();
+                Tab(ui, FriendsUITab.Search);
                 Assert.Equal(L.Format("Friend.Search.Code", user.SearchCode), ui.LabelSearchCode.text);
-                ui.labelSearch.text = "0A1B2C3D\n";
-                ui.OnSearchFriends();
-                var noResult = ui.contents.transform.GetChild((int)FriendsUITab.Search).Find("Default");
-                var noResultLabel = noResult.GetComponentInChildren<UILabel>();
-                Assert.True(EngineLoop.RunUntil(() => noResultLabel.text == L.Get("NoSearchResult"), 5000));
+                var search = ui.contents.transform.Find("Search");
+                search.Find("Input").GetComponent<UIInput>().value = "0A1B2C3D\n";
+                Click(search.Find("BtnSearch").gameObject);
+                var noResult = search.Find("Default");
+                Assert.True(EngineLoop.RunUntil(() => noResult.GetComponentInChildren<UILabel>().text == L.Get("NoSearchResult"), 100));
                 Assert.True(noResult.gameObject.activeSelf);
                 Assert.False(UIManager.Instance.IsOpened<CommonUI>());
 
-                // in the unfollow mode the friend's slot button sends the unfollow (the server's answer names the friend to
-                // take off the list; the stand-in's names none, so the list stays)
-                ui.ShowUnfollowMode();
-                var slot = FriendSlot(ui);
-                Assert.Equal(L.Get("Btn.Unfollow", true), slot.labelBtn.text);
-                slot.btn.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-                EngineLoop.RunFrames(60);
-                Assert.False(UIManager.Instance.IsOpened<CommonUI>());
-                Assert.True(ui.UnfollowMode);
+                // a follower is visited from the follower tab and followed back on their farm
+                Tab(ui, FriendsUITab.Follower);
+                Click(Assert.Single(Slots(ui, FriendsUITab.Follower)).btn.gameObject);
+                Assert.True(EngineLoop.RunUntil(() => user.IsVisiting && Farm.Farm.Instance.IsFarmLoaded && !Farm.Farm.Instance.IsMovingToOtherFarm, 5000));
+                Assert.Equal(Fan.UserId, user.VisitingUserId);
+                FarmUI.Instance.OnFriendToggleFollow();
+                Click(UIManager.Instance.Get<ConfirmUI2>().btnOk.gameObject);
+                Assert.True(EngineLoop.RunUntil(() => user.Follows.Contains(Fan.UserId), 200));
             }
         }
 
         [Fact]
-        public void FriendGivenHeartsTodayIsNotUnfollowedAndNoOneIsFollowedBeyondTheLimit()
+        public void FollowingBeyondTheLimitOpensTheUnfollowListWhereAFriendGivenHeartsTodayStays()
         {
             using (var server = new GameServerProcess())
             {
                 var ui = OpenFriends(server);
                 var user = User.Instance;
-                ui.ShowUnfollowMode();
-                Define.GameServerURL = "http://127.0.0.1:1";
-
-                // hearts given on the friend's farm today keep the friend
-                user.HappySeconds[1] = new HappySecondsInfo { Key = 1, FriendUserId = Friend.UserId, ObjectId = "1", ReduceTime = 60 };
-                var slot = FriendSlot(ui);
-                slot.btn.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-                Assert.Equal(L.Get("Error.UnfollowHappySeconds"), UIManager.Instance.Get<CommonUI>().labelText.text);
-                Assert.Contains(Friend.UserId, user.Follows);
-
-                // thirty followed: one more is refused before asking the server
                 for (int i = user.Follows.Count; i < 30; i++)
                 {
                     user.Follows.Add("GUEST:other" + i);
                 }
-                slot.Init(ui, new UserPartInfo { UserId = "GUEST:new", Name = "New", Level = 3 }, FriendsUITab.Follow);
-                Assert.Equal(L.Get("Btn.Follow", true), slot.labelBtn.text);
-                slot.btn.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertUI>(), 10));
+
+                // thirty followed: following the follower is refused before asking the server, and the list opens to unfollow
+                Tab(ui, FriendsUITab.Follower);
+                Click(Assert.Single(Slots(ui, FriendsUITab.Follower)).btn.gameObject);
+                Assert.True(EngineLoop.RunUntil(() => user.IsVisiting && Farm.Farm.Instance.IsFarmLoaded && !Farm.Farm.Instance.IsMovingToOtherFarm, 5000));
+                FarmUI.Instance.OnFriendToggleFollow();
                 Assert.Equal(L.Get("FollowMaxError"), UIManager.Instance.Get<AlertUI>().LabelText.text);
-                Assert.DoesNotContain("GUEST:new", user.Follows);
+                EngineLoop.PressBack();
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<FriendsUI>(), 100));
+                ui = UIManager.Instance.Get<FriendsUI>();
+                Assert.True(EngineLoop.RunUntil(() => Slots(ui, FriendsUITab.Follow).Length == 1, 100));
+                Assert.True(ui.UnfollowMode);
+                Assert.DoesNotContain(Fan.UserId, user.Follows);
+
+                // hearts given on the friend's farm today keep the friend
+                user.HappySeconds[1] = new HappySecondsInfo { Key = 1, FriendUserId = Friend.UserId, ObjectId = "1", ReduceTime = 60 };
+                var slot = Slots(ui, FriendsUITab.Follow)[0];
+                Assert.Equal(L.Get("Btn.Unfollow", true), slot.labelBtn.text);
+                Click(slot.btn.gameObject);
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 10));
+                Assert.Equal(L.Get("Error.UnfollowHappySeconds"), UIManager.Instance.Get<CommonUI>().labelText.text);
+                Assert.Contains(Friend.UserId, user.Follows);
+            }
+        }
+
+        [Fact]
+        public void InviteTabShowsTheInviteRewardsAndFacebookStaysUnlinked()
+        {
+            using (var server = new GameServerProcess())
+            {
+                var ui = OpenFriends(server);
+
+                // nobody invited yet: the first reward (500 money for one friend) is the next, the second (10 cash for five) after it
+                Tab(ui, FriendsUITab.SocialInvite);
+                Assert.Equal(L.Format("Invite.InvitedCount", 0), ui.LabelSocialInviteRewardTitle.text);
+                var rewards = ui.SocialInviteRewards;
+                Assert.True(rewards[0].ContainerProgress.activeSelf);
+                Assert.Equal(L.Format("Invite.InviteCount", 1), rewards[0].LabelInviteCountProgress.text);
+                Assert.Equal("x 500", rewards[0].LabelCountProgress.text);
+                Assert.True(rewards[1].ContainerNone.activeSelf);
+                Assert.Equal("x 10", rewards[1].LabelCountNone.text);
+
+                // a guest sees the button to link Facebook; the sign-in is never granted
+                Assert.True(ui.SocialTabDisconnectedContainer.activeSelf);
+                Click(ui.SocialTabDisconnectedContainer.transform.Find("BtnConnect").gameObject);
+                EngineLoop.RunFrames(10);
+                Assert.Equal(Types.SocialType.GUEST, User.Instance.SocialInfo.SocialType);
             }
         }
 
         /// <summary>
-        /// The farm loaded with a friend followed (as the first polling tells); the menu opens the friends' screen.
+        /// The farm loaded with a friend followed and a follower (as the first polling tells); the menu opens the
+        /// friends' screen.
         /// </summary>
         private static FriendsUI OpenFriends(GameServerProcess server)
         {
@@ -90,43 +134,32 @@ namespace Melvator.Tests
             Tutorial.Tutorial.Instance.ClearAll();
             User.Instance.Follows.Add(Friend.UserId);
             User.Instance.UserInfo[Friend.UserId] = Friend;
+            User.Instance.Followers.Add(Fan.UserId);
+            User.Instance.UserInfo[Fan.UserId] = Fan;
 
             FarmUI.Instance.OnMenuFriends();
             Assert.True(UIManager.Instance.IsOpened<FriendsUI>());
-            var ui = UIManager.Instance.Get<FriendsUI>();
-
-            // the prefab's tabs and their lists, in the order of FriendsUITab (the stand-in's placeholder has none)
-            foreach (FriendsUITab tab in Enum.GetValues(typeof(FriendsUITab)))
-            {
-                if (tab == FriendsUITab.None)
-                {
-                    continue;
-                }
-                GameObject toggle = NGUITools.AddChild(ui.tabGrid.gameObject);
-                toggle.name = tab.ToString();
-                toggle.AddComponent<UIToggle>();
-                GameObject content = NGUITools.AddChild(ui.contents);
-                content.name = tab.ToString();
-                content.AddComponent<UIPanel>();
-                content.AddComponent<UIScrollView>();
-                content.AddComponent<ScrollList>();
-                GameObject empty = NGUITools.AddChild(content);
-                empty.name = "Default";
-                NGUITools.AddChild(empty).AddComponent<UILabel>();
-            }
             EngineLoop.RunFrames(5);
-            return ui;
+            return UIManager.Instance.Get<FriendsUI>();
         }
 
         /// <summary>
-        /// The follow list's slot of the friend, as the list sets it up (the stand-in's list makes no items).
+        /// The friends that the tab's list shows.
         /// </summary>
-        private static FriendsSlot FriendSlot(FriendsUI ui)
+        private static FriendsSlot[] Slots(FriendsUI ui, FriendsUITab tab)
         {
+            return ui.contents.transform.Find(tab.ToString()).GetComponentsInChildren<FriendsSlot>().ToArray();
+        }
+
+        private static void Tab(FriendsUI ui, FriendsUITab tab)
+        {
+            Click(ui.tabGrid.transform.Find(tab.ToString()).gameObject);
             EngineLoop.RunFrames(5);
-            var slot = new GameObject("Left").AddComponent<FriendsSlot>();
-            slot.Init(ui, User.Instance.UserInfo[Friend.UserId], FriendsUITab.Follow);
-            return slot;
+        }
+
+        private static void Click(GameObject go)
+        {
+            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

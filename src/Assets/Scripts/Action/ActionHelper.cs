@@ -14,7 +14,8 @@ namespace Melvator.Action
 {
     /// <summary>
     /// Runs a game action for the client: the rule locally and the request to the server.
-    /// An action whose Execute runs only on the server ([RunOnServer(EmptyClient)]) waits for the server's response.
+    /// An action whose Execute runs only on the server ([RunOnServer(EmptyClient)], or a rule that answers RunOnServer)
+    /// waits for the server's response.
     /// Any other action applies its rule locally: at once when runLocal is set (the server's answer then goes to
     /// ServerCallback), or after the server has confirmed it.
     /// </summary>
@@ -97,6 +98,8 @@ namespace Melvator.Action
                 if (this.runLocal)
                 {
                     local = this.ToResponse(this.Action.ExecuteLocal());
+                    // RunOnServer: the rule is the server's, as with [RunOnServer]
+                    local = local.Result == ResultType.RunOnServer ? null : local;
                 }
             }
             else if (runOnServer.Type != RunOnServerType.EmptyClient)
@@ -150,8 +153,9 @@ namespace Melvator.Action
             }
             if (runOnServer == null && !response.IsError())
             {
-                // the server has confirmed: the rule now changes the client's copy of the user
-                response = this.ToResponse(this.Action.ExecuteLocal());
+                // the server has confirmed: the rule now changes the client's copy of the user (unless the rule is the server's)
+                T confirmed = this.ToResponse(this.Action.ExecuteLocal());
+                response = confirmed.Result == ResultType.RunOnServer ? response : confirmed;
             }
             this.Finish(response, onOk, onError);
         }
