@@ -40,6 +40,7 @@ public static class Scene
         farm.UnityAdsManager.AdsObject.AddComponent<UIFacility>().prefabType = PrefabUIType.Ads;
         farm.NpcQuestManager = Child<NpcQuestManager>(farm, "NpcQuestManager", true);
         farm.RoadsideShop.AddComponent<UIFacility>();
+        farm.PostMail.AddComponent<UIPost>();
         // the obstacles laid on the farm (Farm.InitObstacles: x is the row and z the column, at a big one's centre)
         Obstacle(farm, "60001", 12f, 2f);
         Obstacle(farm, "60001", 14f, 2f);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.Struct;
@@ -6,6 +7,7 @@ using Melvator.Types;
 using Melvator.UI;
 using Melvator.UI.Large;
 using Melvator.UI.Screen;
+using Melvator.UI.Slot;
 using Melvator.UI.small;
 using Melvator.Util;
 using Xunit;
@@ -15,37 +17,151 @@ namespace Melvator.Tests
     public class GiftBoxJobTests
     {
         private const string Axe = "20700010";
+        private const string GiftCoin = "10500000";
+        private const string Bench = "70001";
+        private static readonly UserPartInfo Sender = new UserPartInfo { UserId = "GUEST:sender", Name = "Sender", Level = 5 };
 
         [Fact]
-        public void GiftBoxShowsItsGiftAndRefusesOneThatDoesNotFit()
+        public void GiftCoinLetterIsReadAndAcceptedAtTheMailbox()
         {
             using (var server = new GameServerProcess())
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                User.Instance.GiftBoxList = new Dictionary<long, GiftInfo>
-                {
-                    { 7, new GiftInfo { GiftType = GiftType.User, Name = "friend", Message = "hi", CreatedAt = Timer.GetTimestamp() - 60, GiftData = new GiftDataInfo { ObjectType = ObjectType.Item, DataId = Axe, Count = 2 } } },
-                };
+                var user = User.Instance;
+                // a letter with gift coins from the NPC farm that helped the player (the server's list of letters)
+                user.GiftCoinList = new List<GiftCoinInfo> { new GiftCoinInfo { UserId = "100000001", CoinAmount = 30, LetterIdx = 1, ReceivedAt = Timer.GetTimestamp() } };
+                int coins = user.GetCurrency(GiftCoin);
+
+                // the mailbox is touched (pressed, let go, clicked): the post opens and fetches the letters' senders
+                var mailbox = Farm.Farm.Instance.PostMail;
+                mailbox.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
+                mailbox.SendMessage("OnPress", false, SendMessageOptions.RequireReceiver);
+                mailbox.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<PostUI>(), 100));
+                var page = UIManager.Instance.Get<PostUI>().LeftPage;
+                Assert.True(EngineLoop.RunUntil(() => page.LabelCoinAmount.text == "30", 200));
+                Assert.True(page.LetterSlot.activeSelf);
+                Assert.Equal(L.Format("Label.GiftCoinLetter.Name", L.Get("NPC.100000001")), page.LabelSenderName.text);
+                Assert.Equal("30", page.LabelCoinAmount.text);
+                Assert.False(UIManager.Instance.IsOpened<CommonUI>());
+
+                // its coins are taken: the letter is gone and the post shows the new count
+                page.BtnReceive.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Assert.True(EngineLoop.RunUntil(() => page.EmptySlot.activeSelf, 200));
+                Assert.Equal(coins + 30, user.GetCurrency(GiftCoin));
+                Assert.Empty(user.GiftCoinList);
+                Assert.Equal((coins + 30).ToString(), UIManager.Instance.Get<PostUI>().LabelGiftCoin.text);
+                EngineLoop.RunFrames(30);
+                Assert.False(UIManager.Instance.IsOpened<CommonUI>());
+            }
+        }
+
+        [Fact]
+        public void GiftBoxListsItsGiftsAndRefusesOnesThatDoNotFit()
+        {
+            using (var server = new GameServerProcess())
+            {
+                var ui = OpenGiftBox(server);
 
                 // the storage (50 places) is full (a long way)
                 User.Instance.EarnItem("20400010", 50 - User.Instance.Warehouse[Define.StorageId].GetTotalCount(), true);
                 int axes = User.Instance.GetItemCount(Axe);
 
-                FarmUI.Instance.OnMenuGift();
-                Assert.True(UIManager.Instance.IsOpened<GiftBoxUI>());
-                EngineLoop.RunFrames(5);
-                var ui = UIManager.Instance.Get<GiftBoxUI>();
+                // a gift that a player sent is not one of the user gifts' tab (GiftType.User) but of the other one
                 Assert.Equal(L.Format("GiftBoxCount", 1), ui.labelCount.text);
-                Assert.True(ui.BtnGetAll.activeSelf);
+                var slot = Assert.Single(Slots(ui));
+                Assert.Equal(string.Format("[Sender] {0}x2", L.Item(Axe)), slot.LabelName.text);
+                Click(ui.tabs[1]);
+                Assert.Empty(Slots(ui));
+                Click(ui.tabs[2]);
+                slot = Assert.Single(Slots(ui));
 
                 // the axes don't fit: the storage's expansion is offered and nothing is asked of the server
-                ui.OnClickGetAll();
+                Click(slot.gameObject);
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertStorageExpandUI>(), 100));
+                UIManager.Instance.Close(UIManager.Instance.Get<AlertStorageExpandUI>());
+                Click(ui.BtnGetAll);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertStorageExpandUI>(), 100));
                 Assert.Equal(axes, User.Instance.GetItemCount(Axe));
                 Assert.False(User.Instance.GiftBoxList[7].IsReceived);
                 Assert.True(ui.BtnGetAll.activeSelf);
             }
+        }
+
+        [Fact]
+        public void GiftIsSentBackToItsSenderFromTheirFarm()
+        {
+            using (var server = new GameServerProcess())
+            {
+                var ui = OpenGiftBox(server);
+                var user = User.Instance;
+                StoreDeco(Bench);
+
+                // the sender's picture opens their info, whose button visits their farm
+                Click(Assert.Single(Slots(ui)).transform.Find("Profile").gameObject);
+                var info = UIManager.Instance.Get<PlayerInfoUI>();
+                Assert.Equal("Sender", info.LabelName.text);
+                Click(info.Btn);
+                Assert.True(EngineLoop.RunUntil(() => user.IsVisiting && Farm.Farm.Instance.IsFarmLoaded && !Farm.Farm.Instance.IsMovingToOtherFarm, 5000));
+                Assert.Equal(Sender.UserId, user.VisitingUserId);
+
+                // there the gift screen's decoration tab lists the stored bench (the vegetables and fruits of the first tab
+                // can't be given); it is chosen and sent
+                FarmUI.Instance.OnFriendGift();
+                var send = UIManager.Instance.Get<GiftSendUI>();
+                EngineLoop.RunFrames(5);
+                Assert.Empty(send.list.GetComponentsInChildren<DataInfoSlot>());
+                Click(send.transform.Find("Tabs/Deco").gameObject);
+                var bench = Assert.Single(send.list.GetComponentsInChildren<DataInfoSlot>());
+                Assert.Equal(Bench, bench.DataId);
+                Assert.False(send.BtnSend.activeSelf);
+                Click(bench.gameObject);
+                Assert.True(bench.Selected);
+                Click(send.BtnSend);
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertUI>(), 200));
+                Assert.Equal(L.Get("Alert.SendGiftSuccess"), UIManager.Instance.Get<AlertUI>().LabelText.text);
+                Assert.False(UIManager.Instance.IsOpened<GiftSendUI>());
+                Assert.Equal(0, user.GetFacilityStoreCount(Bench));
+            }
+        }
+
+        /// <summary>
+        /// The farm loaded with a gift from another player in the box (as the server's list tells); the menu opens it.
+        /// </summary>
+        private static GiftBoxUI OpenGiftBox(GameServerProcess server)
+        {
+            TestFarm.Load(server);
+            Tutorial.Tutorial.Instance.ClearAll();
+            User.Instance.GiftBoxList = new Dictionary<long, GiftInfo>
+            {
+                { 7, new GiftInfo { GiftType = GiftType.SendByUser, Name = "Sender", Uid = Sender.UserId, UserInfo = Sender, Message = "hi", CreatedAt = Timer.GetTimestamp() - 60, GiftData = new GiftDataInfo { ObjectType = ObjectType.Item, DataId = Axe, Count = 2 } } },
+            };
+            FarmUI.Instance.OnMenuGift();
+            Assert.True(UIManager.Instance.IsOpened<GiftBoxUI>());
+            EngineLoop.RunFrames(5);
+            var ui = UIManager.Instance.Get<GiftBoxUI>();
+            Assert.True(ui.BtnGetAll.activeSelf);
+            return ui;
+        }
+
+        // a decoration earned earlier, in the storage as UserSchema.EarnDeco puts it
+        private static void StoreDeco(string dataId)
+        {
+            var deco = new Model.FacilityModel { IsStored = true, DataId = dataId, CreateAt = Timer.GetTimestamp() };
+            deco.SetColRow(-1, -1, false);
+            deco.Activate();
+            User.Instance.Facility.Add(User.Instance.NewFacilityObjectId(), deco);
+        }
+
+        private static GiftBoxSlot[] Slots(GiftBoxUI ui)
+        {
+            return ui.scrollList.GetComponentsInChildren<GiftBoxSlot>();
+        }
+
+        private static void Click(GameObject go)
+        {
+            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -6,9 +6,9 @@ namespace Melvator.Types
         Item,
         Currency,
         Facility,
-        Deco,
-        Exp,
+        Exp = 5,
         Cash,
         Various,
+        Deco = Facility, // a decoration is a facility: rewards and gifts name it either way
     }
 }
