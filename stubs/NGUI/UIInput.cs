@@ -1,13 +1,19 @@
 // Stand-in for NGUI: UIInput, a text field. There is no keyboard here: the value is set by code, cut to
-// characterLimit, and shown by its label (the default text when the value is empty).
+// characterLimit, and shown by its label (the default text when the value is empty); Submit (the return key)
+// runs the onSubmit delegates.
 using System;
+using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
 public class UIInput : MonoBehaviour
 {
+    // The input whose onSubmit delegates are running.
+    public static UIInput current;
+
     public UILabel label;
     public int characterLimit = 0;
+    public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
     [SerializeField] protected string mValue = "";
     [NonSerialized] protected string mDefaultText = "";
@@ -43,6 +49,22 @@ public class UIInput : MonoBehaviour
             {
                 mValue = value;
                 UpdateLabel();
+            }
+        }
+    }
+
+    public void Submit()
+    {
+        if (gameObject.activeInHierarchy)
+        {
+            current = this;
+            try
+            {
+                EventDelegate.Execute(onSubmit);
+            }
+            finally
+            {
+                current = null;
             }
         }
     }

@@ -24,8 +24,8 @@ namespace Melvator.Tests
                 Assert.True(options.BtnFacebookUnconnected.gameObject.activeSelf);
                 Assert.True(options.BtnGoogleUnconnected.gameObject.activeSelf);
 
-                options.OnFacebookConnect();
-                options.OnGooglePlayConnect();
+                options.BtnFacebookUnconnected.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                options.BtnGoogleUnconnected.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 EngineLoop.RunFrames(10);
 
                 // the screen still offers to link both and says that they are needed

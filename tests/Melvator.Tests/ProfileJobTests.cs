@@ -18,23 +18,28 @@ namespace Melvator.Tests
                 var ui = OpenProfile(server, "Farmer");
                 var user = User.Instance;
 
-                // the name as typed, without its line break
+                // a new player has earned no money yet
+                Assert.Equal("0", ui.labelTotalGameMoneys.text);
+
+                // the name as typed and sent with the return key, without its line break
                 ui.inputName.value = "Farmer Joe\n";
-                ui.OnSubmitName();
+                ui.inputName.Submit();
                 Assert.Equal("Farmer Joe", ui.inputName.value);
-                Assert.StartsWith("10/", ui.labelNameLength.text);
+                Assert.Equal("10/10", ui.labelNameLength.text);
                 Assert.True(EngineLoop.RunUntil(() => user.Info.Name == "Farmer Joe", 5000));
                 Assert.Equal(L.Get("Profile.Name.Changed"), UIManager.Instance.Get<AlertUI>().LabelText.text);
                 Assert.Equal("Farmer Joe", FarmUI.Instance.userState.labelName.text);
-                UIManager.Instance.Get<AlertUI>().OnClose();
+                EngineLoop.PressBack();
+                Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AlertUI>(), 100));
 
                 ui.inputComment.value = "Come and buy my wheat";
-                ui.OnSubmitComment();
+                ui.inputComment.Submit();
                 Assert.True(EngineLoop.RunUntil(() => user.Info.Comment == "Come and buy my wheat", 5000));
                 Assert.Equal(L.Get("Profile.Comment.Changed"), UIManager.Instance.Get<AlertUI>().LabelText.text);
-                UIManager.Instance.Get<AlertUI>().OnClose();
+                EngineLoop.PressBack();
+                Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AlertUI>(), 100));
 
-                ui.OnClose();
+                ui.transform.Find("BtnClose").gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 Assert.False(UIManager.Instance.IsOpened<ProfileUI>());
             }
         }
@@ -49,15 +54,15 @@ namespace Melvator.Tests
 
                 // the same name (or none) is not sent
                 Define.GameServerURL = "http://127.0.0.1:1";
-                ui.OnSubmitName();
+                ui.inputName.Submit();
                 ui.inputName.value = string.Empty;
-                ui.OnSubmitName();
+                ui.inputName.Submit();
                 EngineLoop.RunFrames(60);
                 Assert.False(UIManager.Instance.IsOpened<CommonUI>());
 
                 // the server can't be reached: the message shows and the name stays
                 ui.inputName.value = "Farmer Joe";
-                ui.OnSubmitName();
+                ui.inputName.Submit();
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 5000));
                 Assert.False(UIManager.Instance.IsOpened<AlertUI>());
                 Assert.Equal("Farmer", user.Info.Name);

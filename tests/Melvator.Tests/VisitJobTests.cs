@@ -3,7 +3,9 @@ using UnityEngine;
 using Melvator.Farm;
 using Melvator.Struct;
 using Melvator.UI;
+using Melvator.UI.Large;
 using Melvator.UI.Screen;
+using Melvator.UI.Slot;
 using Melvator.UI.small;
 using Xunit;
 
@@ -14,27 +16,21 @@ namespace Melvator.Tests
         private static readonly UserPartInfo Friend = new UserPartInfo { UserId = "GUEST:friend", Name = "Friend", Comment = "Hello", Level = 7 };
 
         [Fact]
-        public void FriendsFarmIsVisitedFromThePlayerInfoAndThePlayerComesHome()
+        public void FriendsFarmIsVisitedFromTheFollowListAndThePlayerComesHome()
         {
             using (var server = new GameServerProcess())
             {
-                TestFarm.Load(server);
-                Tutorial.Tutorial.Instance.ClearAll();
+                var slot = OpenFollowList(server);
                 var farm = Farm.Farm.Instance;
                 var user = User.Instance;
 
-                // a friend's picture (a gift's sender, a ranking's row) opens the player's info
-                PlayerInfoUI.Show(Friend);
-                var info = UIManager.Instance.Get<PlayerInfoUI>();
-                Assert.Equal("Friend", info.LabelName.text);
-                Assert.True(info.Btn.activeSelf);
-
-                // its visit button draws the friend's farm (the stand-in's friend has an empty one)
-                info.OnVisit();
+                // the friend's visit button draws the friend's farm (the stand-in's friend has an empty one)
+                Assert.Equal(L.Get("Btn.Visit", true), slot.labelBtn.text);
+                Click(slot.btn.gameObject);
                 Assert.True(farm.IsMovingToOtherFarm);
                 Assert.True(EngineLoop.RunUntil(() => user.IsVisiting && farm.IsFarmLoaded && !farm.IsMovingToOtherFarm, 5000));
                 Assert.Equal(Friend.UserId, user.VisitingUserId);
-                Assert.False(UIManager.Instance.IsOpened<PlayerInfoUI>());
+                Assert.False(UIManager.Instance.IsOpened<FriendsUI>());
                 Assert.Same(user.VisitingUser, user.CurrentFarmUser);
                 Assert.DoesNotContain(farm.Terrain.Facilities.Values, x => x.DataId == Define.FieldId);
                 Assert.True(FarmUI.Instance.friendContainer.activeSelf);
@@ -53,24 +49,36 @@ namespace Melvator.Tests
         {
             using (var server = new GameServerProcess())
             {
-                TestFarm.Load(server);
-                Tutorial.Tutorial.Instance.ClearAll();
+                var slot = OpenFollowList(server);
                 var farm = Farm.Farm.Instance;
 
-                // the player's own info has no visit button
-                PlayerInfoUI.Show(new UserPartInfo { UserId = User.Instance.UserId, Name = "Me" });
-                var info = UIManager.Instance.Get<PlayerInfoUI>();
-                Assert.False(info.Btn.activeSelf);
-                info.Close();
-
                 Define.GameServerURL = "http://127.0.0.1:1";
-                PlayerInfoUI.Show(Friend);
-                UIManager.Instance.Get<PlayerInfoUI>().OnVisit();
+                Click(slot.btn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !farm.IsMovingToOtherFarm, 5000));
                 Assert.True(UIManager.Instance.IsOpened<CommonUI>());
                 Assert.False(User.Instance.IsVisiting);
                 Assert.Equal(4, farm.Terrain.Facilities.Values.Count(x => x.DataId == Define.FieldId));
             }
+        }
+
+        /// <summary>
+        /// The farm loaded with a friend followed (as the first polling tells); the friends' screen lists the friend.
+        /// </summary>
+        private static FriendsSlot OpenFollowList(GameServerProcess server)
+        {
+            TestFarm.Load(server);
+            Tutorial.Tutorial.Instance.ClearAll();
+            User.Instance.Follows.Add(Friend.UserId);
+            User.Instance.UserInfo[Friend.UserId] = Friend;
+            FarmUI.Instance.OnMenuFriends();
+            EngineLoop.RunFrames(5);
+            var ui = UIManager.Instance.Get<FriendsUI>();
+            return ui.contents.transform.Find("Follow").GetComponentsInChildren<FriendsSlot>().Single();
+        }
+
+        private static void Click(GameObject go)
+        {
+            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }
