@@ -12,7 +12,7 @@ namespace UnityEngine
         {
             get
             {
-                if (m_Materials.Length == 0)
+                if (ReferenceEquals(sharedMaterial, null))
                 {
                     return null;
                 }
@@ -26,7 +26,15 @@ namespace UnityEngine
 
         public Material sharedMaterial
         {
-            get { return m_Materials.Length == 0 ? null : m_Materials[0]; }
+            get
+            {
+                // A placeholder's renderer holds a blank material, where its prefab had the art.
+                if (m_Materials.Length == 0 && gameObject.isPlaceholder)
+                {
+                    m_Materials = new[] { new Material() };
+                }
+                return m_Materials.Length == 0 ? null : m_Materials[0];
+            }
             set
             {
                 if (m_Materials.Length == 0)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Melvator.Data;
 using Melvator.Farm;
 using Melvator.Model;
 using Melvator.UI;
@@ -23,9 +24,22 @@ namespace Melvator.Tests
                 Tutorial.Tutorial.Instance.ClearAll();
                 int money = User.Instance.Info.GameMoney;
 
-                // the shop opens from the bottom bar; the oven is dragged from it onto a free place
-                FarmUI.Instance.bottom.OnClickShop();
+                // the shop opens from the bottom bar on its buildings; each tab lists its own
+                var shop = FarmUI.Instance.bottom.shop;
+                Press(FarmUI.Instance.bottom.btnShop);
                 Assert.True(FarmUI.Instance.bottom.IsActive);
+                Assert.Contains(Define.OvenId, TestFarm.ShopItems());
+                Press(shop.tabs[(int)ShopType.Livestock]);
+                Assert.Contains(Define.ChickenId, TestFarm.ShopItems());
+                Assert.DoesNotContain(Define.OvenId, TestFarm.ShopItems());
+                Press(shop.tabs[(int)ShopType.Melvator]);
+                Assert.Contains("30001", TestFarm.ShopItems());
+                Assert.DoesNotContain(Define.ChickenId, TestFarm.ShopItems());
+                Press(shop.tabs[(int)ShopType.Facility]);
+
+                // the oven is dragged from its slot onto a free place; the jewel factory's is locked below level 5
+                Assert.True(TestFarm.ShopSlot(Define.OvenId).IsEnabled);
+                Assert.False(TestFarm.ShopSlot(Define.JewelFactoryId).IsEnabled);
                 var oven = TestFarm.Place(Define.OvenId, 12, 14);
                 Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(oven.ObjectId), 1000));
                 Assert.Equal(money - 200, (int)User.Instance.Info.GameMoney);
@@ -56,7 +70,7 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                FarmUI.Instance.bottom.OnClickShop();
+                Press(FarmUI.Instance.bottom.btnShop);
                 int money = User.Instance.Info.GameMoney;
 
                 // over the house there is no room: the oven goes back, the shop comes up again
@@ -103,6 +117,13 @@ namespace Melvator.Tests
             }
         }
 
+
+        // a button or a tab pressed as NGUI presses it
+        private static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            EngineLoop.RunFrames(1);
+        }
 
         // the floating messages on the screen
         private static string[] Messages()

@@ -1,7 +1,10 @@
 using System.IO;
+using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Melvator.Social;
+using Melvator.UI.Screen;
+using Melvator.UI.Slot;
 using Melvator.Util;
 using Melvator.UnityUtils;
 using Xunit;
@@ -42,6 +45,19 @@ namespace Melvator.Tests
             facility.IsDragging = false;
             EngineLoop.RunFrames(3);
             return facility;
+        }
+
+        /// <summary>
+        /// What the open panel of the bottom bar (the farm shop or the decoration storage) lists.
+        /// </summary>
+        public static string[] ShopItems()
+        {
+            return FarmUI.Instance.bottom.GetComponentsInChildren<FarmShopSlot>().Select(x => x.dataId).ToArray();
+        }
+
+        public static FarmShopSlot ShopSlot(string dataId)
+        {
+            return FarmUI.Instance.bottom.GetComponentsInChildren<FarmShopSlot>().Single(x => x.dataId == dataId);
         }
     }
 }
