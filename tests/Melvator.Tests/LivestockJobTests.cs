@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using Melvator.Data;
 using Melvator.Farm;
 using Melvator.Model;
 using Melvator.UI;
@@ -26,7 +27,11 @@ namespace Melvator.Tests
                 var coop = FindCoop();
                 int money = User.Instance.Info.GameMoney;
 
-                // a chicken from the shop lands in the coop
+                // the empty coop, touched, opens the shop on its animals; a chicken dragged from it lands in the coop
+                coop.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Assert.True(FarmUI.Instance.bottom.IsActive);
+                Assert.Equal(ShopType.Livestock, (ShopType)FarmUI.Instance.bottom.shop.CurrentTab);
+                Assert.True(TestFarm.ShopSlot(Define.ChickenId).IsEnabled);
                 var chicken = BuyChicken(coop);
                 Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(chicken.ObjectId), 1000));
                 Assert.Equal(money - 50, (int)User.Instance.Info.GameMoney);
