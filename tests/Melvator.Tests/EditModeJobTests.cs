@@ -1,6 +1,8 @@
 using System.Linq;
 using UnityEngine;
+using Melvator.Data;
 using Melvator.Farm;
+using Melvator.Model;
 using Melvator.UI.FloatingUI;
 using Melvator.UI.Screen;
 using Xunit;
@@ -12,14 +14,16 @@ namespace Melvator.Tests
         private const string Flower = "70001";
 
         [Fact]
-        public void DecorationIsLiftedAndStoredFromItsFloatingMenu()
+        public void DecorationIsStoredAndPlacedAgainFromTheEditModesStorage()
         {
             using (var server = new GameServerProcess())
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
+                var bottom = FarmUI.Instance.bottom;
                 var flower = TestFarm.Place(Flower, 12, 14);
                 Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(flower.ObjectId), 1000));
+                string objectId = flower.ObjectId;
                 EngineLoop.RunFrames(10);
 
                 // held down, the flower rises from the ground with its menu: turn and store
@@ -29,9 +33,34 @@ namespace Melvator.Tests
                 Assert.True(store.activeSelf);
                 store.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 Assert.True(EngineLoop.RunUntil(() => flower == null, 1000));
-                Assert.True(User.Instance.Facility[flower.ObjectId].IsStored);
-                Assert.False(Farm.Farm.Instance.Terrain.Facilities.ContainsKey(flower.ObjectId));
-                Assert.Equal(1, User.Instance.GetFacilityStoreCount(Flower));
+                Assert.True(User.Instance.Facility[objectId].IsStored);
+                Assert.False(Farm.Farm.Instance.Terrain.Facilities.ContainsKey(objectId));
+
+                // the edit button starts the edit mode: the shop turns to its decorations, the storage's button shows
+                Press(bottom.transform.Find("BtnEdit").gameObject);
+                Assert.True(Farm.Farm.Instance.EditModeMgr.IsOnEditMode());
+                Assert.Equal(ShopType.Deco, (ShopType)bottom.shop.CurrentTab);
+                Assert.True(bottom.btnDeco.activeSelf);
+
+                // the storage opens from its button and lists it; dragged from its slot (which takes it out of the storage), it is placed again
+                Press(bottom.btnDeco);
+                Assert.True(bottom.deco.gameObject.activeSelf);
+                Assert.Equal(new[] { Flower }, TestFarm.ShopItems());
+                Assert.True(TestFarm.ShopSlot(Flower).IsEnabled);
+                string storedKey;
+                FacilityModel model;
+                Assert.True(User.Instance.TryGetStoredFacility(Flower, out storedKey, out model));
+                var placed = Farm.Farm.Instance.CreateFacility(storedKey, model);
+                TestFarm.Drop(placed, 14, 14);
+                Assert.True(EngineLoop.RunUntil(() => !User.Instance.Facility[objectId].IsStored, 1000));
+                Assert.Same(placed, Farm.Farm.Instance.Terrain.Facilities[objectId]);
+                Assert.Equal(14, placed.Model.Col);
+                Assert.Equal(0, User.Instance.GetFacilityStoreCount(Flower));
+
+                // the edit mode ends from its button
+                Press(FarmUI.Instance.BtnEditModeOff);
+                Assert.False(Farm.Farm.Instance.EditModeMgr.IsOnEditMode());
+                Assert.False(bottom.btnDeco.activeSelf);
 
                 // the feed mill rises too, but a first-track factory is not stored: its menu has no store button
                 var mill = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<Factory>().First();
@@ -39,6 +68,13 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => mill.IsFloating && FloatingUI.Instance.building.IsActive(), 200));
                 Assert.False(store.activeSelf);
             }
+        }
+
+        // a button pressed as NGUI presses it
+        private static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            EngineLoop.RunFrames(1);
         }
     }
 }

@@ -39,12 +39,20 @@ namespace Melvator.Tests
         public static Farm.Facility Place(string dataId, int col, int row)
         {
             var facility = Farm.Farm.Instance.CreateTempFacility(dataId);
+            Drop(facility, col, row);
+            return facility;
+        }
+
+        /// <summary>
+        /// A building that follows the pointer (from the shop or the decoration storage) let go over the tile.
+        /// </summary>
+        public static void Drop(Farm.Facility facility, int col, int row)
+        {
             EngineLoop.RunFrames(1);
             facility.floatingCol = col;
             facility.floatingRow = row;
             facility.IsDragging = false;
             EngineLoop.RunFrames(3);
-            return facility;
         }
 
         /// <summary>
