@@ -1,7 +1,11 @@
+using System.Linq;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.UI;
 using Melvator.UI.Large;
+using Melvator.UI.Screen;
+using Melvator.UnityUtils;
+using Melvator.Util;
 using Xunit;
 
 namespace Melvator.Tests
@@ -11,7 +15,7 @@ namespace Melvator.Tests
         private const string Money = "10100000";
 
         [Fact]
-        public void FirstQuestIsCompletedFromItsScreen()
+        public void QuestIsOpenedFromItsButtonCompletedAndTheNextOnesShortcutTaken()
         {
             using (var server = new GameServerProcess())
             {
@@ -20,16 +24,21 @@ namespace Melvator.Tests
                 int money = User.Instance.GetCurrency(Money);
                 int exp = User.Instance.Info.Exp;
 
-                // quest 1 (gather 2 wheat from a field) before it is done: the screen shows the way there
+                // quest 1 (gather 2 wheat from a field) before it is done: its button shows its mission and rewards,
+                // with no shortcut for a field's harvest; the screen closes from its close button
                 var quest = OpenMainQuest();
+                Assert.Equal("1", quest.QuestId);
                 Assert.False(quest.IsComplete);
+                Assert.True(quest.missionSlots[0].gameObject.activeSelf);
+                Assert.False(quest.missionSlots[1].gameObject.activeSelf);
+                Assert.EndsWith("/2[-]", quest.missionSlots[0].labelCount.text);
                 Assert.Equal("10", quest.labelRewardGameMoney.text);
                 Assert.Equal("5", quest.labelRewardExp.text);
-                Assert.True(quest.CloseBtnContainer.activeSelf);
-                quest.OnOk();
+                Assert.False(quest.btnShortcut.gameObject.activeSelf);
+                Assert.False(quest.btnOk.gameObject.activeSelf);
+                Press(quest.CloseBtnContainer.transform.Find("BtnClose").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<QuestUI>());
                 Assert.Equal("1", User.Instance.Quests["Main"].Id);
-                Assert.Equal(money, User.Instance.GetCurrency(Money));
 
                 // two wheat gathered from a field: the client's gather leaves the count to the server's answer (CheckMissions),
                 // which its stand-in leaves empty
@@ -38,22 +47,41 @@ namespace Melvator.Tests
                 quest = OpenMainQuest();
                 Assert.True(quest.IsComplete);
                 Assert.False(quest.CloseBtnContainer.activeSelf);
-                quest.OnOk();
+                Press(quest.btnOk.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.Quests["Main"].Id == "2", 1000));
                 Assert.Equal(money + 10, User.Instance.GetCurrency(Money));
                 Assert.Equal(exp + 5, (int)User.Instance.Info.Exp);
+                EngineLoop.RunFrames(10);
+                UIManager.Instance.CloseAll();
+
+                // quest 2 (make chicken feed): its shortcut takes the camera to the feed mill and closes the screen
+                quest = OpenMainQuest();
+                Assert.Equal("2", quest.QuestId);
+                Assert.True(quest.btnShortcut.gameObject.activeSelf);
+                var mill = Farm.Farm.Instance.Terrain.Facilities.Values.First(x => x.DataId == Define.FeedFactoryId).transform.position;
+                float distance = Vector3.Distance(MainCamera.Instance.transform.position, mill);
+                Press(quest.btnShortcut.gameObject);
+                EngineLoop.RunFrames(60);
                 Assert.False(UIManager.Instance.IsOpened<QuestUI>());
+                Assert.True(Vector3.Distance(MainCamera.Instance.transform.position, mill) < distance);
             }
         }
 
-        // the quest list's button for the main quest (the stand-in's farm screen has no buttons in its list)
+        // the main quest's button in the farm screen's quest list
         private static QuestUI OpenMainQuest()
         {
-            var quest = UIManager.Instance.Open<QuestUI>();
-            quest.Show("Main", true);
+            var button = FarmUI.Instance.questList.GetComponentsInChildren<QuestListButton>().Single(x => x.QuestType == "Main");
+            Press(button.gameObject);
             EngineLoop.RunFrames(5);
             Assert.True(UIManager.Instance.IsOpened<QuestUI>());
-            return quest;
+            return UIManager.Instance.Get<QuestUI>();
+        }
+
+        // a button pressed as NGUI presses it
+        private static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            EngineLoop.RunFrames(1);
         }
     }
 }
