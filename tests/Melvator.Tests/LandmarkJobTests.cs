@@ -1,8 +1,10 @@
 using UnityEngine;
+using Melvator.Data;
 using Melvator.Farm;
 using Melvator.Model;
 using Melvator.UI;
 using Melvator.UI.FloatingUI;
+using Melvator.UI.Screen;
 using Melvator.UI.Large;
 using Melvator.UI.Slot;
 using Melvator.UI.small;
@@ -84,17 +86,32 @@ namespace Melvator.Tests
             FloatingUI.Instance.DecoInfo.OnClickLevelUp();
         }
 
-        // A windmill (a landmark) bought in the farm shop and placed (job 8: a long way), drawn as the farm draws it.
+        // A windmill (a landmark, opened at level 5) dragged from the farm shop's decorations, whose slot describes it,
+        // and placed for cash.
         private static string PlaceWindmill()
         {
-            string objectId = User.Instance.NewFacilityObjectId();
-            var model = new FacilityModel { DataId = Windmill, Level = 1 };
-            model.SetColRow(7, 12);
-            User.Instance.Facility[objectId] = model;
-            var deco = Farm.Farm.Instance.CreateFacility(objectId, model);
-            Farm.Farm.Instance.Terrain.AddFacility(objectId, deco, model.Col, model.Row);
+            User.Instance.Info.Level = 5; // levelled up to 5: a long way
+            Press(FarmUI.Instance.bottom.btnShop);
+            Press(FarmUI.Instance.bottom.shop.tabs[(int)ShopType.Deco]);
+            var slot = TestFarm.ShopSlot(Windmill);
+            Assert.True(slot.IsEnabled);
+            Press(slot.BtnMelvatorDesc);
+            Assert.True(UIManager.Instance.IsOpened<LandmarkDescUI>());
+            UIManager.Instance.Get<LandmarkDescUI>().OnBackBtn();
+
+            int cash = User.Instance.Info.Cash;
+            var windmill = TestFarm.Place(Windmill, 7, 12);
+            Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(windmill.ObjectId), 1000));
+            Assert.Equal(cash - 20, User.Instance.Info.Cash);
             EngineLoop.RunFrames(10);
-            return objectId;
+            return windmill.ObjectId;
+        }
+
+        // a button or a tab pressed as NGUI presses it
+        private static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            EngineLoop.RunFrames(1);
         }
 
         // A windmill in the storage (from the gacha, job 44: a long way).
