@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -9,6 +10,7 @@ using Melvator.Struct;
 using Melvator.UI;
 using Melvator.UI.Large;
 using Melvator.UI.Screen;
+using Melvator.UI.Slot;
 using Melvator.UI.small;
 using Melvator.UnityUtils;
 using Melvator.Util;
@@ -19,6 +21,7 @@ namespace Melvator.Tests
     public class CheatJobTests
     {
         private const string Money = "10100000";
+        private const string Chair = "70002";
 
         [Fact]
         public void CheatsAreUsedOnADeveloperBuild()
@@ -50,12 +53,24 @@ namespace Melvator.Tests
                     Assert.True(EngineLoop.RunUntil(() => !Farm.Farm.Instance.IsReconnecting && Farm.Farm.Instance.IsFarmLoaded, 5000));
                     Assert.False(UIManager.Instance.IsOpened<CheatUI>());
 
-                    // no decoration picked: the standard message, nothing given
+                    // a decoration picked and earned: it goes to the storage, whose new count shows on the edit button
                     FarmUI.Instance.OnMenuCheatDeco();
                     Assert.True(UIManager.Instance.IsOpened<CheatDecoUI>());
-                    UIManager.Instance.Get<CheatDecoUI>().EarnDeco();
+                    var decoUI = UIManager.Instance.Get<CheatDecoUI>();
+                    EngineLoop.RunFrames(1);
+                    Press(decoUI.GetComponentsInChildren<CheatDecoSlot>().Single(x => x.DecoId == Chair).gameObject);
+                    Press(decoUI.transform.Find("BtnEarn").gameObject);
+                    Assert.True(EngineLoop.RunUntil(() => User.Instance.GetFacilityStoreCount(Chair) == 1, 1000));
+                    Assert.False(UIManager.Instance.IsOpened<CheatDecoUI>());
+                    Assert.True(FarmUI.Instance.bottom.NewEdit.activeSelf);
+                    Assert.Equal("1", FarmUI.Instance.bottom.labelNewDeco.text);
+
+                    // no decoration picked: the standard message, nothing given
+                    FarmUI.Instance.OnMenuCheatDeco();
+                    Press(UIManager.Instance.Get<CheatDecoUI>().transform.Find("BtnEarn").gameObject);
                     Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 1000));
                     Assert.False(UIManager.Instance.IsOpened<CheatDecoUI>());
+                    Assert.Equal(1, User.Instance.GetFacilityStoreCount(Chair));
                 }
             }
             finally
@@ -80,6 +95,13 @@ namespace Melvator.Tests
         }
 
 
+
+        // a button pressed as NGUI presses it
+        private static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            EngineLoop.RunFrames(1);
+        }
 
         // The app config that the stand-in serves (its copy of data/config), as a developer build has it.
         private static void SetAppInfoFlag(GameServerProcess server, string flag, bool value)
