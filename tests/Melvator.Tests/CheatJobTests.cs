@@ -58,8 +58,8 @@ namespace Melvator.Tests
                     Assert.True(UIManager.Instance.IsOpened<CheatDecoUI>());
                     var decoUI = UIManager.Instance.Get<CheatDecoUI>();
                     EngineLoop.RunFrames(1);
-                    Press(decoUI.GetComponentsInChildren<CheatDecoSlot>().Single(x => x.DecoId == Chair).gameObject);
-                    Press(decoUI.transform.Find("BtnEarn").gameObject);
+                    TestFarm.Press(decoUI.GetComponentsInChildren<CheatDecoSlot>().Single(x => x.DecoId == Chair).gameObject);
+                    TestFarm.Press(decoUI.transform.Find("BtnEarn").gameObject);
                     Assert.True(EngineLoop.RunUntil(() => User.Instance.GetFacilityStoreCount(Chair) == 1, 1000));
                     Assert.False(UIManager.Instance.IsOpened<CheatDecoUI>());
                     Assert.True(FarmUI.Instance.bottom.NewEdit.activeSelf);
@@ -67,7 +67,7 @@ namespace Melvator.Tests
 
                     // no decoration picked: the standard message, nothing given
                     FarmUI.Instance.OnMenuCheatDeco();
-                    Press(UIManager.Instance.Get<CheatDecoUI>().transform.Find("BtnEarn").gameObject);
+                    TestFarm.Press(UIManager.Instance.Get<CheatDecoUI>().transform.Find("BtnEarn").gameObject);
                     Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 1000));
                     Assert.False(UIManager.Instance.IsOpened<CheatDecoUI>());
                     Assert.Equal(1, User.Instance.GetFacilityStoreCount(Chair));
@@ -95,13 +95,6 @@ namespace Melvator.Tests
         }
 
 
-
-        // a button pressed as NGUI presses it
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-            EngineLoop.RunFrames(1);
-        }
 
         // The app config that the stand-in serves (its copy of data/config), as a developer build has it.
         private static void SetAppInfoFlag(GameServerProcess server, string flag, bool value)

@@ -37,13 +37,13 @@ namespace Melvator.Tests
                 Assert.False(Farm.Farm.Instance.Terrain.Facilities.ContainsKey(objectId));
 
                 // the edit button starts the edit mode: the shop turns to its decorations, the storage's button shows
-                Press(bottom.transform.Find("BtnEdit").gameObject);
+                TestFarm.Press(bottom.transform.Find("BtnEdit").gameObject);
                 Assert.True(Farm.Farm.Instance.EditModeMgr.IsOnEditMode());
                 Assert.Equal(ShopType.Deco, (ShopType)bottom.shop.CurrentTab);
                 Assert.True(bottom.btnDeco.activeSelf);
 
                 // the storage opens from its button and lists it; dragged from its slot (which takes it out of the storage), it is placed again
-                Press(bottom.btnDeco);
+                TestFarm.Press(bottom.btnDeco);
                 Assert.True(bottom.deco.gameObject.activeSelf);
                 Assert.Equal(new[] { Flower }, TestFarm.ShopItems());
                 Assert.True(TestFarm.ShopSlot(Flower).IsEnabled);
@@ -58,7 +58,7 @@ namespace Melvator.Tests
                 Assert.Equal(0, User.Instance.GetFacilityStoreCount(Flower));
 
                 // the edit mode ends from its button
-                Press(FarmUI.Instance.BtnEditModeOff);
+                TestFarm.Press(FarmUI.Instance.BtnEditModeOff);
                 Assert.False(Farm.Farm.Instance.EditModeMgr.IsOnEditMode());
                 Assert.False(bottom.btnDeco.activeSelf);
 
@@ -68,13 +68,6 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => mill.IsFloating && FloatingUI.Instance.building.IsActive(), 200));
                 Assert.False(store.activeSelf);
             }
-        }
-
-        // a button pressed as NGUI presses it
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-            EngineLoop.RunFrames(1);
         }
     }
 }

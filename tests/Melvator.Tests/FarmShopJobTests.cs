@@ -26,16 +26,16 @@ namespace Melvator.Tests
 
                 // the shop opens from the bottom bar on its buildings; each tab lists its own
                 var shop = FarmUI.Instance.bottom.shop;
-                Press(FarmUI.Instance.bottom.btnShop);
+                TestFarm.Press(FarmUI.Instance.bottom.btnShop);
                 Assert.True(FarmUI.Instance.bottom.IsActive);
                 Assert.Contains(Define.OvenId, TestFarm.ShopItems());
-                Press(shop.tabs[(int)ShopType.Livestock]);
+                TestFarm.Press(shop.tabs[(int)ShopType.Livestock]);
                 Assert.Contains(Define.ChickenId, TestFarm.ShopItems());
                 Assert.DoesNotContain(Define.OvenId, TestFarm.ShopItems());
-                Press(shop.tabs[(int)ShopType.Melvator]);
+                TestFarm.Press(shop.tabs[(int)ShopType.Melvator]);
                 Assert.Contains("30001", TestFarm.ShopItems());
                 Assert.DoesNotContain(Define.ChickenId, TestFarm.ShopItems());
-                Press(shop.tabs[(int)ShopType.Facility]);
+                TestFarm.Press(shop.tabs[(int)ShopType.Facility]);
 
                 // the oven is dragged from its slot onto a free place; the jewel factory's is locked below level 5
                 Assert.True(TestFarm.ShopSlot(Define.OvenId).IsEnabled);
@@ -70,7 +70,7 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                Press(FarmUI.Instance.bottom.btnShop);
+                TestFarm.Press(FarmUI.Instance.bottom.btnShop);
                 int money = User.Instance.Info.GameMoney;
 
                 // over the house there is no room: the oven goes back, the shop comes up again
@@ -117,13 +117,6 @@ namespace Melvator.Tests
             }
         }
 
-
-        // a button or a tab pressed as NGUI presses it
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-            EngineLoop.RunFrames(1);
-        }
 
         // the floating messages on the screen
         private static string[] Messages()

@@ -91,11 +91,11 @@ namespace Melvator.Tests
         private static string PlaceWindmill()
         {
             User.Instance.Info.Level = 5; // levelled up to 5: a long way
-            Press(FarmUI.Instance.bottom.btnShop);
-            Press(FarmUI.Instance.bottom.shop.tabs[(int)ShopType.Deco]);
+            TestFarm.Press(FarmUI.Instance.bottom.btnShop);
+            TestFarm.Press(FarmUI.Instance.bottom.shop.tabs[(int)ShopType.Deco]);
             var slot = TestFarm.ShopSlot(Windmill);
             Assert.True(slot.IsEnabled);
-            Press(slot.BtnMelvatorDesc);
+            TestFarm.Press(slot.BtnMelvatorDesc);
             Assert.True(UIManager.Instance.IsOpened<LandmarkDescUI>());
             UIManager.Instance.Get<LandmarkDescUI>().OnBackBtn();
 
@@ -105,13 +105,6 @@ namespace Melvator.Tests
             Assert.Equal(cash - 20, User.Instance.Info.Cash);
             EngineLoop.RunFrames(10);
             return windmill.ObjectId;
-        }
-
-        // a button or a tab pressed as NGUI presses it
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-            EngineLoop.RunFrames(1);
         }
 
         // A windmill in the storage (from the gacha, job 44: a long way).

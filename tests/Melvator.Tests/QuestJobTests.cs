@@ -36,7 +36,7 @@ namespace Melvator.Tests
                 Assert.Equal("5", quest.labelRewardExp.text);
                 Assert.False(quest.btnShortcut.gameObject.activeSelf);
                 Assert.False(quest.btnOk.gameObject.activeSelf);
-                Press(quest.CloseBtnContainer.transform.Find("BtnClose").gameObject);
+                TestFarm.Press(quest.CloseBtnContainer.transform.Find("BtnClose").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<QuestUI>());
                 Assert.Equal("1", User.Instance.Quests["Main"].Id);
 
@@ -47,12 +47,12 @@ namespace Melvator.Tests
                 quest = OpenMainQuest();
                 Assert.True(quest.IsComplete);
                 Assert.False(quest.CloseBtnContainer.activeSelf);
-                Press(quest.btnOk.gameObject);
+                TestFarm.Press(quest.btnOk.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.Quests["Main"].Id == "2", 1000));
                 Assert.Equal(money + 10, User.Instance.GetCurrency(Money));
                 Assert.Equal(exp + 5, (int)User.Instance.Info.Exp);
                 EngineLoop.RunFrames(10);
-                UIManager.Instance.CloseAll();
+                UIManager.Instance.CloseAll(); // the next quest's story and screen, which opened by themselves
 
                 // quest 2 (make chicken feed): its shortcut takes the camera to the feed mill and closes the screen
                 quest = OpenMainQuest();
@@ -60,7 +60,7 @@ namespace Melvator.Tests
                 Assert.True(quest.btnShortcut.gameObject.activeSelf);
                 var mill = Farm.Farm.Instance.Terrain.Facilities.Values.First(x => x.DataId == Define.FeedFactoryId).transform.position;
                 float distance = Vector3.Distance(MainCamera.Instance.transform.position, mill);
-                Press(quest.btnShortcut.gameObject);
+                TestFarm.Press(quest.btnShortcut.gameObject);
                 EngineLoop.RunFrames(60);
                 Assert.False(UIManager.Instance.IsOpened<QuestUI>());
                 Assert.True(Vector3.Distance(MainCamera.Instance.transform.position, mill) < distance);
@@ -71,17 +71,10 @@ namespace Melvator.Tests
         private static QuestUI OpenMainQuest()
         {
             var button = FarmUI.Instance.questList.GetComponentsInChildren<QuestListButton>().Single(x => x.QuestType == "Main");
-            Press(button.gameObject);
+            TestFarm.Press(button.gameObject);
             EngineLoop.RunFrames(5);
             Assert.True(UIManager.Instance.IsOpened<QuestUI>());
             return UIManager.Instance.Get<QuestUI>();
-        }
-
-        // a button pressed as NGUI presses it
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-            EngineLoop.RunFrames(1);
         }
     }
 }

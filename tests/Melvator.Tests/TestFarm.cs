@@ -56,6 +56,15 @@ namespace Melvator.Tests
         }
 
         /// <summary>
+        /// A button or a tab pressed as NGUI presses it.
+        /// </summary>
+        public static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            EngineLoop.RunFrames(1);
+        }
+
+        /// <summary>
         /// What the open panel of the bottom bar (the farm shop or the decoration storage) lists.
         /// </summary>
         public static string[] ShopItems()
