@@ -1,7 +1,10 @@
 using System.IO;
+using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Melvator.Social;
+using Melvator.UI.Screen;
+using Melvator.UI.Slot;
 using Melvator.Util;
 using Melvator.UnityUtils;
 using Xunit;
@@ -54,12 +57,42 @@ namespace Melvator.Tests
         public static Farm.Facility Place(string dataId, int col, int row)
         {
             var facility = Farm.Farm.Instance.CreateTempFacility(dataId);
+            Drop(facility, col, row);
+            return facility;
+        }
+
+        /// <summary>
+        /// A building that follows the pointer (from the shop or the decoration storage) let go over the tile.
+        /// </summary>
+        public static void Drop(Farm.Facility facility, int col, int row)
+        {
             EngineLoop.RunFrames(1);
             facility.floatingCol = col;
             facility.floatingRow = row;
             facility.IsDragging = false;
             EngineLoop.RunFrames(3);
-            return facility;
+        }
+
+        /// <summary>
+        /// A button or a tab pressed as NGUI presses it.
+        /// </summary>
+        public static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            EngineLoop.RunFrames(1);
+        }
+
+        /// <summary>
+        /// What the open panel of the bottom bar (the farm shop or the decoration storage) lists.
+        /// </summary>
+        public static string[] ShopItems()
+        {
+            return FarmUI.Instance.bottom.GetComponentsInChildren<FarmShopSlot>().Select(x => x.dataId).ToArray();
+        }
+
+        public static FarmShopSlot ShopSlot(string dataId)
+        {
+            return FarmUI.Instance.bottom.GetComponentsInChildren<FarmShopSlot>().Single(x => x.dataId == dataId);
         }
     }
 }
