@@ -1,5 +1,5 @@
 // Stand-in for the game server: a new player made plainly from the shipped data
-// (UserInitData "0" and the facilities that FarmInitData places).
+// (UserInitData "0" and the facilities that FarmInitData places), on the app version that its login sent.
 using System;
 using System.Collections.Generic;
 using Melvator;
@@ -13,9 +13,9 @@ namespace GameServer
 {
     public static class NewPlayer
     {
-        public static UserSchema Create(string userId)
+        public static UserSchema Create(string userId, int clientVersion)
         {
-            var user = new UserSchema { UserId = userId };
+            var user = new UserSchema { UserId = userId, ClientVersion = clientVersion };
             string[] social = userId.Split(new[] { ':' }, 2);
             user.SocialInfo = SocialInfo.Create((SocialType)Enum.Parse(typeof(SocialType), social[0]), social[1]);
             UserInitData init = ConstData.Instance.UserInit["0"];

@@ -43,6 +43,7 @@ namespace GameServer
     public class Server
     {
         private readonly Dictionary<string, string> userIdBySession = new Dictionary<string, string>();
+        private readonly Dictionary<string, int> clientVersionBySession = new Dictionary<string, int>();
         private readonly Dictionary<RequestType, Type> responseTypes;
         private readonly string dataPath;
         private readonly HttpListener listener = new HttpListener();
@@ -180,6 +181,7 @@ namespace GameServer
                     login.SessionId = Guid.NewGuid().ToString("N");
                     login.ServerTime = Timer.GetTimestamp();
                     this.userIdBySession[login.SessionId] = login.UserId;
+                    this.clientVersionBySession[login.SessionId] = JsonConvert.DeserializeObject<AppVersion>(request.Paramaters["AppVersion"]).Version;
                     break;
                 case RequestType.FirstSync:
                     if (userId == null)
@@ -187,7 +189,7 @@ namespace GameServer
                         return NetworkBehaviour.CreateResponse(this.responseTypes[request.RequestType], ResultType.NotExistsUser);
                     }
                     var firstSync = (ResponseFirstSync)response;
-                    firstSync.UserSchema = NewPlayer.Create(userId);
+                    firstSync.UserSchema = NewPlayer.Create(userId, this.clientVersionBySession[sessionId]);
                     firstSync.Assets = "{}";
                     firstSync.AssetsServerURL = this.BaseUrl + "/Assets";
                     firstSync.HarvestInfo = new EventInfo();

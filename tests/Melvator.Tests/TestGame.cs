@@ -59,7 +59,7 @@ namespace Melvator.Tests
         public static BaseSessionContext NewPlayer()
         {
             Reset();
-            return new BaseSessionContext(GameServer.NewPlayer.Create("GUEST:test"));
+            return new BaseSessionContext(GameServer.NewPlayer.Create("GUEST:test", Melvator.Version.NumericVersion));
         }
 
         /// <summary>
