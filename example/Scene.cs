@@ -45,6 +45,10 @@ public static class Scene
         Obstacle(farm, "60001", 14f, 2f);
         Obstacle(farm, "60002", 5f, 27f);
         Obstacle(farm, "60003", 11f, 27f);
+        // the NPC-quest visitors' places in quest order (NpcQuestManager.BasketControllers), beside the farm
+        Visitor(farm, new Vector3(4f, 0f, 32f));
+        Visitor(farm, new Vector3(8f, 0f, 32f));
+        Visitor(farm, new Vector3(12f, 0f, 32f));
         farm.Board.AddComponent<BoardQuestObject>();
         farm.Board.AddComponent<UIFacility>().prefabType = PrefabUIType.BoardQuest;
 
@@ -71,6 +75,29 @@ public static class Scene
         obstacle.transform.SetParent(farm.ObstacleGroup.transform, false);
         obstacle.transform.localPosition = new Vector3(x, 0f, z);
         obstacle.AddComponent<Obstacle>();
+    }
+
+    // A visitor's place: its cushion, its way in from the road and back, its five baskets (the most boxes a quest has),
+    // and the touch that opens the NPC quests.
+    private static void Visitor(Farm farm, Vector3 position)
+    {
+        var place = Child<BasketController>(farm.NpcQuestManager, "Visitor" + farm.NpcQuestManager.BasketControllers.Count, true);
+        place.transform.localPosition = position;
+        var npc = Child<Animator>(place, "Npc", false);
+        npc.transitions["Leave"] = "Walk"; // its controller: the walk out follows the leave
+        place.Npc = npc.gameObject;
+        place.InPath = Child<BezierPath>(place, "InPath", true);
+        place.InPath.points.Add(new BezierPath.BezierPoint { p1 = position + new Vector3(0f, 0f, 8f) });
+        place.InPath.points.Add(new BezierPath.BezierPoint { p1 = position });
+        place.OutPath = Child<BezierPath>(place, "OutPath", true);
+        place.OutPath.points.Add(new BezierPath.BezierPoint { p1 = position });
+        place.OutPath.points.Add(new BezierPath.BezierPoint { p1 = position + new Vector3(0f, 0f, 8f) });
+        for (int i = 0; i < 5; i++)
+        {
+            place.Baskets.Add(Child<Basket>(place, "Basket" + i, false));
+        }
+        place.gameObject.AddComponent<UIFacility>().prefabType = PrefabUIType.NpcQuest;
+        farm.NpcQuestManager.BasketControllers.Add(place);
     }
 
     // An object of the scene under its parent; a popup stays inactive until the game shows it.

@@ -15,7 +15,9 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using Newtonsoft.Json;
 using Melvator;
 using Melvator.Attribute;
+using Melvator.Data;
 using Melvator.GameAction;
+using Melvator.Model;
 using Melvator.Network;
 using Melvator.Response;
 using Melvator.Struct;
@@ -233,6 +235,18 @@ namespace GameServer
                     break;
                 case RequestType.SeveralRank_FetchResult:
                     ((ResponseSeveralRankResult)response).List = new List<SeveralRankResultInfo>();
+                    break;
+                case RequestType.NpcQuest_PartlyComplete:
+                    // the visitor's quest as far as the request tells: the box delivered. The stand-in keeps no quest, so
+                    // the other boxes (as many as a quest can have by NpcQuestDetailData) are not known to be delivered.
+                    var npcQuest = (ResponseNpcQuest)response;
+                    int boxIndex = JsonConvert.DeserializeObject<int>(request.Paramaters["BoxIndex"]);
+                    int boxCount = Math.Max(boxIndex + 1, ConstData.Instance.NpcQuestDetail.Max(x => x.Value.Box.Count) + 2);
+                    npcQuest.NpcQuest = new NpcQuestModel { Id = JsonConvert.DeserializeObject<int>(request.Paramaters["QuestId"]) };
+                    for (int i = 0; i < boxCount; i++)
+                    {
+                        npcQuest.NpcQuest.Box.Add(new BoxInfo(string.Empty, 0) { Completed = i == boxIndex });
+                    }
                     break;
                 case RequestType.Reconnect:
                     var reconnect = (ResponseReconnect)response;

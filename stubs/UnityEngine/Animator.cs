@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine: Animator. There are no animation controllers here: Play sets the current
-// state's name, parameters keep their values, and triggers are only remembered.
+// state's name, parameters keep their values, and triggers are only remembered, unless the scene or a prefab view
+// gives the transitions that the controller makes on a trigger.
 using System;
 using System.Collections.Generic;
 
@@ -11,6 +12,9 @@ namespace UnityEngine
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         private readonly HashSet<string> triggers = new HashSet<string>();
         private string stateName = "";
+
+        // Not a Unity API: the controller's transitions on a trigger (trigger -> state), which the art would hold.
+        public Dictionary<string, string> transitions = new Dictionary<string, string>();
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
@@ -25,6 +29,11 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             triggers.Add(name);
+            string state;
+            if (transitions.TryGetValue(name, out state))
+            {
+                stateName = state;
+            }
         }
 
         public void SetBool(string name, bool value)
