@@ -49,7 +49,7 @@ public static class Scene
         Visitor(farm, new Vector3(4f, 0f, 32f));
         Visitor(farm, new Vector3(8f, 0f, 32f));
         Visitor(farm, new Vector3(12f, 0f, 32f));
-        farm.Board.AddComponent<BoardQuestObject>();
+        BoardPapers(farm.Board.AddComponent<BoardQuestObject>());
         farm.Board.AddComponent<UIFacility>().prefabType = PrefabUIType.BoardQuest;
 
         new GameObject("StaticObjects").AddComponent<StaticObjects>().FarmObj = farmObj;
@@ -75,6 +75,23 @@ public static class Scene
         obstacle.transform.SetParent(farm.ObstacleGroup.transform, false);
         obstacle.transform.localPosition = new Vector3(x, 0f, z);
         obstacle.AddComponent<Obstacle>();
+    }
+
+    // The order board's papers, one an order slot (the most that BoardQuestMaxUnlockList gives: four), each with the
+    // check shown when its order can be delivered.
+    private static void BoardPapers(BoardQuestObject board)
+    {
+        board.Quests = new GameObject[4];
+        board.Checks = new GameObject[4];
+        for (int i = 0; i < 4; i++)
+        {
+            board.Quests[i] = new GameObject("Paper" + i);
+            board.Quests[i].transform.SetParent(board.transform, false);
+            board.Quests[i].SetActive(false);
+            board.Checks[i] = new GameObject("Check");
+            board.Checks[i].transform.SetParent(board.Quests[i].transform, false);
+            board.Checks[i].SetActive(false);
+        }
     }
 
     // A visitor's place: its cushion, its way in from the road and back, its five baskets (the most boxes a quest has),
