@@ -22,10 +22,6 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                var prefab = TestScreens.Prefab<AchievementUI>();
-                prefab.tabs.Add(TestScreens.Child(prefab.gameObject, "TabMain"));
-                prefab.tabs.Add(TestScreens.Child(prefab.gameObject, "TabDaily"));
-                prefab.ScrollList.TemplatePrefab.AddComponent<AchievementSlot>();
 
                 // three obstacles cleared: the first level of achievement 3 is reached
                 User.Instance.CheckAchievement(MissionType.DestroyObstacle, null, 3);
@@ -38,23 +34,42 @@ namespace Melvator.Tests
                 house.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AchievementUI>(), 100));
                 EngineLoop.RunFrames(10); // the list fills its slots
-                var list = UIManager.Instance.Get<AchievementUI>().ScrollList;
-                var slots = list.GetComponentsInChildren<AchievementSlot>().Where(x => x.gameObject != list.TemplatePrefab).ToList();
+                var ui = UIManager.Instance.Get<AchievementUI>();
+                Assert.True(ui.tabs[0].GetComponent<UIToggle>().value);
+                var slots = ui.ScrollList.GetComponentsInChildren<AchievementSlot>().ToList();
                 var reached = slots.Single(x => x.LabelTitle.text == L.Get("Achievement.Title.3"));
                 var notReached = slots.Single(x => x.LabelTitle.text == L.Get("Achievement.Title.1"));
                 Assert.True(reached.BtnReward.gameObject.activeSelf);
                 // ten crops are not gathered yet: no reward to collect
                 Assert.False(notReached.BtnReward.gameObject.activeSelf);
 
-                reached.CollectReward();
+                Assert.Equal("medal_copper_00", reached.IconMedals[0].spriteName);
+                Click(reached.BtnReward.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RewardReceiveUI>(), 1000));
-                Assert.Equal("50", UIManager.Instance.Get<RewardReceiveUI>().LabelCount[0].text);
+                var reward = UIManager.Instance.Get<RewardReceiveUI>();
+                Assert.Equal("50", reward.LabelCount[0].text);
                 Assert.Equal(money + 50, User.Instance.GetCurrency(Money));
                 Assert.Equal(exp + 5, (int)User.Instance.Info.Exp);
                 Assert.Equal(new[] { true }, User.Instance.Achievement["3"].Collected);
                 // collected once: its button is gone
                 Assert.False(reached.BtnReward.gameObject.activeSelf);
+                Click(reward.LabelBtn.transform.parent.gameObject);
+                Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<RewardReceiveUI>(), 100));
+
+                // the daily tab lists the daily achievements
+                Click(ui.tabs[1]);
+                Assert.Equal(AchievementType.Daily, ui.SelectedTab);
+                Assert.True(ui.tabs[1].GetComponent<UIToggle>().value);
+                EngineLoop.RunFrames(10);
+                var daily = ui.ScrollList.GetComponentsInChildren<AchievementSlot>().Where(x => x.gameObject.activeSelf).ToList();
+                Assert.Equal(ui.IdBag[AchievementType.Daily].Count, daily.Count);
+                Assert.Contains(daily, x => x.LabelTitle.text == L.Get("AchievementDaily.Title." + ui.IdBag[AchievementType.Daily][0]));
             }
+        }
+
+        private static void Click(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }
