@@ -2,6 +2,7 @@
 // (UserInitData "0" and the facilities that FarmInitData places), on the app version that its login sent.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Melvator;
 using Melvator.Data;
 using Melvator.Model;
@@ -65,6 +66,12 @@ namespace GameServer
             }
 
             user.CreateQuest();
+
+            // its first login: the first day of its new-player weekly rewards and of the first monthly group, which the
+            // farm's login-reward button takes (LoginRewardGet)
+            user.LoginRewardDay = 1;
+            user.LoginMonthlyRewardGroup = ConstData.Instance.LoginMonthlyReward.Min(x => x.Value.GroupNumber);
+            user.LoginMonthlyRewardCount = 1;
             return user;
         }
     }

@@ -19,15 +19,13 @@ namespace Melvator.Tests
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
                 var user = User.Instance;
-                // what the server tells after giving the first day's reward of the monthly group 1 (the stand-in keeps none)
-                user.LoginMonthlyRewardGroup = 1;
-                user.LoginMonthlyRewardCount = 1;
 
+                // the farm screen's login-reward button: the server gives the first login's rewards
                 FarmUI.Instance.OpenLoginRewardUI();
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<LoginMonthlyRewardUI>(), 5000));
                 var ui = UIManager.Instance.Get<LoginMonthlyRewardUI>();
 
-                // the seven days of the group; today's is marked as received once its icon has played
+                // the seven days of the new player's monthly group; today's is marked as received once its icon has played
                 Assert.True(EngineLoop.RunUntil(() => ui.Grid.transform.childCount == 7, 100));
                 var slots = ui.Grid.GetComponentsInChildren<LoginRewardSlot>();
                 Assert.False(slots[0].IconGet.activeSelf);
@@ -35,13 +33,26 @@ namespace Melvator.Tests
                 Assert.False(slots[1].IconGet.activeSelf);
                 Assert.Equal(1, PlayerPrefs.GetInt(string.Format("{0}.LoginMonthly.{1}", user.UserId, user.LastRefreshedDay), 0));
 
-                // its button closes it; a new player's weekly rewards follow
-                ui.Btn.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                // its button closes it; the new player's weekly rewards follow, today's the first
+                Click(ui.Btn);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<LoginRewardForNewReturnedUserUI>(), 100));
                 Assert.False(UIManager.Instance.IsOpened<LoginMonthlyRewardUI>());
                 var weekly = UIManager.Instance.Get<LoginRewardForNewReturnedUserUI>();
                 EngineLoop.RunFrames(2);
                 Assert.Equal(L.Get("LoginReward.NewUser.Title"), weekly.LabelTitle.text);
+                Assert.Equal(L.Format("LoginReward.Day", 7), weekly.Slot[6].LabelDay.text);
+                Assert.True(weekly.Slot[0].BgEffect.activeSelf);
+                Assert.False(weekly.Slot[1].BgEffect.activeSelf);
+                weekly.OnBackBtn();
+
+                // the profile shows them again, with the button that closes them
+                UIManager.Instance.Open<ProfileUI>().OnLoginWeeklyRewardInfo();
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<LoginRewardForNewReturnedUserUI>(), 100));
+                weekly = UIManager.Instance.Get<LoginRewardForNewReturnedUserUI>();
+                EngineLoop.RunFrames(2);
+                Assert.True(weekly.Btn.activeSelf);
+                Click(weekly.Btn);
+                Assert.False(UIManager.Instance.IsOpened<LoginRewardForNewReturnedUserUI>());
             }
         }
 
@@ -58,6 +69,11 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 5000));
                 Assert.False(UIManager.Instance.IsOpened<LoginMonthlyRewardUI>());
             }
+        }
+
+        private static void Click(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }
