@@ -27,7 +27,22 @@ namespace Melvator.Tests
                 var mill = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<Factory>().First();
                 var fields = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<Field>().ToList();
 
-                // no chicken on the new farm is nothing to feed, and the feed mill stands already: the feed is next
+                // the first load opens with Aimit's story; two touches close it
+                Assert.True(UIManager.Instance.IsOpened<StoryUI>());
+                var story = UIManager.Instance.Get<StoryUI>();
+                Assert.Equal(L.Get("Tutorial.1"), story.View.GetComponentInChildren<StoryBalloon>().label.text);
+                Assert.Equal(TutorialStep.FeedingChickens, tutorial.CurrentStep);
+                TouchStory();
+                Assert.Same(story, UIManager.Instance.Get<StoryUI>());
+                TouchStory();
+                Assert.NotSame(story, UIManager.Instance.Get<StoryUI>());
+
+                // no chicken on the new farm is nothing to feed, and the feed mill stands already: once their stories are
+                // read, the feed is next
+                while (UIManager.Instance.IsOpened<StoryUI>())
+                {
+                    TouchStory();
+                }
                 Assert.True(EngineLoop.RunUntil(() => tutorial.CurrentStep == TutorialStep.ProduceChickenFeed, 100));
                 Assert.Equal(1, User.Instance.TutorialStep[(int)TutorialStep.FeedingChickens]);
                 Assert.Equal(1, User.Instance.TutorialStep[(int)TutorialStep.BuildingFeedMill]);
@@ -78,6 +93,14 @@ namespace Melvator.Tests
                 Assert.Equal("Melfarm", (string)User.Instance.Info.Name);
                 Assert.Equal(1, User.Instance.TutorialStep[(int)TutorialStep.InputName]);
             }
+        }
+
+        // a touch on the story once its balloon has come (StoryUI waits 0.4 s between balloons)
+        private static void TouchStory()
+        {
+            EngineLoop.RunFrames(30);
+            UIManager.Instance.Get<StoryUI>().gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            EngineLoop.RunFrames(2);
         }
 
         // the recipe dragged from the factory's menu over the factory, where the drag ends

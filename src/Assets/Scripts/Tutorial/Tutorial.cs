@@ -167,7 +167,7 @@ namespace Melvator.Tutorial
         }
 
         /// <summary>
-        /// Ends the tutorial for good: every step counts as done for the player and none runs.
+        /// Ends the tutorial for good: every step counts as done for the player and none runs; a story open closes.
         /// </summary>
         public void ClearAll()
         {
@@ -186,6 +186,13 @@ namespace Melvator.Tutorial
             this.isStoryOpen = false;
             this.isNameAsked = false;
             ObscuredPrefs.DeleteKey(this.tutorialPrefsKey);
+
+            // the running step's story goes with it
+            StoryUI storyUI = UIManager.Instance.Get<StoryUI>();
+            if (storyUI != null)
+            {
+                storyUI.Close();
+            }
         }
 
         public void CheckBuildingMoveTutorial()
@@ -480,7 +487,7 @@ namespace Melvator.Tutorial
             }
 
             this.isStoryOpen = true;
-            storyUI.Show(string.Format("Tutorial.{0}", step), null, new EventDelegate(() =>
+            storyUI.Show(string.Format("Tutorial.{0}", (int)step), null, new EventDelegate(() =>
             {
                 this.isStoryOpen = false;
                 if (onClosed != null)
