@@ -1,9 +1,10 @@
 // Stand-in for NGUI: EventDelegate, a call kept in NGUI's event lists (onClick, onChange, onFinished...):
 // either a Callback delegate or a target MonoBehaviour and the name of one of its methods without parameters
-// (or, as a prefab sets it, with one GameObject parameter and the object to pass).
+// (or, as a prefab sets it, with one GameObject or component parameter and the object to pass).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 [Serializable]
@@ -13,7 +14,7 @@ public class EventDelegate
 
     [SerializeField] private MonoBehaviour mTarget;
     [SerializeField] private string mMethodName;
-    [SerializeField] private GameObject mParameter;
+    [SerializeField] private UnityEngine.Object mParameter;
 
     public bool oneShot = false;
 
@@ -36,7 +37,7 @@ public class EventDelegate
     }
 
     // A call that a prefab's view sets up (see PrefabView).
-    internal EventDelegate(MonoBehaviour target, string methodName, GameObject parameter)
+    internal EventDelegate(MonoBehaviour target, string methodName, UnityEngine.Object parameter)
     {
         Set(target, methodName);
         mParameter = parameter;
@@ -99,12 +100,22 @@ public class EventDelegate
         {
             if (!ReferenceEquals(mParameter, null))
             {
-                MethodInfo withParameter = t.GetMethod(mMethodName, flags, null, new[] { typeof(GameObject) }, null);
+                MethodInfo withParameter = t.GetMethod(mMethodName, flags, null, new[] { mParameter.GetType() }, null);
                 if (withParameter != null)
                 {
-                    Action<GameObject> call = (Action<GameObject>)Delegate.CreateDelegate(typeof(Action<GameObject>), mTarget, withParameter);
-                    GameObject parameter = mParameter;
-                    return () => call(parameter);
+                    MonoBehaviour target = mTarget;
+                    UnityEngine.Object parameter = mParameter;
+                    return () =>
+                    {
+                        try
+                        {
+                            withParameter.Invoke(target, new object[] { parameter });
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                        }
+                    };
                 }
                 continue;
             }

@@ -6,7 +6,8 @@
 //     "fields": { "tabs": ["Tabs/A", "Tabs/B"] },  serialized fields of its components: the objects at these paths
 //                                                  under it ("." itself), as GameObject, Transform or the field's component
 //     "events": { "onClick": "OnClose" },          an NGUI event list of its components calls the method of the nearest
-//                                                  script on it or above it (a method taking a GameObject is given it)
+//                                                  script on it or above it (a method taking a GameObject is given it,
+//                                                  one taking a component the nearest such component on it or above it)
 //     "children": { "Name": { ... } } }
 // The result is a placeholder prefab as Resources makes one: what the view doesn't name is filled in as before.
 using System;
@@ -148,7 +149,7 @@ namespace UnityEngine
                 {
                     throw new InvalidDataException(file + ": no event " + binding.Name + " or method " + methodName + " for " + go.name);
                 }
-                EventDelegate call = new EventDelegate(target, methodName, method.GetParameters().Length == 1 ? go : null);
+                EventDelegate call = new EventDelegate(target, methodName, method.GetParameters().Length == 1 ? Parameter(go, method.GetParameters()[0].ParameterType) : null);
                 foreach (KeyValuePair<Component, FieldInfo> list in lists)
                 {
                     ((List<EventDelegate>)list.Value.GetValue(list.Key)).Add(call);
@@ -156,14 +157,33 @@ namespace UnityEngine
             }
         }
 
-        // A method without parameters or with one GameObject, as an NGUI event calls it.
+        // The object an event's call is given: the GameObject itself, or the nearest component of the type on it or above.
+        private static Object Parameter(GameObject go, Type type)
+        {
+            if (type == typeof(GameObject))
+            {
+                return go;
+            }
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                Component component = t.gameObject.FindComponent(type);
+                if (!ReferenceEquals(component, null))
+                {
+                    return component;
+                }
+            }
+            return null;
+        }
+
+        // A method without parameters or with one GameObject or component, as an NGUI event calls it.
         private static MethodInfo FindMethod(Type type, string name)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             foreach (MethodInfo method in type.GetMethods(flags))
             {
                 ParameterInfo[] parameters = method.GetParameters();
-                if (method.Name == name && (parameters.Length == 0 || (parameters.Length == 1 && parameters[0].ParameterType == typeof(GameObject))))
+                if (method.Name == name && (parameters.Length == 0 || (parameters.Length == 1
+                    && (parameters[0].ParameterType == typeof(GameObject) || typeof(Component).IsAssignableFrom(parameters[0].ParameterType)))))
                 {
                     return method;
                 }

@@ -61,6 +61,8 @@ namespace Melvator.Tests
                 select.OnOK();
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RewardReceiveUI>(), 1000));
                 Assert.Equal(corn - 3, User.Instance.GetItemCount("20100020"));
+                Click(UIManager.Instance.Get<RewardReceiveUI>().LabelBtn.transform.parent.gameObject);
+                Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<RewardReceiveUI>(), 100));
                 ui.OnComplete();
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.EventNewbie.Step == 2, 1000));
                 Assert.True(ui.BtnReward.isEnabled);
@@ -86,17 +88,21 @@ namespace Melvator.Tests
                 quest.Rewards.Add(new List<RewardData> { new RewardData { Type = ObjectType.Currency, DataId = Money, Count = 100 } });
                 quest.Progress.Add(0);
                 User.Instance.EventQuestMonthly = quest;
-                GiveSlots();
 
-                // the mailbox opens the quest; the player picks how many to submit, at most what is still needed
+                // the mailbox opens the quest: its first mission is the current one, the others wait; the player picks
+                // how many to submit, at most what is still needed
                 var mailbox = Farm.Farm.Instance.MonthlyQuestObject.gameObject;
                 mailbox.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 var ui = UIManager.Instance.Get<EventQuestMonthlyUI>();
                 Assert.NotNull(ui);
                 EngineLoop.RunFrames(2);
+                Assert.Equal(3, ui.Slots.Count);
                 Assert.False(ui.Slots[0].BtnReward.gameObject.activeSelf);
+                Assert.True(ui.Slots[0].BtnSubmit.isEnabled);
+                Assert.Equal("100", ui.Slots[0].RewardLabels[0].text);
+                Assert.False(ui.Slots[1].BtnSubmit.isEnabled);
                 int money = User.Instance.GetCurrency(Money);
-                ui.Submit(ui.Slots[0]);
+                Click(ui.Slots[0].BtnSubmit.gameObject);
                 var select = UIManager.Instance.Get<EventQuestSubmitSelectUI>();
                 Assert.NotNull(select);
                 Assert.Equal(3, select.MaxCount);
@@ -109,9 +115,10 @@ namespace Melvator.Tests
                 Assert.Equal(3, User.Instance.EventQuestMonthly.Progress[0]);
                 Assert.Equal(money + 9, User.Instance.GetCurrency(Money)); // wheat's GameMoneyDefault is 3
                 Assert.True(ui.Slots[0].BtnReward.gameObject.activeSelf);
+                Click(UIManager.Instance.Get<RewardReceiveUI>().LabelBtn.transform.parent.gameObject);
 
                 // the reward goes to the gift box, which is the server's
-                ui.Reward(ui.Slots[0]);
+                Click(ui.Slots[0].BtnReward.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.EventQuestMonthly.IsRewardReceivedAll(), 1000));
                 Assert.True(UIManager.Instance.IsOpened<CommonUI>());
 
@@ -122,24 +129,9 @@ namespace Melvator.Tests
             }
         }
 
-        // The monthly quest screen's prefab holds a slot for each mission, the reward screen's its reward cells.
-        private static void GiveSlots()
+        private static void Click(GameObject button)
         {
-            var prefab = Assets.Load<GameObject>("UI/Prefab/UI/EventQuestMonthlyUI.prefab");
-            var slot = new GameObject("Mission0");
-            slot.transform.SetParent(prefab.transform, false);
-            prefab.GetComponent<EventQuestMonthlyUI>().Slots.Add(slot.AddComponent<EventQuestMonthlySlot>());
-
-            prefab = Assets.Load<GameObject>("UI/Prefab/UI/RewardReceiveUI.prefab");
-            var reward = prefab.GetComponent<RewardReceiveUI>();
-            for (int i = 0; i < 2; i++)
-            {
-                var cell = new GameObject("Reward" + i);
-                cell.transform.SetParent(prefab.transform, false);
-                reward.Bg.Add(cell.AddComponent<UISprite>());
-                reward.ItemIcon.Add(NGUITools.AddChild(cell).AddComponent<UISprite>());
-                reward.LabelCount.Add(NGUITools.AddChild(cell).AddComponent<UILabel>());
-            }
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }
