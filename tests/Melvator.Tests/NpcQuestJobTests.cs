@@ -52,8 +52,8 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => visitor.Baskets[0].gameObject.activeSelf && !visitor.IsMoving, 600));
                 Assert.True(visitor.Npc.activeSelf);
 
-                // each box is delivered (the missing items bought for cash)
-                User.Instance.Info.FreeCash += 500;
+                // each box is delivered (the missing items bought for gems; the delivery is the server's)
+                User.Instance.Info.FreeCash += 500; // gems bought in the shop
                 for (int i = 0; i < quest.Box.Count; i++)
                 {
                     Click(slot.Box[i].gameObject);
