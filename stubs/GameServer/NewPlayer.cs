@@ -1,7 +1,8 @@
 // Stand-in for the game server: a new player made plainly from the shipped data
-// (UserInitData "0" and the facilities that FarmInitData places).
+// (UserInitData "0" and the facilities that FarmInitData places), on the app version that its login sent.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Melvator;
 using Melvator.Data;
 using Melvator.Model;
@@ -13,9 +14,9 @@ namespace GameServer
 {
     public static class NewPlayer
     {
-        public static UserSchema Create(string userId)
+        public static UserSchema Create(string userId, int clientVersion)
         {
-            var user = new UserSchema { UserId = userId };
+            var user = new UserSchema { UserId = userId, ClientVersion = clientVersion };
             string[] social = userId.Split(new[] { ':' }, 2);
             user.SocialInfo = SocialInfo.Create((SocialType)Enum.Parse(typeof(SocialType), social[0]), social[1]);
             UserInitData init = ConstData.Instance.UserInit["0"];
@@ -66,6 +67,12 @@ namespace GameServer
             }
 
             user.CreateQuest();
+
+            // its first login: the first day of its new-player weekly rewards and of the first monthly group, which the
+            // farm's login-reward button takes (LoginRewardGet)
+            user.LoginRewardDay = 1;
+            user.LoginMonthlyRewardGroup = ConstData.Instance.LoginMonthlyReward.Min(x => x.Value.GroupNumber);
+            user.LoginMonthlyRewardCount = 1;
             return user;
         }
     }

@@ -20,6 +20,7 @@ using Melvator.Data;
 using Melvator.GameAction;
 using Melvator.GameAction.Event;
 using Melvator.Helper;
+using Melvator.Model;
 using Melvator.Network;
 using Melvator.Response;
 using Melvator.Struct;
@@ -47,6 +48,7 @@ namespace GameServer
     public class Server
     {
         private readonly Dictionary<string, string> userIdBySession = new Dictionary<string, string>();
+        private readonly Dictionary<string, int> clientVersionBySession = new Dictionary<string, int>();
         private readonly Dictionary<RequestType, Type> responseTypes;
         private readonly string dataPath;
         private readonly HttpListener listener = new HttpListener();
@@ -184,6 +186,7 @@ namespace GameServer
                     login.SessionId = Guid.NewGuid().ToString("N");
                     login.ServerTime = Timer.GetTimestamp();
                     this.userIdBySession[login.SessionId] = login.UserId;
+                    this.clientVersionBySession[login.SessionId] = JsonConvert.DeserializeObject<AppVersion>(request.Paramaters["AppVersion"]).Version;
                     break;
                 case RequestType.FirstSync:
                     if (userId == null)
@@ -191,7 +194,7 @@ namespace GameServer
                         return NetworkBehaviour.CreateResponse(this.responseTypes[request.RequestType], ResultType.NotExistsUser);
                     }
                     var firstSync = (ResponseFirstSync)response;
-                    firstSync.UserSchema = NewPlayer.Create(userId);
+                    firstSync.UserSchema = NewPlayer.Create(userId, this.clientVersionBySession[sessionId]);
                     firstSync.Assets = "{}";
                     firstSync.AssetsServerURL = this.BaseUrl + "/Assets";
                     firstSync.HarvestInfo = new EventInfo();
@@ -288,6 +291,18 @@ namespace GameServer
                     EventNewYearWeightData reward = draw.Select();
                     newYear.Reward = new DataInfo { ObjectType = reward.RewardType, DataId = reward.RewardId, Count = reward.RewardCount };
                     newYear.EventNewYear = new Dictionary<int, int>();
+                    break;
+                case RequestType.NpcQuest_PartlyComplete:
+                    // the visitor's quest as far as the request tells: the box delivered. The stand-in keeps no quest, so
+                    // the other boxes (as many as a quest can have by NpcQuestDetailData) are not known to be delivered.
+                    var npcQuest = (ResponseNpcQuest)response;
+                    int boxIndex = JsonConvert.DeserializeObject<int>(request.Paramaters["BoxIndex"]);
+                    int boxCount = Math.Max(boxIndex + 1, ConstData.Instance.NpcQuestDetail.Max(x => x.Value.Box.Count) + 2);
+                    npcQuest.NpcQuest = new NpcQuestModel { Id = JsonConvert.DeserializeObject<int>(request.Paramaters["QuestId"]) };
+                    for (int i = 0; i < boxCount; i++)
+                    {
+                        npcQuest.NpcQuest.Box.Add(new BoxInfo(string.Empty, 0) { Completed = i == boxIndex });
+                    }
                     break;
                 case RequestType.Reconnect:
                     var reconnect = (ResponseReconnect)response;

@@ -1,9 +1,10 @@
 // Stand-in for NGUI: EventDelegate, a call kept in NGUI's event lists (onClick, onChange, onFinished...):
 // either a Callback delegate or a target MonoBehaviour and the name of one of its methods without parameters
-// (or, as a prefab sets it, with one parameter, a GameObject or a component, and the object to pass).
+// (or, as a prefab sets it, with one GameObject or component parameter and the object to pass).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 [Serializable]
@@ -104,7 +105,17 @@ public class EventDelegate
                 {
                     MonoBehaviour target = mTarget;
                     UnityEngine.Object parameter = mParameter;
-                    return () => withParameter.Invoke(target, new object[] { parameter });
+                    return () =>
+                    {
+                        try
+                        {
+                            withParameter.Invoke(target, new object[] { parameter });
+                        }
+                        catch (TargetInvocationException e)
+                        {
+                            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                        }
+                    };
                 }
                 continue;
             }

@@ -9,7 +9,8 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        [SerializeField] private List<string> transitions = new List<string>();
+        // Not a Unity API: the controller's transitions, which the art would hold.
+        public List<string> transitions = new List<string>();
         private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         private readonly HashSet<string> triggers = new HashSet<string>();

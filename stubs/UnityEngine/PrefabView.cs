@@ -7,7 +7,7 @@
 //                                                  under it ("." itself), as GameObject, Transform or the field's component
 //     "events": { "onClick": "OnClose" },          an NGUI event list of its components calls the method of the nearest
 //                                                  script on it or above it (a method taking a GameObject is given it,
-//                                                  one taking a component is given its component of that type)
+//                                                  one taking a component the nearest such component on it or above it)
 //     "children": { "Name": { ... } } }
 // The result is a placeholder prefab as Resources makes one: what the view doesn't name is filled in as before.
 using System;
@@ -149,14 +149,30 @@ namespace UnityEngine
                 {
                     throw new InvalidDataException(file + ": no event " + binding.Name + " or method " + methodName + " for " + go.name);
                 }
-                ParameterInfo[] parameters = method.GetParameters();
-                Object parameter = parameters.Length == 0 ? null : parameters[0].ParameterType == typeof(GameObject) ? go : (Object)go.FindComponent(parameters[0].ParameterType);
-                EventDelegate call = new EventDelegate(target, methodName, parameter);
+                EventDelegate call = new EventDelegate(target, methodName, method.GetParameters().Length == 1 ? Parameter(go, method.GetParameters()[0].ParameterType) : null);
                 foreach (KeyValuePair<Component, FieldInfo> list in lists)
                 {
                     ((List<EventDelegate>)list.Value.GetValue(list.Key)).Add(call);
                 }
             }
+        }
+
+        // The object an event's call is given: the GameObject itself, or the nearest component of the type on it or above.
+        private static Object Parameter(GameObject go, Type type)
+        {
+            if (type == typeof(GameObject))
+            {
+                return go;
+            }
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                Component component = t.gameObject.FindComponent(type);
+                if (!ReferenceEquals(component, null))
+                {
+                    return component;
+                }
+            }
+            return null;
         }
 
         // A method without parameters or with one GameObject or component, as an NGUI event calls it.
@@ -166,7 +182,8 @@ namespace UnityEngine
             foreach (MethodInfo method in type.GetMethods(flags))
             {
                 ParameterInfo[] parameters = method.GetParameters();
-                if (method.Name == name && (parameters.Length == 0 || (parameters.Length == 1 && (parameters[0].ParameterType == typeof(GameObject) || typeof(Component).IsAssignableFrom(parameters[0].ParameterType)))))
+                if (method.Name == name && (parameters.Length == 0 || (parameters.Length == 1
+                    && (parameters[0].ParameterType == typeof(GameObject) || typeof(Component).IsAssignableFrom(parameters[0].ParameterType)))))
                 {
                     return method;
                 }
