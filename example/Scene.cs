@@ -39,10 +39,19 @@ public static class Scene
         farm.UnityAdsManager = Child<UnityAdsManager>(farm, "UnityAdsManager", true);
         farm.UnityAdsManager.AdsObject.AddComponent<UIFacility>().prefabType = PrefabUIType.Ads;
         farm.NpcQuestManager = Child<NpcQuestManager>(farm, "NpcQuestManager", true);
-        farm.RoadsideShop.AddComponent<UIFacility>();
+        // the roadside shop opens its screen, on a friend's farm too; the newspaper box beside it opens the ads
+        var roadsideShop = farm.RoadsideShop.AddComponent<UIFacility>();
+        roadsideShop.prefabType = PrefabUIType.RoadsideShop;
+        roadsideShop.enableFriend = true;
+        Child<UIFacility>(farm, "NewspaperBox", true).prefabType = PrefabUIType.Pamphlet;
+        // the areas not yet expanded (FarmAreaData), each under AreaManager's AreaGroup with its id
+        Area(farm, "1");
+        Area(farm, "2");
+        Area(farm, "3");
         // the obstacles laid on the farm (Farm.InitObstacles: x is the row and z the column, at a big one's centre)
         Obstacle(farm, "60001", 12f, 2f);
         Obstacle(farm, "60001", 14f, 2f);
+        Obstacle(farm, "60001", 9f, 33f); // on area 1
         Obstacle(farm, "60002", 5f, 27f);
         Obstacle(farm, "60003", 11f, 27f);
         farm.Board.AddComponent<BoardQuestObject>();
@@ -80,5 +89,12 @@ public static class Scene
         child.transform.SetParent(parent.transform, false);
         child.SetActive(active);
         return child.AddComponent<T>();
+    }
+
+    private static void Area(Farm farm, string areaId)
+    {
+        var area = new GameObject("Area" + areaId);
+        area.transform.SetParent(farm.AreaManager.AreaGroup.transform, false);
+        area.AddComponent<AreaExtend>().AreaId = areaId;
     }
 }

@@ -14,49 +14,37 @@ namespace Melvator.Tests
         private static readonly string[] Materials = { "20800110", "20800120", "20800130" };
 
         [Fact]
-        public void AreaIsExpandedWithBoughtMaterials()
+        public void AreaIsExpandedFromTheBushOnItWithBoughtMaterials()
         {
             using (var server = new GameServerProcess())
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                var prefab = TestScreens.Prefab<AreaExtendUI>();
-                for (int i = 0; i < 3; i++)
-                {
-                    TestScreens.Child(prefab.Materials, "Material" + i).AddComponent<MaterialSlot>();
-                }
-                var info = TestScreens.Prefab<ExtendMaterialInfoUI>();
-                TestScreens.Child(info.ItemPrefab, "Icon").AddComponent<UISprite>();
-                TestScreens.Child(info.ItemPrefab, "Label").AddComponent<UILabel>();
+                // the bush that stands on area 1, not yet expanded
+                var bush = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<Obstacle>().Single(x => x.Col == 33 && x.Row == 9);
 
-                // the materials that the first expansion needs, one of each
-                var ui = OpenArea("1");
-                ui.OpenExtendMaterialInfoUI();
+                // its touch opens the area's expansion; the info lists the materials that the first one needs, one of each
+                var ui = Touch(bush);
+                Press(ui.transform.Find("BtnInfo").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<AreaExtendUI>());
-                Assert.True(UIManager.Instance.IsOpened<ExtendMaterialInfoUI>());
+                var info = UIManager.Instance.Get<ExtendMaterialInfoUI>();
                 EngineLoop.RunFrames(1);
-                var rows = UIManager.Instance.Get<ExtendMaterialInfoUI>().Grid.GetComponentsInChildren<UILabel>();
+                var rows = info.Grid.GetComponentsInChildren<UILabel>();
                 Assert.Equal(Materials.Select(x => string.Format("{0} 0/1", L.Item(x))), rows.Select(x => x.text));
-                UIManager.Instance.Get<ExtendMaterialInfoUI>().OnClose();
+                Press(info.transform.Find("BtnClose").gameObject);
+                Assert.False(UIManager.Instance.IsOpened<ExtendMaterialInfoUI>());
 
-                // none owned: the button only closes
-                ui = OpenArea("1");
+                // none owned: the button can't be pressed; each missing material is bought for cash from its slot
+                ui = Touch(bush);
                 var slots = ui.Materials.GetComponentsInChildren<MaterialSlot>();
+                Assert.Equal(3, slots.Length);
                 Assert.False(ui.BtnExtend.isEnabled);
-                Assert.True(slots.All(x => x.buy.activeSelf));
-                ui.OnExtend();
-                Assert.False(UIManager.Instance.IsOpened<AreaExtendUI>());
-                Assert.Empty(User.Instance.Area.ExpandedAreas);
-
-                // each missing material is bought for cash from its slot
-                ui = OpenArea("1");
-                slots = ui.Materials.GetComponentsInChildren<MaterialSlot>();
                 int cash = User.Instance.Info.Cash;
                 foreach (var slot in slots)
                 {
-                    ui.OnBuyResource(slot.icon.gameObject);
-                    Assert.True(UIManager.Instance.IsOpened<BuyResourceUI>());
-                    UIManager.Instance.Get<BuyResourceUI>().OnBuyMaterial();
+                    Assert.True(slot.buy.activeSelf);
+                    Press(slot.icon.gameObject);
+                    Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
                     Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<BuyResourceUI>(), 1000));
                     Assert.True(slot.ok.activeSelf);
                 }
@@ -64,7 +52,7 @@ namespace Melvator.Tests
                 Assert.True(ui.BtnExtend.isEnabled);
 
                 // the first expansion opens at level 3: refused with the standard message, nothing spent
-                ui.OnExtend();
+                Press(ui.BtnExtend.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 1000));
                 Assert.Equal(L.Get("ResultType.UnlockLevel", true), UIManager.Instance.Get<CommonUI>().labelTitle.text);
                 Assert.False(UIManager.Instance.IsOpened<AreaExtendUI>());
@@ -72,24 +60,32 @@ namespace Melvator.Tests
                 UIManager.Instance.Get<CommonUI>().Close();
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<CommonUI>(), 100));
 
-                // at level 3 the area is opened and its materials spent
+                // at level 3 the area is opened and its materials spent; the bush on it is now a bush to clear
                 User.Instance.Info.Level = 3; // the level that quests and harvests would bring
-                ui = OpenArea("1");
-                ui.OnExtend();
+                ui = Touch(bush);
+                Press(ui.BtnExtend.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AreaExtendUI>(), 1000));
                 Assert.Equal(new[] { "1" }, User.Instance.Area.ExpandedAreas);
                 Assert.True(Materials.All(x => User.Instance.GetItemCount(x) == 0));
-                Assert.False(UIManager.Instance.IsOpened<CommonUI>());
+                Assert.False(Farm.Farm.Instance.AreaManager.areaObject["1"].activeSelf);
+                bush.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Assert.False(UIManager.Instance.IsOpened<AreaExtendUI>());
+                Assert.True(Melvator.UI.FloatingUI.FloatingUI.Instance.menu.IsTarget(bush.ObjectId));
             }
         }
 
-        // What the area's AreaExtend does when an obstacle on the area is touched (the scene has no area objects).
-        private static AreaExtendUI OpenArea(string areaId)
+        // The player touches the bush; the expansion opens a moment before the next touch.
+        private static AreaExtendUI Touch(Obstacle bush)
         {
-            var ui = UIManager.Instance.Open<AreaExtendUI>();
-            ui.Show(areaId);
-            EngineLoop.RunFrames(1); // a moment before the player's next touch
-            return ui;
+            bush.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            Assert.True(UIManager.Instance.IsOpened<AreaExtendUI>());
+            EngineLoop.RunFrames(1);
+            return UIManager.Instance.Get<AreaExtendUI>();
+        }
+
+        private static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }
