@@ -51,8 +51,8 @@ public static class Scene
         // the obstacles laid on the farm (Farm.InitObstacles: x is the row and z the column, at a big one's centre)
         Obstacle(farm, "60001", 12f, 2f);
         Obstacle(farm, "60001", 14f, 2f);
-        Obstacle(farm, "60001", 9f, 33f); // on area 1
         Obstacle(farm, "60002", 5f, 27f);
+        Obstacle(farm, "60002", 10f, 34f); // on area 1
         Obstacle(farm, "60003", 11f, 27f);
         farm.Board.AddComponent<BoardQuestObject>();
         farm.Board.AddComponent<UIFacility>().prefabType = PrefabUIType.BoardQuest;

@@ -14,17 +14,17 @@ namespace Melvator.Tests
         private static readonly string[] Materials = { "20800110", "20800120", "20800130" };
 
         [Fact]
-        public void AreaIsExpandedFromTheBushOnItWithBoughtMaterials()
+        public void AreaIsExpandedFromTheTreeOnItWithBoughtMaterials()
         {
             using (var server = new GameServerProcess())
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                // the bush that stands on area 1, not yet expanded
-                var bush = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<Obstacle>().Single(x => x.Col == 33 && x.Row == 9);
+                // the tree that stands on area 1, not yet expanded
+                var tree = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<Obstacle>().Single(x => x.Col == 33 && x.Row == 9);
 
                 // its touch opens the area's expansion; the info lists the materials that the first one needs, one of each
-                var ui = Touch(bush);
+                var ui = Touch(tree);
                 Press(ui.transform.Find("BtnInfo").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<AreaExtendUI>());
                 var info = UIManager.Instance.Get<ExtendMaterialInfoUI>();
@@ -35,7 +35,7 @@ namespace Melvator.Tests
                 Assert.False(UIManager.Instance.IsOpened<ExtendMaterialInfoUI>());
 
                 // none owned: the button can't be pressed; each missing material is bought for cash from its slot
-                ui = Touch(bush);
+                ui = Touch(tree);
                 var slots = ui.Materials.GetComponentsInChildren<MaterialSlot>();
                 Assert.Equal(3, slots.Length);
                 Assert.False(ui.BtnExtend.isEnabled);
@@ -60,24 +60,24 @@ namespace Melvator.Tests
                 UIManager.Instance.Get<CommonUI>().Close();
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<CommonUI>(), 100));
 
-                // at level 3 the area is opened and its materials spent; the bush on it is now a bush to clear
+                // at level 3 the area is opened and its materials spent; the tree on it is now a tree to clear
                 User.Instance.Info.Level = 3; // the level that quests and harvests would bring
-                ui = Touch(bush);
+                ui = Touch(tree);
                 Press(ui.BtnExtend.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AreaExtendUI>(), 1000));
                 Assert.Equal(new[] { "1" }, User.Instance.Area.ExpandedAreas);
                 Assert.True(Materials.All(x => User.Instance.GetItemCount(x) == 0));
                 Assert.False(Farm.Farm.Instance.AreaManager.areaObject["1"].activeSelf);
-                bush.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                tree.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 Assert.False(UIManager.Instance.IsOpened<AreaExtendUI>());
-                Assert.True(Melvator.UI.FloatingUI.FloatingUI.Instance.menu.IsTarget(bush.ObjectId));
+                Assert.True(Melvator.UI.FloatingUI.FloatingUI.Instance.menu.IsTarget(tree.ObjectId));
             }
         }
 
-        // The player touches the bush; the expansion opens a moment before the next touch.
-        private static AreaExtendUI Touch(Obstacle bush)
+        // The player touches the tree; the expansion opens a moment before the next touch.
+        private static AreaExtendUI Touch(Obstacle tree)
         {
-            bush.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            tree.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
             Assert.True(UIManager.Instance.IsOpened<AreaExtendUI>());
             EngineLoop.RunFrames(1);
             return UIManager.Instance.Get<AreaExtendUI>();
