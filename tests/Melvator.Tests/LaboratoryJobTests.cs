@@ -3,6 +3,7 @@ using UnityEngine;
 using Melvator.Farm;
 using Melvator.Model;
 using Melvator.UI;
+using Melvator.UI.FloatingUI;
 using Melvator.UI.Large;
 using Melvator.UI.Medium;
 using Melvator.UI.Middle;
@@ -31,16 +32,35 @@ namespace Melvator.Tests
                 Assert.False(UIManager.Instance.IsOpened<LaboratoryUI>());
                 UIManager.Instance.CloseAll();
 
-                // level 5 and the repair (job 11) are a long way
-                User.Instance.Info.Level = 5;
-                lab.Model.Activate();
+                // at level 5 its repair asks for three small jewels and a storage material, bought for cash from its button
+                User.Instance.Info.Level = 5; // the level that quests and harvests would bring
+                lab.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                var repair = UIManager.Instance.Get<RepairUI>();
+                Assert.True(repair.ContainerJewel.activeSelf);
+                Assert.False(repair.ContainerGameMoney.activeSelf);
+                var materials = repair.Materials.GetComponentsInChildren<MaterialSlot>();
+                Assert.Equal(new[] { "20601010", "20800010" }, materials.Select(x => x.icon.spriteName));
+                Assert.Equal("[FD0000FF]0[59382BFF]/3", materials[0].labelCount.text);
+                int cash = User.Instance.Info.Cash;
+                Press(repair.transform.Find("BtnRepair").gameObject);
+                Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
+                Assert.True(EngineLoop.RunUntil(() => lab.Model.ProducingAt > 0, 1000));
+                Assert.Equal(cash - 3 * 3 - 5, User.Instance.Info.Cash);
+                Assert.Equal(0, User.Instance.GetItemCount("20601010"));
+                EngineLoop.RunFrames(10);
+                // the five minutes are finished at once for cash; the farm puts up the repaired laboratory
+                lab.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                Press(FloatingUI.Instance.progress.btnComplete.gameObject);
+                Assert.True(EngineLoop.RunUntil(() => lab.Model.Level == 1, 1000));
+                EngineLoop.RunFrames(10);
+                lab = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<BasicObj>().Single(x => x.DataId == Define.LaboratoryId);
 
                 lab.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 Assert.True(UIManager.Instance.IsOpened<LaboratoryUI>());
                 EngineLoop.RunFrames(10);
                 var mill = UIManager.Instance.Get<LaboratoryFacilitySlot>();
                 Assert.Equal(L.Facility(Define.FeedFactoryId), mill.LabelName.text);
-                mill.OnUpgradeClicked();
+                Press(mill.BtnUpgrade.gameObject);
                 Assert.True(UIManager.Instance.IsOpened<LaboratoryUpgradeUI>());
                 EngineLoop.RunFrames(10);
                 var slots = UIManager.Instance.Get<LaboratoryUpgradeUI>().GetComponentsInChildren<LaboratoryUpgradeSlot>();
@@ -49,20 +69,20 @@ namespace Melvator.Tests
                 Assert.False(slots[1].BtnUpgrade.gameObject.activeSelf);
 
                 // without the jewel the confirmation offers to buy it; the player declines
-                slots[0].OnUpgradeClicked();
+                Press(slots[0].BtnUpgrade.gameObject);
                 Assert.False(UIManager.Instance.IsOpened<LaboratoryUpgradeUI>());
                 var confirm = UIManager.Instance.Get<LaboratoryUpgradeConfirmUI>();
                 Assert.Equal("[FF0000FF]1[-]", confirm.PriceGrid.GetComponentInChildren<UILabel>().text);
-                confirm.OnUpgradeClicked();
+                Press(confirm.transform.Find("BtnUpgrade").gameObject);
                 var buy = UIManager.Instance.Get<BuyResourceUI>();
                 Assert.Equal("x1", buy.grid.GetComponentInChildren<UILabel>().text);
-                buy.OnClose();
+                Press(buy.transform.Find("BtnClose").gameObject);
                 FacilityModel model = User.Instance.Facility[User.Instance.GetFacilityObjectId(Define.FeedFactoryId)];
                 Assert.Equal(0, model.UpgradeInfo.IncreaseExpRewardLevel);
                 Assert.True(UIManager.Instance.IsOpened<LaboratoryUpgradeConfirmUI>());
 
                 User.Instance.EarnItem(Jewel, 1, true); // a jewel from the jewel factory (job 5)
-                confirm.OnUpgradeClicked();
+                Press(confirm.transform.Find("BtnUpgrade").gameObject);
                 EngineLoop.RunFrames(10);
                 Assert.Equal(1, model.UpgradeInfo.IncreaseExpRewardLevel);
                 Assert.Equal(0, User.Instance.GetItemCount(Jewel));
@@ -70,6 +90,11 @@ namespace Melvator.Tests
                 Assert.True(UIManager.Instance.IsOpened<LaboratoryUI>());
                 Assert.Equal("2", mill.LabelLevel.text);
             }
+        }
+
+        private static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }
