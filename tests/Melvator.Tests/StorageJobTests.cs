@@ -36,19 +36,21 @@ namespace Melvator.Tests
                 var slot = storage.Grid.GetComponentsInChildren<RoadSideItemSlot>().First(x => x.Icon.spriteName == Wheat);
                 Assert.Equal(wheat.ToString(), slot.Label.text);
 
-                // the item's sell tooltip (the storage screen has no caller of it: see the report)
+                // the item's button opens its sell tooltip: one at its default price
+                Press(slot.gameObject);
                 FloatingTooltip tooltip = FloatingUI.Instance.tooltip;
-                tooltip.ShowShop(slot.gameObject, Wheat);
+                Assert.True(tooltip.ContainerShop.gameObject.activeSelf);
                 Assert.Equal("x1", tooltip.ContainerShop.LabelAmountCount.text);
                 Assert.Equal("2", tooltip.ContainerShop.LabelPriceCount.text);
-                tooltip.ContainerShop.OnBtnSell();
+                tooltip.ContainerShop.OnBtnSell(); // its sell button (the floating UI's view is not this job's)
                 EngineLoop.RunFrames(10);
                 Assert.Equal(money + 2, User.Instance.GetCurrency(Money));
                 Assert.Equal(wheat - 1, User.Instance.GetItemCount(Wheat));
                 Assert.Equal(L.Format("Warehouse." + Define.MelvatorHouseId, total - 1, 50), storage.LabelCount.text);
                 Assert.Equal((wheat - 1).ToString(), slot.Label.text);
                 Assert.False(barn.IsFloating);
-                storage.OnClose();
+                Press(storage.transform.Find("BtnClose").gameObject);
+                Assert.False(UIManager.Instance.IsOpened<StorageUI>());
             }
         }
 
@@ -81,26 +83,27 @@ namespace Melvator.Tests
                 Assert.Equal(wheat, User.Instance.GetItemCount(Wheat));
                 Assert.Single(field.Model.Producing);
 
-                // its button opens the barn's expansion, refused without the materials
-                UIManager.Instance.Get<AlertStorageExpandUI>().OnClickBtn();
+                // its button opens the barn's expansion; without the materials it can't be pressed
+                Press(UIManager.Instance.Get<AlertStorageExpandUI>().transform.Find("BtnExtend").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<AlertStorageExpandUI>());
                 var storage = UIManager.Instance.Get<StorageUI>();
                 Assert.True(storage.ContainerExtend.activeSelf);
                 Assert.Equal("50", storage.LabelCapacityBefore.text);
                 Assert.Equal("75", storage.LabelCapacityAfter.text);
-                storage.OnExtend();
-                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 100));
-                Assert.Equal(1, User.Instance.Warehouse[Define.MelvatorHouseId].Level);
-                var message = UIManager.Instance.Get<CommonUI>();
-                Assert.Equal(L.Get("ResultType.NotEnoughItem", true), message.labelTitle.text);
-                message.Close();
-                Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<CommonUI>(), 100));
+                Assert.False(storage.BtnExtend.isEnabled);
+                EngineLoop.RunFrames(1); // a moment before the player's next touch
 
-                // one of each material (from obstacles and Melvators: a long way)
-                User.Instance.EarnItem("20800010", 1, true);
-                User.Instance.EarnItem("20800020", 1, true);
-                User.Instance.EarnItem("20800030", 1, true);
-                storage.OnExtend();
+                // each material is bought for cash from its slot; then the barn is expanded and they are spent
+                var slots = storage.Materials.GetComponentsInChildren<MaterialSlot>();
+                Assert.Equal(new[] { "20800010", "20800020", "20800030" }, slots.Select(x => x.icon.spriteName));
+                foreach (var slot in slots)
+                {
+                    Press(slot.icon.gameObject);
+                    Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
+                    Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<BuyResourceUI>(), 1000));
+                }
+                Assert.True(storage.BtnExtend.isEnabled);
+                Press(storage.BtnExtend.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.Warehouse[Define.MelvatorHouseId].Level == 2, 100));
                 Assert.Equal(0, User.Instance.GetItemCount("20800010"));
                 Assert.Equal("75", storage.LabelCapacityBefore.text);
@@ -117,6 +120,11 @@ namespace Melvator.Tests
             EngineLoop.RunFrames(15);
             target.gameObject.SendMessage("OnPress", false, SendMessageOptions.RequireReceiver);
             target.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+        }
+
+        private static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -286,6 +286,20 @@ namespace Melvator.UI.Large
         }
 
         /// <summary>
+        /// An item of the list: its tooltip offers to sell it.
+        /// </summary>
+        public void OnClickItem(GameObject go)
+        {
+            RoadSideItemSlot slot = go.GetComponent<RoadSideItemSlot>();
+            if (slot == null || slot.Index < 0 || slot.Index >= storage.Count)
+            {
+                return;
+            }
+
+            FloatingUI.FloatingUI.Instance.tooltip.ShowShop(go, storage[slot.Index].DataId);
+        }
+
+        /// <summary>
         /// Buy button of a missing material: buys the missing count with cash.
         /// </summary>
         public void OnBuyResource(GameObject go)
