@@ -15,7 +15,9 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using Newtonsoft.Json;
 using Melvator;
 using Melvator.Attribute;
+using Melvator.Data;
 using Melvator.GameAction;
+using Melvator.Model;
 using Melvator.Network;
 using Melvator.Response;
 using Melvator.Struct;
@@ -217,6 +219,51 @@ namespace GameServer
                     var firstPolling = (ResponseFirstPolling)response;
                     firstPolling.ServerTime = Timer.GetTimestamp();
                     break;
+                case RequestType.Market_Refresh:
+                    var market = (ResponseMarketList)response;
+                    market.MarketList = MarketOffers().Select(x => new MarketModel { Data = new DataInfo { ObjectType = ObjectType.Item, DataId = x.Id, Count = x.NpcMin }, Price = x.GameMoneyDefault * x.NpcMin }).ToList();
+                    market.MarketRefreshedTime = Timer.GetTimestamp();
+                    break;
+                case RequestType.Market_BuySlot:
+                    // the client reads the new slot (ResponseMarket): one of the market's goods, drawn
+                    var marketSlot = (ResponseMarket)NetworkBehaviour.CreateResponse(typeof(ResponseMarket), ResultType.OK);
+                    var offers = MarketOffers();
+                    var offer = offers[new Random().Next(offers.Count)];
+                    marketSlot.MarketSlot = new MarketModel { Data = new DataInfo { ObjectType = ObjectType.Item, DataId = offer.Id, Count = offer.NpcMin }, Price = offer.GameMoneyDefault * offer.NpcMin, IsPaid = true };
+                    return marketSlot;
+                case RequestType.UserShop_List:
+                    // a friend's shop has the free slots of the data; the stand-in keeps no goods of anyone
+                    if (!string.IsNullOrEmpty(JsonConvert.DeserializeObject<string>(request.Paramaters["VisitingUserId"])))
+                    {
+                        ((ResponseUserShopList)response).UserShopSlotCount = ConstData.Instance.RoadsideShop.Values.Count(x => x.Cash <= 0 && x.FriendsCount <= 0 && x.KakaoInvite <= 0);
+                    }
+                    break;
+                case RequestType.UserShop_Sell:
+                    // the slot with the goods put on sale
+                    var sell = (ResponseUserShopList)response;
+                    sell.UpdateShopSlot = new UserShopModel
+                    {
+                        SlotIndex = JsonConvert.DeserializeObject<int>(request.Paramaters["Index"]),
+                        ItemID = JsonConvert.DeserializeObject<string>(request.Paramaters["ItemID"]),
+                        Quantity = JsonConvert.DeserializeObject<int>(request.Paramaters["Quantity"]),
+                        Price = JsonConvert.DeserializeObject<int>(request.Paramaters["Price"]),
+                        EntryAt = Timer.GetTimestamp(),
+                    };
+                    if (JsonConvert.DeserializeObject<bool>(request.Paramaters["IsAdvertise"]))
+                    {
+                        sell.UserLastAdvertiseAt = Timer.GetTimestamp();
+                    }
+                    break;
+                case RequestType.Advertisement_Refresh:
+                    // no other shops to advertise; the instant refresh costs its price
+                    var ads = (ResponseRefreshAdvertisement)response;
+                    ads.advertisements = new List<AdvertiseInfo>();
+                    ads.servertime = Timer.GetTimestamp();
+                    if (JsonConvert.DeserializeObject<bool>(request.Paramaters["IsInstantRefresh"]))
+                    {
+                        ads.SpendCash = SettingData.GetSettingValueAsInteger("PamphletRefreshCost", 2);
+                    }
+                    break;
                 case RequestType.Polling:
                     var polling = (ResponsePolling)response;
                     polling.ServerTime = Timer.GetTimestamp();
@@ -239,6 +286,12 @@ namespace GameServer
                     break;
             }
             return response;
+        }
+
+        // What the NPC market sells: the tools and the expansion materials, so many of each as an NPC offers (NpcMin).
+        private static List<ItemData> MarketOffers()
+        {
+            return ConstData.Instance.Item.FindAll(x => (x.Type == ItemType.Logging || x.Type == ItemType.LandExpansionMaterial || x.Type == ItemType.StorageExpansionMaterial) && x.GameMoneyDefault > 0 && x.NpcMin > 0);
         }
     }
 }

@@ -1,15 +1,10 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Melvator.Farm;
-using Melvator.Model;
-using Melvator.Struct;
-using Melvator.Types;
 using Melvator.UI;
 using Melvator.UI.Large;
 using Melvator.UI.Slot;
 using Melvator.UI.small;
-using Melvator.Util;
 using Xunit;
 
 namespace Melvator.Tests
@@ -20,7 +15,7 @@ namespace Melvator.Tests
         private const string Axe = "20700010";
 
         [Fact]
-        public void AxesAreBoughtAtTheMarket()
+        public void AxeIsBoughtAtTheMarketAndASlotIsAddedForCash()
         {
             using (var server = new GameServerProcess())
             {
@@ -28,38 +23,50 @@ namespace Melvator.Tests
                 Tutorial.Tutorial.Instance.ClearAll();
                 var market = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<BasicObj>().Single(x => x.DataId == Define.MarketId);
                 market.Model.Activate(); // repaired (job 11)
-                // the server's offers (its stand-in makes none)
-                User.Instance.Market = new List<MarketModel>
-                {
-                    new MarketModel { Data = new DataInfo { ObjectType = ObjectType.Item, DataId = Axe, Count = 2 }, Price = 40 },
-                    new MarketModel { Data = new DataInfo { ObjectType = ObjectType.Item, DataId = Axe, Count = 5 }, Price = 5000 },
-                };
-                User.Instance.MarketRefreshedTime = Timer.GetTimestamp();
                 int money = User.Instance.GetCurrency(Money);
                 int axes = User.Instance.GetItemCount(Axe);
 
+                // the first opening asks the server for the offers: the tools and materials, once until the next refresh
                 market.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-                Assert.True(UIManager.Instance.IsOpened<MarketUI>());
-                EngineLoop.RunFrames(10);
-                var slots = UIManager.Instance.Get<MarketUI>().Grid.GetComponentsInChildren<MarketSlot>();
-                Assert.Equal("40", slots[0].LabelPrice.text);
-                Assert.Equal("2", slots[0].LabelAmount.text);
+                var ui = UIManager.Instance.Get<MarketUI>();
+                Assert.True(EngineLoop.RunUntil(() => User.Instance.MarketRefreshedTime > 0, 1000));
+                long refreshedAt = User.Instance.MarketRefreshedTime;
+                EngineLoop.RunFrames(120);
+                Assert.Equal(refreshedAt, User.Instance.MarketRefreshedTime);
+                var slots = ui.Grid.GetComponentsInChildren<MarketSlot>();
+                Assert.Equal(User.Instance.Market.Count + 1, slots.Length);
+                Assert.Equal(Axe, User.Instance.Market[0].Data.DataId);
+                Assert.Equal("1", slots[0].LabelAmount.text);
+                Assert.Equal("7", slots[0].LabelPrice.text);
 
-                slots[0].OnSelectSlot();
+                Press(slots[0].gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.Market[0].IsPurchased, 1000));
-                Assert.Equal(money - 40, User.Instance.GetCurrency(Money));
-                Assert.Equal(axes + 2, User.Instance.GetItemCount(Axe));
+                Assert.Equal(money - 7, User.Instance.GetCurrency(Money));
+                Assert.Equal(axes + 1, User.Instance.GetItemCount(Axe));
                 Assert.True(slots[0].Sold.activeSelf);
                 Assert.False(slots[0].LabelPrice.gameObject.activeSelf);
 
+                // the last slot adds one for 5 cash (a second touch confirms the cash)
+                int count = User.Instance.Market.Count;
+                Assert.Equal("5", slots.Last().LabelCash.text);
+                Press(slots.Last().gameObject);
+                Press(slots.Last().gameObject);
+                Assert.True(EngineLoop.RunUntil(() => User.Instance.Market.Count == count + 1, 1000));
+                Assert.True(User.Instance.Market.Last().IsPaid);
+                Assert.Equal(count + 2, ui.Grid.GetComponentsInChildren<MarketSlot>().Length);
+
                 // too dear: the market offers the missing game money for cash
-                slots[1].OnSelectSlot();
+                User.Instance.Info.GameMoney = 5; // the money has been spent
+                Press(ui.Grid.GetComponentsInChildren<MarketSlot>()[1].gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<BuyResourceUI>(), 1000));
-                var buy = UIManager.Instance.Get<BuyResourceUI>();
-                Assert.Equal("x" + (5000 - (money - 40)), buy.grid.GetComponentInChildren<UILabel>().text);
+                Assert.Equal("x" + (User.Instance.Market[1].Price - 5), UIManager.Instance.Get<BuyResourceUI>().grid.GetComponentInChildren<UILabel>().text);
                 Assert.False(User.Instance.Market[1].IsPurchased);
-                Assert.Equal(axes + 2, User.Instance.GetItemCount(Axe));
             }
+        }
+
+        private static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }
