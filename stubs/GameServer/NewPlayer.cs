@@ -2,6 +2,7 @@
 // (UserInitData "0" and the facilities that FarmInitData places).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Melvator;
 using Melvator.Data;
 using Melvator.Model;
@@ -63,6 +64,9 @@ namespace GameServer
                     user.Facility[user.NewFacilityObjectId()] = model;
                 }
             }
+
+            // the roadside shop's slots had: its rows that cost neither cash nor friends (RoadSideShopUIMine offers the next row)
+            user.UserShopExpand = ConstData.Instance.RoadsideShop.Values.Count(x => x.Cash <= 0 && x.FriendsCount <= 0 && x.KakaoInvite <= 0);
 
             user.CreateQuest();
             return user;

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.Model;
+using Melvator.Struct;
 using Melvator.Types;
 using Melvator.UI;
 using Melvator.UI.Screen;
@@ -23,23 +24,28 @@ namespace Melvator.Tests
         {
             using (var server = new GameServerProcess())
             {
-                LoadFarmWithTheShop(server);
+                LoadFarm(server);
                 var ui = OpenShopAtLevel6();
                 var user = User.Instance;
                 Assert.True(user.UserShop[0].IsEmpty);
+                // the next slot (data row 2) is offered for 5 cash
+                Assert.Contains(ui.Grid.GetComponentsInChildren<UILabel>(), x => x.text == "5");
 
                 // an empty slot opens the goods to choose from; half of the wheat at the default price
                 var select = SelectVegetables(ui);
                 Assert.Contains(select.dataList, x => x.DataId == Wheat && x.Count == 10);
-                select.OnClickItem(ItemSlot(select, Wheat));
+                Press(ItemSlot(select, Wheat));
                 Assert.Equal("x5", select.LabelAmountCount.text);
                 Assert.Equal("x15", select.LabelPriceCount.text);
                 Assert.True(select.BtnEntry.isEnabled);
-                // sent: the screen closes (the server's answer would carry the filled slot; the stand-in's carries none)
-                select.OnEntry();
+                // sent: the screen closes and the slot shows the goods on sale
+                Press(select.BtnEntry.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<RoadSideShopSelectUI>(), 5000));
                 Assert.True(UIManager.Instance.IsOpened<RoadSideShopUI>());
-                Assert.False(ui.HasProgressingSlot());
+                Assert.True(EngineLoop.RunUntil(() => !ui.HasProgressingSlot(), 100));
+                Assert.Equal(Wheat, (string)user.UserShop[0].ItemID);
+                Assert.Equal(5, (int)user.UserShop[0].Quantity);
+                Assert.True(ui.userShopSlot[0].iconSprite.gameObject.activeSelf);
 
                 // a friend buys the goods: the polling tells the sale and the shop's indicator shows
                 var indicator = Farm.Farm.Instance.RoadsideShop.GetComponent<UIFacility>().Indicator;
@@ -47,11 +53,11 @@ namespace Melvator.Tests
                 Assert.True(indicator.Icon.activeSelf);
 
                 // the sold slot is collected
-                ui.userShopSlot[0].OnSelectSlot();
+                Press(ui.userShopSlot[0].gameObject);
                 Assert.True(EngineLoop.RunUntil(() => user.UserShop[0].IsEmpty, 5000));
                 Assert.False(indicator.Icon.activeSelf);
                 Assert.False(ui.HasProgressingSlot());
-                ui.Close();
+                Press(ui.transform.Find("BtnClose").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<RoadSideShopUI>());
             }
         }
@@ -61,7 +67,7 @@ namespace Melvator.Tests
         {
             using (var server = new GameServerProcess())
             {
-                LoadFarmWithTheShop(server);
+                LoadFarm(server);
                 Click(Farm.Farm.Instance.RoadsideShop);
                 EngineLoop.RunFrames(30);
                 Assert.False(UIManager.Instance.IsOpened<RoadSideShopUI>());
@@ -71,12 +77,12 @@ namespace Melvator.Tests
                 var user = User.Instance;
                 user.SpendItem(Corn, 5); // the player has planted all corn but one
                 var select = SelectVegetables(ui);
-                select.OnClickItem(ItemSlot(select, Corn));
+                Press(ItemSlot(select, Corn));
                 Assert.Equal("x1", select.LabelAmountCount.text);
 
                 // the last corn: asked twice, then sent; the server can't be reached and says so
                 Define.GameServerURL = "http://127.0.0.1:1";
-                select.OnEntry();
+                Press(select.BtnEntry.gameObject);
                 var warning = UIManager.Instance.Get<CommonUI>();
                 Assert.Equal(L.Format("LastUse.Text", L.Item(Corn)), warning.labelText.text);
                 warning.btnOK.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
@@ -90,12 +96,35 @@ namespace Melvator.Tests
             }
         }
 
-        private static void LoadFarmWithTheShop(GameServerProcess server)
+        [Fact]
+        public void FriendsShopIsOpenedOnTheirFarm()
+        {
+            using (var server = new GameServerProcess())
+            {
+                LoadFarm(server);
+                var user = User.Instance;
+                user.Info.Level = 6; // the level the shop unlocks at
+                PlayerInfoUI.Show(new UserPartInfo { UserId = "GUEST:friend", Name = "Friend", Level = 7 });
+                UIManager.Instance.Get<PlayerInfoUI>().OnVisit();
+                Assert.True(EngineLoop.RunUntil(() => user.IsVisiting && Farm.Farm.Instance.IsFarmLoaded && !Farm.Farm.Instance.IsMovingToOtherFarm, 5000));
+                EngineLoop.RunFrames(60);
+
+                // the friend's shop: its free slot, with nothing on sale (the stand-in keeps no one's goods) and nothing to put
+                Click(Farm.Farm.Instance.RoadsideShop);
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RoadSideShopUI>(), 100));
+                var ui = UIManager.Instance.Get<RoadSideShopUI>();
+                Assert.True(EngineLoop.RunUntil(() => ui.userShopSlot.Count == 1, 5000));
+                Assert.True(user.VisitingUserShop[0].IsEmpty);
+                Assert.True(ui.buyCountObject.activeSelf);
+                Press(ui.userShopSlot[0].gameObject);
+                Assert.False(UIManager.Instance.IsOpened<RoadSideShopSelectUI>());
+            }
+        }
+
+        private static void LoadFarm(GameServerProcess server)
         {
             TestFarm.Load(server);
             Tutorial.Tutorial.Instance.ClearAll();
-            // the shop's prefab gives its click the roadside shop's screen (the host's scene leaves its type None)
-            Farm.Farm.Instance.RoadsideShop.GetComponent<UIFacility>().prefabType = PrefabUIType.RoadsideShop;
         }
 
         /// <summary>
@@ -117,23 +146,25 @@ namespace Melvator.Tests
         /// </summary>
         private static RoadSideShopSelectUI SelectVegetables(RoadSideShopUI ui)
         {
-            ui.userShopSlot[0].OnSelectSlot();
+            Press(ui.userShopSlot[0].gameObject);
             Assert.True(UIManager.Instance.IsOpened<RoadSideShopSelectUI>());
             var select = UIManager.Instance.Get<RoadSideShopSelectUI>();
-            EngineLoop.RunFrames(2);
-            select.DefaultTab.name = "50003"; // the prefab names its tabs after their warehouses
-            select.OnTabClicked(select.DefaultTab);
+            EngineLoop.RunFrames(3);
+            Assert.Equal("50003", select.DefaultTab.name);
             return select;
         }
 
         /// <summary>
-        /// The list's item of the item (the stand-in's list makes no items: its template has no size).
+        /// The list's item that shows the item.
         /// </summary>
         private static GameObject ItemSlot(RoadSideShopSelectUI select, string itemId)
         {
-            var slot = new GameObject("RoadSideItemSlot").AddComponent<RoadSideItemSlot>();
-            slot.SetIndex(select.dataList.FindIndex(x => x.DataId == itemId));
-            return slot.gameObject;
+            return select.List.GetComponentsInChildren<RoadSideItemSlot>().Single(x => x.Icon.spriteName == itemId).gameObject;
+        }
+
+        private static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
 
         private static void Click(GameObject go)

@@ -57,26 +57,18 @@ namespace Melvator.Util
         }
 
         /// <summary>
-        /// The slots of the user's roadside shop: the free ones of RoadsideShopData and those the user has added
-        /// with cash and with friends.
+        /// The slots of the user's roadside shop: the rows of RoadsideShopData that the user has (UserShopExpand, which
+        /// counts the free rows that a player starts with: RoadSideShopUIMine offers row UserShopExpand + 1 next) and
+        /// those added with friends.
         /// </summary>
         public static int TotalUserShopSlot(UserSchema user)
         {
-            int count = 0;
-            foreach (RoadsideShopData data in ConstData.Instance.RoadsideShop.Values)
+            if (user == null)
             {
-                if (data.Cash <= 0 && data.FriendsCount <= 0)
-                {
-                    ++count;
-                }
+                return 0;
             }
 
-            if (user != null)
-            {
-                count += user.UserShopExpand + user.UserShopExpandByFollow;
-            }
-
-            return count;
+            return user.UserShopExpand + user.UserShopExpandByFollow;
         }
     }
 }
