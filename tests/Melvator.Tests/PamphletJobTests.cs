@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.Model;
 using Melvator.Struct;
 using Melvator.UI;
 using Melvator.UI.Screen;
+using Melvator.UI.Slot;
 using Melvator.UI.small;
 using Melvator.Util;
 using Xunit;
@@ -14,14 +16,22 @@ namespace Melvator.Tests
     public class PamphletJobTests
     {
         [Fact]
-        public void PamphletShowsTheAdsAndIsRefreshedAtOnce()
+        public void NewspaperBoxShowsTheAdsAndIsRefreshedAtOnce()
         {
             using (var server = new GameServerProcess())
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
                 var user = User.Instance;
-                // six shops' ads that a fetch a minute ago brought
+                var box = Farm.Farm.Instance.transform.Find("NewspaperBox").gameObject;
+
+                // it opens with the roadside shop, at level 6
+                Click(box);
+                Assert.False(UIManager.Instance.IsOpened<PamphletUI>());
+                Assert.Contains(L.Format("Tooltip.Open.RequireUserLevel", 6), StaticObjects.UIRoot.GetComponentsInChildren<FloatingMessage>().Select(x => x.text));
+                user.Info.Level = 6; // the level that quests and harvests would bring
+
+                // six shops' ads that a fetch a minute ago brought: shown two to a page without fetching
                 user.Advertisements = new List<AdvertiseInfo>();
                 for (int i = 0; i < 6; i++)
                 {
@@ -29,27 +39,31 @@ namespace Melvator.Tests
                 }
                 long fetchedAt = Timer.GetTimestamp() - 60;
                 user.AdvertisementUpdatedTime = fetchedAt;
-
-                // fresh enough: shown two to a page without fetching
-                var ui = UIManager.Instance.Open<PamphletUI>();
+                EngineLoop.RunFrames(30);
+                Click(box);
+                Assert.True(UIManager.Instance.IsOpened<PamphletUI>());
+                var ui = UIManager.Instance.Get<PamphletUI>();
                 EngineLoop.RunFrames(10);
                 Assert.Equal(4, ui.book.maxPage);
                 Assert.Equal(fetchedAt, user.AdvertisementUpdatedTime);
+                var shown = ui.book.GetComponentsInChildren<PamphletSlot>();
+                Assert.Equal(new[] { "Friend 0", "Friend 1" }, shown.Take(2).Select(x => x.LabelName.text));
 
-                // the refresh button asks first, then fetches at once
-                ui.OnRefreshClick();
+                // the refresh button asks first, then fetches at once for its price
+                int cash = user.Info.Cash;
+                Press(ui.transform.Find("BtnRefresh").gameObject);
                 var refresh = UIManager.Instance.Get<PamphletRefreshUI>();
-                Assert.True(UIManager.Instance.IsOpened<PamphletRefreshUI>());
                 Assert.Equal("2", refresh.cashLabel.text);
-                refresh.OnRefresh();
+                Press(refresh.transform.Find("BtnRefresh").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<PamphletRefreshUI>());
                 Assert.True(EngineLoop.RunUntil(() => user.AdvertisementUpdatedTime > fetchedAt, 5000));
+                Assert.Equal(cash - 2, user.Info.Cash);
                 // the server stand-in has no shops to advertise
                 Assert.Empty(user.Advertisements);
                 Assert.Equal(0, ui.book.maxPage);
                 Assert.True(EngineLoop.RunUntil(() => ui.CloseBtn.enabled, 10));
 
-                ui.Close();
+                Press(ui.CloseBtn.gameObject);
                 Assert.False(UIManager.Instance.IsOpened<PamphletUI>());
             }
         }
@@ -61,15 +75,30 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
+                User.Instance.Info.Level = 6; // the level that quests and harvests would bring
+                EngineLoop.RunFrames(10);
 
                 Define.GameServerURL = "http://127.0.0.1:1";
-                var ui = UIManager.Instance.Open<PamphletUI>();
+                Click(Farm.Farm.Instance.transform.Find("NewspaperBox").gameObject);
+                var ui = UIManager.Instance.Get<PamphletUI>();
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 5000));
                 Assert.Null(User.Instance.Advertisements);
                 Assert.True(EngineLoop.RunUntil(() => ui.CloseBtn.enabled, 10));
-                ui.Close();
+                Press(ui.CloseBtn.gameObject);
                 Assert.False(UIManager.Instance.IsOpened<PamphletUI>());
             }
+        }
+
+        // The player's touch on a farm object.
+        private static void Click(GameObject go)
+        {
+            go.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
+            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+        }
+
+        private static void Press(GameObject button)
+        {
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }
