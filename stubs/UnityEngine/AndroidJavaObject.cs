@@ -1,17 +1,19 @@
 // Stand-in for UnityEngine: AndroidJavaObject and AndroidJavaClass. There is no Android here:
-// calls do nothing and answer default values; a static object field (such as the current activity) is a blank
-// object whose calls do nothing in turn.
+// calls do nothing and answer default values; a static object field is a blank object whose calls do nothing in
+// turn, but for UnityPlayer's current activity, whose store bridge answers (see UnityPlayerActivity).
 using System;
 
 namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
+        internal string className;
+
         internal AndroidJavaObject()
         {
         }
 
-        public void Call(string methodName, params object[] args)
+        public virtual void Call(string methodName, params object[] args)
         {
         }
 
@@ -33,7 +35,8 @@ namespace UnityEngine
         {
             if (typeof(T) == typeof(AndroidJavaObject))
             {
-                return (T)(object)new AndroidJavaObject();
+                bool isActivity = this.className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity";
+                return (T)(object)(isActivity ? new UnityPlayerActivity() : new AndroidJavaObject());
             }
             return default(T);
         }
@@ -47,6 +50,7 @@ namespace UnityEngine
     {
         public AndroidJavaClass(string className)
         {
+            this.className = className;
         }
     }
 }

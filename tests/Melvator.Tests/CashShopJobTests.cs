@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.UI;
@@ -12,13 +13,12 @@ namespace Melvator.Tests
     public class CashShopJobTests
     {
         [Fact]
-        public void UnpaidPurchaseGivesNoCash()
+        public void UnpaidPurchaseUnlocksTheGameAndGivesNoCash()
         {
             using (var server = new GameServerProcess())
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                AddProductSlots();
                 int cash = User.Instance.Info.Cash;
 
                 // while the purchases are closed the shop doesn't open and says so
@@ -29,6 +29,7 @@ namespace Melvator.Tests
                     Assert.False(UIManager.Instance.IsOpened<CashShopUI>());
                     Assert.Equal(L.Get("BuyCashBlockedMsg", true), UIManager.Instance.Get<AlertUI>().LabelText.text);
                     UIManager.Instance.Get<AlertUI>().OnClose();
+                    Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AlertUI>(), 100));
                 }
                 finally
                 {
@@ -39,32 +40,27 @@ namespace Melvator.Tests
                 var shop = UIManager.Instance.Get<CashShopUI>();
                 Assert.NotNull(shop);
                 Assert.Equal(cash.ToString(), shop.labelCashCount.text);
-                var slot = shop.GetComponentInChildren<CashShopSlot>();
-                Assert.Equal("com.ixtelin.gqlton.cash_10", slot.productId);
-                Assert.Equal("10", slot.labelCount.text);
+                var slots = shop.GetComponentsInChildren<CashShopSlot>();
+                Assert.Equal(new[] { "com.ixtelin.gqlton.cash_10", "com.ixtelin.gqlton.cash_60" }, slots.Select(x => x.productId));
+                Assert.Equal("10", slots[0].labelCount.text);
+                Assert.Equal("+5", slots[1].labelBonus.text);
 
-                // the store never answers the purchase: nothing is paid, the shop waits and gives nothing
-                shop.OnSlotClick(slot.gameObject);
-                EngineLoop.RunFrames(100);
-                Assert.True(UIManager.Instance.indicator.activeSelf);
+                // the store answers that nothing was paid: the game stops waiting, says so and gives nothing
+                Press(slots[0].gameObject);
                 Assert.True(Farm.Farm.Instance.isPausedForPurchase);
-                Assert.False(UIManager.Instance.IsOpened<AlertUI>());
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertUI>(), 100));
+                Assert.Equal(L.Get("IAP.Cancelled"), UIManager.Instance.Get<AlertUI>().LabelText.text);
+                Assert.False(Farm.Farm.Instance.isPausedForPurchase);
+                Assert.False(UIManager.Instance.indicator.activeSelf);
                 Assert.True(UIManager.Instance.IsOpened<CashShopUI>());
                 Assert.Equal(cash, User.Instance.Info.Cash);
                 Assert.Equal(cash.ToString(), shop.labelCashCount.text);
             }
         }
 
-        // The shop's prefab holds a slot for each product (CashShopData).
-        private static void AddProductSlots()
+        private static void Press(GameObject button)
         {
-            var prefab = Assets.Load<GameObject>("UI/Prefab/UI/CashShopUI.prefab");
-            for (int i = 0; i < 2; i++)
-            {
-                var slot = new GameObject("Slot" + i);
-                slot.transform.SetParent(prefab.transform, false);
-                slot.AddComponent<CashShopSlot>();
-            }
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }
