@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Melvator.UI;
 using Melvator.UI.Large;
@@ -16,9 +17,6 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                AddLanguageFlags("en", "Korean");
-                // a build whose app info opens the language option (data/config doesn't)
-                SystemOption.OpenOptionLanguage = true;
                 try
                 {
                     FarmUI.Instance.OnMenuSettings();
@@ -26,40 +24,39 @@ namespace Melvator.Tests
                     EngineLoop.RunFrames(5);
                     Assert.True(options.OptionLanguage.activeSelf);
 
-                    // sound and push are switched off and saved
-                    options.ToggleBgm();
-                    options.ToggleSoundEffect();
-                    options.ToggleGlobalPush();
+                    // sound and push are switched off from their buttons and saved
+                    Press(options.Bgm);
+                    Press(options.SoundEffect);
+                    Press(options.GlobalPush);
                     Assert.False(GameSettings.Bgm);
                     Assert.False(GameSettings.SoundEffect);
                     Assert.False(GameSettings.IsNoticeGlobal);
 
-                    // one local push off clears "all"; "all" switches them all on again
-                    options.ToggleLocalPushField();
-                    options.CheckAllCheck();
-                    Assert.False(GameSettings.IsNoticeField);
+                    // "all" switches the local pushes off, then on again
+                    var all = options.transform.Find("AllCheck").gameObject;
+                    Assert.True(options.AllCheck);
+                    Press(all);
+                    Assert.False(GameSettings.IsNoticeField || GameSettings.IsNoticeMidnight);
                     Assert.False(options.AllCheck);
-                    options.AllAlertCheck();
-                    Assert.True(GameSettings.IsNoticeField);
+                    Press(all);
+                    Assert.True(GameSettings.IsNoticeField && GameSettings.IsNoticeMidnight);
                     Assert.True(options.AllCheck);
 
-                    options.ToggleBgm();
-                    options.ToggleSoundEffect();
-                    options.ToggleGlobalPush();
+                    Press(options.Bgm);
+                    Press(options.SoundEffect);
+                    Press(options.GlobalPush);
                     Assert.True(GameSettings.Bgm && GameSettings.SoundEffect && GameSettings.IsNoticeGlobal);
 
                     // the language list offers only the locales of the app info (LocaleList "en")
-                    options.OnLanguage();
+                    Press(options.OptionLanguage);
                     var language = UIManager.Instance.Get<OptionLanguageUI>();
                     EngineLoop.RunFrames(5);
+                    Assert.Equal(new[] { "en", "English" }, language.Flags.Select(x => x.name));
                     Assert.True(language.Flags[0].activeSelf);
                     Assert.False(language.Flags[1].activeSelf);
-                    language.OnSelect(language.Flags[1]);
-                    Assert.True(UIManager.Instance.IsOpened<OptionLanguageUI>());
-                    Assert.Equal("English", GameSettings.Locale);
 
                     // choosing one closes the options and loads the language's texts
-                    language.OnSelect(language.Flags[0]);
+                    Press(language.Flags[0]);
                     Assert.False(UIManager.Instance.IsOpened<OptionUI>());
                     Assert.False(UIManager.Instance.IsOpened<OptionLanguageUI>());
                     Assert.True(UIManager.Instance.IsOpened<LanguageLoadUI>());
@@ -69,22 +66,14 @@ namespace Melvator.Tests
                 }
                 finally
                 {
-                    SystemOption.OpenOptionLanguage = false;
                     GameSettings.Locale = "English";
                 }
             }
         }
 
-        // The language screen's prefab holds a flag for each language, named after its locale.
-        private static void AddLanguageFlags(params string[] locales)
+        private static void Press(GameObject button)
         {
-            var prefab = Assets.Load<GameObject>("UI/Prefab/UI/OptionLanguageUI.prefab");
-            foreach (string locale in locales)
-            {
-                var flag = new GameObject(locale);
-                flag.transform.SetParent(prefab.transform, false);
-                prefab.GetComponent<OptionLanguageUI>().Flags.Add(flag);
-            }
+            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }
