@@ -232,10 +232,12 @@ namespace GameServer
                     marketSlot.MarketSlot = new MarketModel { Data = new DataInfo { ObjectType = ObjectType.Item, DataId = offer.Id, Count = offer.NpcMin }, Price = offer.GameMoneyDefault * offer.NpcMin, IsPaid = true };
                     return marketSlot;
                 case RequestType.UserShop_List:
-                    // a friend's shop has the free slots of the data; the stand-in keeps no goods of anyone
+                    // a friend's shop has the free slots of the data; the stand-in keeps no goods of anyone, so no buyers
+                    var shopList = (ResponseUserShopList)response;
+                    shopList.buyingUserInfo = new Dictionary<string, UserPartInfo>();
                     if (!string.IsNullOrEmpty(JsonConvert.DeserializeObject<string>(request.Paramaters["VisitingUserId"])))
                     {
-                        ((ResponseUserShopList)response).UserShopSlotCount = ConstData.Instance.RoadsideShop.Values.Count(x => x.Cash <= 0 && x.FriendsCount <= 0 && x.KakaoInvite <= 0);
+                        shopList.UserShopSlotCount = ConstData.Instance.RoadsideShop.Values.Count(x => x.Cash <= 0 && x.FriendsCount <= 0 && x.KakaoInvite <= 0);
                     }
                     break;
                 case RequestType.UserShop_Sell:
