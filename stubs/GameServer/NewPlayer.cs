@@ -66,6 +66,9 @@ namespace GameServer
                 }
             }
 
+            // the roadside shop's slots had: its rows that cost neither cash nor friends (RoadSideShopUIMine offers the next row)
+            user.UserShopExpand = ConstData.Instance.RoadsideShop.Values.Count(x => x.Cash <= 0 && x.FriendsCount <= 0 && x.KakaoInvite <= 0);
+
             user.CreateQuest();
 
             // its first login: the first day of its new-player weekly rewards and of the first monthly group, which the
