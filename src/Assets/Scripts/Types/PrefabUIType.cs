@@ -6,7 +6,7 @@ namespace Melvator.Types
     public enum PrefabUIType
     {
         None,
-        RoadsideShop,
+        RoadsideShop = None, // a handler's default: CreateIndicator gives it the roadside shop's indicator
         Pamphlet,
         BoardQuest,
         NpcQuest,

@@ -258,7 +258,7 @@ namespace Melvator.Farm
 			}
 
 			string ResourceName = string.Empty;
-			if (prefabType == PrefabUIType.RoadsideShop || prefabType == PrefabUIType.AdvDock) {
+			if (prefabType == PrefabUIType.None || prefabType == PrefabUIType.AdvDock) {
 				ResourceName = "RoadsideShopIndicator";
 			}
 
