@@ -6,7 +6,8 @@
 //     "fields": { "tabs": ["Tabs/A", "Tabs/B"] },  serialized fields of its components: the objects at these paths
 //                                                  under it ("." itself), as GameObject, Transform or the field's component
 //     "events": { "onClick": "OnClose" },          an NGUI event list of its components calls the method of the nearest
-//                                                  script on it or above it (a method taking a GameObject is given it)
+//                                                  script on it or above it (a method taking a GameObject is given it,
+//                                                  or the object at the path in "OnTab(../Page)", relative to it)
 //     "children": { "Name": { ... } } }
 // The result is a placeholder prefab as Resources makes one: what the view doesn't name is filled in as before.
 using System;
@@ -129,6 +130,13 @@ namespace UnityEngine
             foreach (JProperty binding in (events ?? new JObject()).Properties())
             {
                 string methodName = (string)binding.Value;
+                GameObject parameter = go;
+                int open = methodName.IndexOf('(');
+                if (open > 0 && methodName.EndsWith(")"))
+                {
+                    parameter = Find(go, methodName.Substring(open + 1, methodName.Length - open - 2), file);
+                    methodName = methodName.Substring(0, open);
+                }
                 MonoBehaviour target = null;
                 MethodInfo method = null;
                 for (Transform t = go.transform; t != null && method == null; t = t.parent)
@@ -148,7 +156,7 @@ namespace UnityEngine
                 {
                     throw new InvalidDataException(file + ": no event " + binding.Name + " or method " + methodName + " for " + go.name);
                 }
-                EventDelegate call = new EventDelegate(target, methodName, method.GetParameters().Length == 1 ? go : null);
+                EventDelegate call = new EventDelegate(target, methodName, method.GetParameters().Length == 1 ? parameter : null);
                 foreach (KeyValuePair<Component, FieldInfo> list in lists)
                 {
                     ((List<EventDelegate>)list.Value.GetValue(list.Key)).Add(call);

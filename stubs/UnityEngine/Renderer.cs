@@ -7,11 +7,16 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
 
-        // The first material; reading it gives the renderer a copy of its own, as in Unity.
+        // The first material; reading it gives the renderer a copy of its own, as in Unity. A placeholder's renderer
+        // holds a blank one, as the art it stands in for would have.
         public Material material
         {
             get
             {
+                if (m_Materials.Length == 0 && gameObject.isPlaceholder)
+                {
+                    m_Materials = new[] { new Material() };
+                }
                 if (m_Materials.Length == 0)
                 {
                     return null;
