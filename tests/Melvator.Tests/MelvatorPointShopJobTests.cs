@@ -3,7 +3,6 @@ using Melvator.Farm;
 using Melvator.UI;
 using Melvator.UI.Large;
 using Melvator.UI.Screen;
-using Melvator.UI.Slot;
 using Melvator.UI.small;
 using Xunit;
 
@@ -18,7 +17,6 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                AddPointSlots();
                 int cash = User.Instance.Info.Cash;
 
                 // below level 15 the points are locked
@@ -28,7 +26,7 @@ namespace Melvator.Tests
                 Assert.False(shop.Slot[0].Open.activeSelf);
                 Assert.True(shop.Slot[0].LabelUnlockLevel.gameObject.activeSelf);
                 Assert.Equal(L.Format("Need.Level", 15), shop.Slot[0].LabelUnlockLevel.text);
-                shop.OnClose();
+                MelvatorJobTests.Press(shop.transform.Find("BtnClose").gameObject);
 
                 User.Instance.Info.Level = 15; // a long way
                 FarmUI.Instance.userState.OnMelvatorPoint();
@@ -38,7 +36,7 @@ namespace Melvator.Tests
                 Assert.Equal("10", shop.Slot[0].LabelCash.text);
 
                 // a point for 10 cash
-                shop.Slot[0].OnBuy();
+                MelvatorJobTests.Press(shop.Slot[0].Open.transform.Find("BtnBuy").gameObject);
                 var buy = UIManager.Instance.Get<BuyResourceUI>();
                 Assert.Equal("10", buy.cashLabel.text);
                 buy.OnBuyMaterial();
@@ -49,24 +47,12 @@ namespace Melvator.Tests
                 EngineLoop.RunFrames(10);
 
                 // the 80-cash point with 40 cash: the cash shop opens instead
-                shop.Slot[3].OnBuy();
+                MelvatorJobTests.Press(shop.Slot[3].Open.transform.Find("BtnBuy").gameObject);
                 UIManager.Instance.Get<BuyResourceUI>().OnBuyMaterial();
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CashShopUI>(), 1000));
                 Assert.False(UIManager.Instance.IsOpened<MelvatorPointShopUI>());
                 Assert.Equal(cash - 10, User.Instance.Info.Cash);
                 Assert.Equal(0, User.Instance.GetCurrency("10700030"));
-            }
-        }
-
-        // The shop's prefab holds a slot for each of the four points.
-        private static void AddPointSlots()
-        {
-            var prefab = Assets.Load<GameObject>("UI/Prefab/UI/MelvatorPointShopUI.prefab");
-            for (int i = 0; i < 4; i++)
-            {
-                var slot = new GameObject("Slot" + i);
-                slot.transform.SetParent(prefab.transform, false);
-                prefab.GetComponent<MelvatorPointShopUI>().Slot.Add(slot.AddComponent<MelvatorPointShopSlot>());
             }
         }
     }
