@@ -2,6 +2,7 @@
 // at a prefab's path under Assets/Resources (X.prefab), a view of what the game's scripts read of that prefab, in JSON:
 //   { "components": ["UIToggle", ...],            the object's components (the root carries the script of its name)
 //     "active": false,                             whether it starts active (default true)
+//     "enabled": false,                            whether its components start enabled (a tween played when called)
 //     "values": { "group": 1 },                    plain serialized fields of its components
 //     "fields": { "tabs": ["Tabs/A", "Tabs/B"] },  serialized fields of its components: the objects at these paths
 //                                                  under it ("." itself), as GameObject, Transform or the field's component
@@ -52,6 +53,16 @@ namespace UnityEngine
                 if (node.Value.Value<bool?>("active") == false)
                 {
                     node.Key.m_ActiveSelf = false;
+                }
+                if (node.Value.Value<bool?>("enabled") == false)
+                {
+                    foreach (Component component in node.Key.ComponentList)
+                    {
+                        if (component is Behaviour)
+                        {
+                            ((Behaviour)component).m_Enabled = false;
+                        }
+                    }
                 }
             }
             return prefab;

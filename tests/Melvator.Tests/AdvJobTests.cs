@@ -17,6 +17,7 @@ namespace Melvator.Tests
     {
         private const string Money = "10100000";
         private const string Wheat = "20100010";
+        private const string Adventurer = "30007";
 
         [Fact]
         public void BrokenDockIsRepairedAndFinishedAtOnceForCash()
@@ -83,7 +84,13 @@ namespace Melvator.Tests
                 User.Instance.AdvDockRepairStartTime = Timer.GetTimestamp() - 28800; // the dock's repair started eight hours ago
                 var manager = Farm.Farm.Instance.AdvManager;
                 GameEvent.GameEvent.OnFarmRender(null, null); // the farm draws the dock again with the state set above
-                GiveOrderSlots();
+
+                // an adventurer Melvator bought on the farm (800 money); its home repaired, it fed and rested (a long way)
+                var rider = MelvatorJobTests.Buy(Adventurer);
+                MelvatorJobTests.Home().Model.Activate();
+                var melvator = User.Instance.Qltons[rider.ObjectId];
+                melvator.EarnEnergy(30, 100);
+                melvator.FinishAt = Timer.GetTimestamp();
 
                 // the farm sees the repair time over and finishes it
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.AdvDockRepiarIsComplete, 1000));
@@ -108,15 +115,15 @@ namespace Melvator.Tests
 
                 // the friends are asked for help with the second order
                 Assert.False(ui.Orders[1].Help.activeSelf);
-                ui.Orders[1].OnClickItem();
-                ui.OnHelp();
+                Press(ui.Orders[1].gameObject);
+                Press(ui.BtnHelp.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => quest.IsHelpedSlot(1), 1000));
                 Assert.True(ui.Orders[1].Help.activeSelf);
 
                 // the wheat is the player's last: it is loaded once the player confirms
                 int money = User.Instance.GetCurrency(Money);
-                ui.Orders[0].OnClickItem();
-                ui.OnPartlyComplete();
+                Press(ui.Orders[0].gameObject);
+                Press(ui.BtnOk.gameObject);
                 var lastUse = UIManager.Instance.Get<CommonUI>();
                 Assert.NotNull(lastUse);
                 lastUse.btnOK.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
@@ -127,8 +134,8 @@ namespace Melvator.Tests
 
                 // the player has none of the second order's goods: they are bought for cash on the way
                 int cash = User.Instance.Info.Cash;
-                ui.Orders[1].OnClickItem();
-                ui.OnPartlyComplete();
+                Press(ui.Orders[1].gameObject);
+                Press(ui.BtnOk.gameObject);
                 var buy = UIManager.Instance.Get<BuyResourceUI>();
                 Assert.NotNull(buy);
                 buy.OnBuyMaterial();
@@ -136,26 +143,38 @@ namespace Melvator.Tests
                 Assert.Equal(cash - 3, User.Instance.Info.Cash); // its InstantCash
                 Assert.True(ui.SendBtn.GetComponent<Collider>().enabled);
 
+                // the adventurer Melvator is chosen to ride along
+                Press(ui.SelectMelvator);
+                var select = UIManager.Instance.Get<MelvatorSelectUI>();
+                var slot = MelvatorJobTests.Slot<MelvatorSelectSlot>(select.List, 0);
+                Assert.Equal(melvator.Name, slot.LabelName.text);
+                Press(slot.ContainerAction.transform.Find("BtnSelect").gameObject);
+                Assert.False(UIManager.Instance.IsOpened<MelvatorSelectUI>());
+                Assert.True(ui.ContainerMelvatorSelected.activeSelf);
+                Assert.Equal("-20", ui.LabelMelvatorEnergy.text);
+
                 // the airship leaves loaded: the trip's rewards, and the next airship comes after the waiting time
                 money = User.Instance.GetCurrency(Money);
                 int points = User.Instance.GetCurrency(quest.RewardMelvatorPointId);
                 int special = User.Instance.GetItemCount(quest.RewardSpecial.DataId);
-                ui.OnComplete();
+                Press(ui.SendBtn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.AdvQuest != quest, 1000));
-                Assert.Equal(money + quest.RewardGameMoney, User.Instance.GetCurrency(Money));
+                Assert.True(User.Instance.GetCurrency(Money) >= money + quest.RewardGameMoney); // and the Melvator's reward
                 Assert.Equal(points + quest.RewardMelvatorPoint, User.Instance.GetCurrency(quest.RewardMelvatorPointId));
                 Assert.Equal(special + 1, User.Instance.GetItemCount(quest.RewardSpecial.DataId));
                 Assert.False(User.Instance.AdvQuest.IsInProgress());
                 Assert.Equal(quest.RewardMelvatorPoint, User.Instance.AdvQuest.RewardQPComplete);
+                Assert.Equal(10, (int)melvator.Energy); // the ride took 20
+                Assert.Equal(10, (int)melvator.Exp);
 
-                // when the screen's closing tween ends, the rewards are shown
-                ui.OnCloseAuto();
-                Assert.False(UIManager.Instance.IsOpened<AdvMainUI>());
+                // when the screen's closing tween ends, the rewards are shown, then what the Melvator brought back
+                Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AdvMainUI>(), 200));
                 var reward = UIManager.Instance.Get<AdvRewardUI>();
                 Assert.NotNull(reward);
                 Assert.Equal("x " + quest.RewardGameMoney, reward.LabelGameMoney.text);
-                reward.OnClose();
+                Press(reward.transform.Find("BtnClose").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<AdvRewardUI>());
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<MelvatorWorkResultUI>(), 100));
                 Assert.True(EngineLoop.RunUntil(() => !manager.AdvAirship.gameObject.activeSelf, 1000));
             }
         }
@@ -172,7 +191,6 @@ namespace Melvator.Tests
                 User.Instance.AdvQuest = AdvQuestHelper.Create(User.Instance.Context, null, Timer.GetTimestamp() + 3600); // the next airship comes in an hour
                 var manager = Farm.Farm.Instance.AdvManager;
                 GameEvent.GameEvent.OnFarmRender(null, null); // the farm draws the dock again with the state set above
-                GiveOrderSlots();
                 Assert.True(EngineLoop.RunUntil(() => StaticObjects.Instance.AdvRemainTime > 0, 200));
                 var quest = User.Instance.AdvQuest;
 
@@ -180,16 +198,16 @@ namespace Melvator.Tests
                 Touch(manager.AdvDock);
                 var wait = UIManager.Instance.Get<AdvWaitUI>();
                 Assert.NotNull(wait);
-                wait.OnDash();
-                UIManager.Instance.Get<AdvDashUI>().OnDash();
+                Press(wait.BtnDash);
+                Press(UIManager.Instance.Get<AdvDashUI>().transform.Find("BtnDash").gameObject);
                 Assert.True(UIManager.Instance.IsOpened<CashShopUI>());
                 Assert.False(quest.IsInProgress());
                 UIManager.Instance.Close(UIManager.Instance.Get<CashShopUI>());
 
                 User.Instance.Info.FreeCash += 100; // cash bought in the shop
                 int cash = User.Instance.Info.Cash;
-                wait.OnDash();
-                UIManager.Instance.Get<AdvDashUI>().OnDash();
+                Press(wait.BtnDash);
+                Press(UIManager.Instance.Get<AdvDashUI>().transform.Find("BtnDash").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => quest.IsInProgress(), 1000));
                 Assert.Equal(cash - 60, User.Instance.Info.Cash);
                 Assert.False(UIManager.Instance.IsOpened<AdvWaitUI>());
@@ -202,13 +220,12 @@ namespace Melvator.Tests
                 var ui = UIManager.Instance.Get<AdvMainUI>();
                 Assert.NotNull(ui);
                 EngineLoop.RunFrames(2);
-                ui.OnComplete();
+                Press(ui.SendBtn.gameObject);
                 UIManager.Instance.Get<CommonUI>().btnOK.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.AdvQuest != quest, 1000));
                 quest = User.Instance.AdvQuest;
                 Assert.True(quest.StartedAt > Timer.GetTimestamp() + 3600);
-                ui.OnCloseAuto(); // the screen's closing tween ends
-                Assert.False(UIManager.Instance.IsOpened<AdvMainUI>());
+                Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AdvMainUI>(), 200)); // the screen's closing tween ends
                 Assert.False(UIManager.Instance.IsOpened<AdvRewardUI>());
 
                 // once its time at the dock and the waiting after it are over, the farm asks for a new one, which comes at once
@@ -228,19 +245,6 @@ namespace Melvator.Tests
             }
         }
 
-        // The adventure screen's prefab holds its three order slots.
-        private static void GiveOrderSlots()
-        {
-            var prefab = Assets.Load<GameObject>("UI/Prefab/UI/AdvMainUI.prefab");
-            var screen = prefab.GetComponent<AdvMainUI>();
-            for (int i = 0; i < 3; i++)
-            {
-                var slot = new GameObject("Order" + i);
-                slot.transform.SetParent(prefab.transform, false);
-                screen.Orders.Add(slot.AddComponent<AdvSlot>());
-            }
-        }
-
         // A tap on a farm object: NGUI sends the press, then the click; an animated object opens its screen when its
         // touch animation has played.
         private static void Touch(GameObject target)
@@ -248,6 +252,11 @@ namespace Melvator.Tests
             target.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
             target.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
             EngineLoop.RunFrames(20);
+        }
+
+        private static void Press(GameObject button)
+        {
+            MelvatorJobTests.Press(button);
         }
     }
 }
