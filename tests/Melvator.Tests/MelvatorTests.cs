@@ -1,4 +1,5 @@
 using Melvator.GameAction.ShopMelvator;
+using Melvator.Helper;
 using Melvator.Model;
 using Melvator.Response;
 using Melvator.Struct;
@@ -60,6 +61,28 @@ namespace Melvator.Tests
             Assert.Equal(10, (int)melvator.Energy);
             Assert.Equal(10, (int)melvator.Exp);
             Assert.True(melvator.FinishAt > Timer.GetTimestamp());
+        }
+
+        [Fact]
+        public void ItemNeedMelvatorLooksForWhatAnOpenOrderAsks()
+        {
+            var context = TestGame.NewPlayer();
+            var user = context.User;
+            var bought = (ResponseObjectId)new ShopMelvatorBuyAction(context, "30002", "en").Execute();
+            string objectId = bought.objectId;
+            user.Qltons[objectId].EarnEnergy(30, 100);
+
+            // with no order open it has nothing to look for, and nothing is spent
+            Assert.Equal(ResultType.Invalid, new ShopMelvatorRewardAction(context, objectId).Execute().Result);
+            Assert.Equal(30, (int)user.Qltons[objectId].Energy);
+
+            // an airship at the dock: its first work brings one of the airship's goods
+            user.AdvQuest = AdvQuestHelper.Create(context, null, Timer.GetTimestamp());
+            var response = (ResponseMelvatorReward)new ShopMelvatorRewardAction(context, objectId).Execute();
+
+            Assert.Equal(ResultType.OK, response.Result);
+            Assert.Contains(response.Reward.DataId, user.AdvQuest.Orders.ConvertAll(x => x.DataId));
+            Assert.Equal(10, (int)user.Qltons[objectId].Energy);
         }
 
         [Fact]
