@@ -2,12 +2,14 @@
 // at a prefab's path under Assets/Resources (X.prefab), a view of what the game's scripts read of that prefab, in JSON:
 //   { "components": ["UIToggle", ...],            the object's components (the root carries the script of its name)
 //     "active": false,                             whether it starts active (default true)
+//     "enabled": false,                            whether its components start enabled (a tween played when called)
 //     "values": { "group": 1 },                    plain serialized fields of its components
 //     "fields": { "tabs": ["Tabs/A", "Tabs/B"] },  serialized fields of its components: the objects at these paths
 //                                                  under it ("." itself), as GameObject, Transform or the field's component
 //     "events": { "onClick": "OnClose" },          an NGUI event list of its components calls the method of the nearest
 //                                                  script on it or above it (a method taking a GameObject is given it,
-//                                                  one taking a component the nearest such component on it or above it)
+//                                                  one taking a component the nearest such component on it or above it;
+//                                                  "OnTab(../Page)" hands the object at that path, relative to it, instead)
 //     "children": { "Name": { ... } } }
 // The result is a placeholder prefab as Resources makes one: what the view doesn't name is filled in as before.
 using System;
@@ -52,6 +54,16 @@ namespace UnityEngine
                 if (node.Value.Value<bool?>("active") == false)
                 {
                     node.Key.m_ActiveSelf = false;
+                }
+                if (node.Value.Value<bool?>("enabled") == false)
+                {
+                    foreach (Component component in node.Key.ComponentList)
+                    {
+                        if (component is Behaviour)
+                        {
+                            ((Behaviour)component).m_Enabled = false;
+                        }
+                    }
                 }
             }
             return prefab;
@@ -130,6 +142,13 @@ namespace UnityEngine
             foreach (JProperty binding in (events ?? new JObject()).Properties())
             {
                 string methodName = (string)binding.Value;
+                GameObject parameter = go;
+                int open = methodName.IndexOf('(');
+                if (open > 0 && methodName.EndsWith(")"))
+                {
+                    parameter = Find(go, methodName.Substring(open + 1, methodName.Length - open - 2), file);
+                    methodName = methodName.Substring(0, open);
+                }
                 MonoBehaviour target = null;
                 MethodInfo method = null;
                 for (Transform t = go.transform; t != null && method == null; t = t.parent)
@@ -149,7 +168,7 @@ namespace UnityEngine
                 {
                     throw new InvalidDataException(file + ": no event " + binding.Name + " or method " + methodName + " for " + go.name);
                 }
-                EventDelegate call = new EventDelegate(target, methodName, method.GetParameters().Length == 1 ? Parameter(go, method.GetParameters()[0].ParameterType) : null);
+                EventDelegate call = new EventDelegate(target, methodName, method.GetParameters().Length == 1 ? Parameter(parameter, method.GetParameters()[0].ParameterType) : null);
                 foreach (KeyValuePair<Component, FieldInfo> list in lists)
                 {
                     ((List<EventDelegate>)list.Value.GetValue(list.Key)).Add(call);
