@@ -1,8 +1,11 @@
 // Stand-in for the game server: a plain HTTP server on 127.0.0.1 that lets the client run.
 // It serves data/config/* and data/Data/* by their paths, and answers the packets of the client's
 // NetworkBehaviour (POST /Request): Login, RequestGuestAccessKey, FirstSync, DataCheckInfo, the pollings,
-// Reconnect, follow/unfollow and the sticker list (none yet) get what the client needs; every other request gets Result OK and an empty response of the type that
-// the action's [ActionInfo] names. It keeps nothing but the sessions it hands out; the game rules stay in the client.
+// Reconnect, follow/unfollow and the sticker list (none yet) get what the client needs; where the client reads the fields of
+// another answer (market, roadside shop, ads, recommendations, letters, gacha, harvest, rankings, New Year, NPC quests),
+// they are made from the request and the master data; every other request gets Result OK and an empty response of the
+// type that the action's [ActionInfo] names. It keeps nothing but the sessions it hands out (with the client's version);
+// the game rules stay in the client.
 using System;
 using System.Collections.Generic;
 using System.IO;
