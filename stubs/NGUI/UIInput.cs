@@ -1,6 +1,6 @@
 // Stand-in for NGUI: UIInput, a text field. There is no keyboard here: the value is set by code, cut to
-// characterLimit, and shown by its label (the default text when the value is empty); Submit (the return key)
-// runs the onSubmit delegates.
+// characterLimit, and shown by its label (the default text when the value is empty); a changed value (typed or set)
+// runs the onChange delegates, Submit (the return key) the onSubmit delegates.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -8,12 +8,13 @@ using UnityEngine;
 
 public class UIInput : MonoBehaviour
 {
-    // The input whose onSubmit delegates are running.
+    // The input whose onSubmit or onChange delegates are running.
     public static UIInput current;
 
     public UILabel label;
     public int characterLimit = 0;
     public List<EventDelegate> onSubmit = new List<EventDelegate>();
+    public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [SerializeField] protected string mValue = "";
     [NonSerialized] protected string mDefaultText = "";
@@ -49,6 +50,7 @@ public class UIInput : MonoBehaviour
             {
                 mValue = value;
                 UpdateLabel();
+                ExecuteOnChange();
             }
         }
     }
@@ -66,6 +68,20 @@ public class UIInput : MonoBehaviour
             {
                 current = null;
             }
+        }
+    }
+
+    private void ExecuteOnChange()
+    {
+        UIInput previous = current;
+        current = this;
+        try
+        {
+            EventDelegate.Execute(onChange);
+        }
+        finally
+        {
+            current = previous;
         }
     }
 

@@ -18,7 +18,7 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                FarmUI.Instance.OnMenuSettings();
+                TestFarm.Press(TestFarm.MenuButton("BtnSettings"));
                 var options = UIManager.Instance.Get<OptionUI>();
                 EngineLoop.RunFrames(5);
                 Assert.True(options.BtnFacebookUnconnected.gameObject.activeSelf);

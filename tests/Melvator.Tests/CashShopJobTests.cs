@@ -25,10 +25,10 @@ namespace Melvator.Tests
                 SystemOption.IsPurchaseClosed = true;
                 try
                 {
-                    FarmUI.Instance.userState.OnBuyCash();
+                    TestFarm.Press(FarmUI.Instance.userState.CashAddBtn);
                     Assert.False(UIManager.Instance.IsOpened<CashShopUI>());
                     Assert.Equal(L.Get("BuyCashBlockedMsg", true), UIManager.Instance.Get<AlertUI>().LabelText.text);
-                    UIManager.Instance.Get<AlertUI>().OnClose();
+                    TestFarm.Press(UIManager.Instance.Get<AlertUI>().transform.Find("Btn").gameObject);
                     Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AlertUI>(), 100));
                 }
                 finally
@@ -36,7 +36,7 @@ namespace Melvator.Tests
                     SystemOption.IsPurchaseClosed = false;
                 }
 
-                FarmUI.Instance.userState.OnBuyCash();
+                TestFarm.Press(FarmUI.Instance.userState.CashAddBtn);
                 var shop = UIManager.Instance.Get<CashShopUI>();
                 Assert.NotNull(shop);
                 Assert.Equal(cash.ToString(), shop.labelCashCount.text);
@@ -46,7 +46,7 @@ namespace Melvator.Tests
                 Assert.Equal("+5", slots[1].labelBonus.text);
 
                 // the store answers that nothing was paid: the game stops waiting, says so and gives nothing
-                Press(slots[0].gameObject);
+                TestFarm.Press(slots[0].gameObject);
                 Assert.True(Farm.Farm.Instance.isPausedForPurchase);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertUI>(), 100));
                 Assert.Equal(L.Get("IAP.Cancelled"), UIManager.Instance.Get<AlertUI>().LabelText.text);
@@ -56,11 +56,6 @@ namespace Melvator.Tests
                 Assert.Equal(cash, User.Instance.Info.Cash);
                 Assert.Equal(cash.ToString(), shop.labelCashCount.text);
             }
-        }
-
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

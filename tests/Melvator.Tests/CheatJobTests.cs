@@ -41,20 +41,20 @@ namespace Melvator.Tests
                     Assert.True(subMenu.Find("BtnCheatDeco").gameObject.activeSelf);
                     int money = User.Instance.GetCurrency(Money);
 
-                    FarmUI.Instance.OnMenuCheat();
+                    TestFarm.Press(TestFarm.MenuButton("BtnCheat"));
                     Assert.True(UIManager.Instance.IsOpened<CheatUI>());
                     var ui = UIManager.Instance.Get<CheatUI>();
-                    ui.OnGameMoney10000();
+                    TestFarm.Press(ui.transform.Find("BtnGameMoney10000").gameObject);
                     Assert.Equal(money + 10000, User.Instance.GetCurrency(Money));
 
                     // the full level is the server's: the farm is loaded again from it
-                    ui.OnFullLevel();
+                    TestFarm.Press(ui.transform.Find("BtnFullLevel").gameObject);
                     Assert.True(EngineLoop.RunUntil(() => Farm.Farm.Instance.IsReconnecting, 1000));
                     Assert.True(EngineLoop.RunUntil(() => !Farm.Farm.Instance.IsReconnecting && Farm.Farm.Instance.IsFarmLoaded, 5000));
                     Assert.False(UIManager.Instance.IsOpened<CheatUI>());
 
                     // a decoration picked and earned: it goes to the storage, whose new count shows on the edit button
-                    FarmUI.Instance.OnMenuCheatDeco();
+                    TestFarm.Press(TestFarm.MenuButton("BtnCheatDeco"));
                     Assert.True(UIManager.Instance.IsOpened<CheatDecoUI>());
                     var decoUI = UIManager.Instance.Get<CheatDecoUI>();
                     EngineLoop.RunFrames(1);
@@ -66,7 +66,7 @@ namespace Melvator.Tests
                     Assert.Equal("1", FarmUI.Instance.bottom.labelNewDeco.text);
 
                     // no decoration picked: the standard message, nothing given
-                    FarmUI.Instance.OnMenuCheatDeco();
+                    TestFarm.Press(TestFarm.MenuButton("BtnCheatDeco"));
                     TestFarm.Press(UIManager.Instance.Get<CheatDecoUI>().transform.Find("BtnEarn").gameObject);
                     Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 1000));
                     Assert.False(UIManager.Instance.IsOpened<CheatDecoUI>());

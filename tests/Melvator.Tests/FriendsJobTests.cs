@@ -137,7 +137,7 @@ namespace Melvator.Tests
             User.Instance.Followers.Add(Fan.UserId);
             User.Instance.UserInfo[Fan.UserId] = Fan;
 
-            FarmUI.Instance.OnMenuFriends();
+            TestFarm.Press(TestFarm.MenuButton("BtnFriends"));
             Assert.True(UIManager.Instance.IsOpened<FriendsUI>());
             EngineLoop.RunFrames(5);
             return UIManager.Instance.Get<FriendsUI>();

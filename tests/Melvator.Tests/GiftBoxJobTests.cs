@@ -137,7 +137,7 @@ namespace Melvator.Tests
             {
                 { 7, new GiftInfo { GiftType = GiftType.SendByUser, Name = "Sender", Uid = Sender.UserId, UserInfo = Sender, Message = "hi", CreatedAt = Timer.GetTimestamp() - 60, GiftData = new GiftDataInfo { ObjectType = ObjectType.Item, DataId = Axe, Count = 2 } } },
             };
-            FarmUI.Instance.OnMenuGift();
+            TestFarm.Press(TestFarm.MenuButton("BtnGift"));
             Assert.True(UIManager.Instance.IsOpened<GiftBoxUI>());
             EngineLoop.RunFrames(5);
             var ui = UIManager.Instance.Get<GiftBoxUI>();

@@ -35,30 +35,30 @@ namespace Melvator.Tests
                 var info = UIManager.Instance.Get<HarvestInfoUI>();
                 EngineLoop.RunFrames(2);
                 Assert.Equal(L.Format("Event.Rank", "12"), info.LabelRankWorld.text);
-                TestFarm.Click(info.Tabs.Single(x => x.name == "Ranking"));
+                TestFarm.Press(info.Tabs.Single(x => x.name == "Ranking"));
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.CurrentHarvest.RankWorld == 0, 1000));
                 Assert.Equal(L.Get("Harvest.Result.NoScore"), info.LabelRankWorld.text);
                 Assert.True(info.LabelTabs.Single(x => x.name == "LabelRanking").activeSelf);
                 Assert.False(info.LabelTabs.Single(x => x.name == "LabelInformation").activeSelf);
 
                 // the reward tab lists the EP rewards of the festival's data
-                TestFarm.Click(info.Tabs.Single(x => x.name == "Reward"));
+                TestFarm.Press(info.Tabs.Single(x => x.name == "Reward"));
                 EngineLoop.RunFrames(2);
                 Assert.Equal(2, info.RewardUI.TableContent.GetComponentsInChildren<HarvestEPRewardSlot>().Length);
 
                 // four wheat are handed in: 10 points each (HarvestSettingData), which reach the 30-point reward
-                TestFarm.Click(info.BtnSubmit);
+                TestFarm.Press(info.BtnSubmit);
                 var submit = UIManager.Instance.Get<HarvestSubmitUI>();
                 Assert.NotNull(submit);
                 Assert.False(UIManager.Instance.IsOpened<HarvestInfoUI>());
                 EngineLoop.RunFrames(2);
                 Assert.False(submit.BtnSubmit.activeSelf);
-                TestFarm.Click(submit.ItemSlot.Single(x => x.LabelName.text == L.Item(Wheat)).gameObject);
+                TestFarm.Press(submit.ItemSlot.Single(x => x.LabelName.text == L.Item(Wheat)).gameObject);
                 var select = UIManager.Instance.Get<HarvestSubmitSelectUI>();
                 select.CurrentCount = 4; // the plus button held
-                TestFarm.Click(select.transform.Find("BtnOK").gameObject);
+                TestFarm.Press(select.transform.Find("BtnOK").gameObject);
                 Assert.Equal("40", submit.LabelEPTotal.text);
-                TestFarm.Click(submit.BtnSubmit);
+                TestFarm.Press(submit.BtnSubmit);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<HarvestSubmitResultUI>(), 1000));
                 Assert.Equal(6, User.Instance.GetItemCount(Wheat));
                 var result = UIManager.Instance.Get<HarvestSubmitResultUI>();
@@ -66,18 +66,18 @@ namespace Melvator.Tests
                 Assert.Equal("40", result.LabelEP.text);
                 Assert.Equal(40, User.Instance.CurrentHarvest.EP);
                 Assert.Single(result.GridReward.GetComponentsInChildren<HarvestSubmitItemSlot>());
-                TestFarm.Click(result.BtnOk);
+                TestFarm.Press(result.BtnOk);
                 Assert.False(UIManager.Instance.IsOpened<HarvestSubmitResultUI>());
 
                 // the festival ends while the submit screen is open: nothing is handed in
                 submit = UIManager.Instance.Open<HarvestSubmitUI>();
                 EngineLoop.RunFrames(2);
-                TestFarm.Click(submit.ItemSlot.Single(x => x.LabelName.text == L.Item(Wheat)).gameObject);
+                TestFarm.Press(submit.ItemSlot.Single(x => x.LabelName.text == L.Item(Wheat)).gameObject);
                 select = UIManager.Instance.Get<HarvestSubmitSelectUI>();
                 select.CurrentCount = 2;
-                TestFarm.Click(select.transform.Find("BtnOK").gameObject);
+                TestFarm.Press(select.transform.Find("BtnOK").gameObject);
                 User.Instance.HarvestInfo.State = EventState.Result;
-                TestFarm.Click(submit.BtnSubmit);
+                TestFarm.Press(submit.BtnSubmit);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertUI>(), 100));
                 Assert.False(UIManager.Instance.IsOpened<HarvestSubmitUI>());
                 Assert.Equal(6, User.Instance.GetItemCount(Wheat));
@@ -89,11 +89,11 @@ namespace Melvator.Tests
                 var final = UIManager.Instance.Get<HarvestResultUI>();
                 EngineLoop.RunFrames(2);
                 Assert.Equal(L.Get("Event.Rank.NotYet"), final.LabelRankWorld.text);
-                TestFarm.Click(final.transform.Find("Tabs/Ranking").gameObject);
+                TestFarm.Press(final.transform.Find("Tabs/Ranking").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => final.LabelRankWorld.text == L.Get("Harvest.Result.NoScore"), 1000));
                 Assert.False(final.LabelLoadError.gameObject.activeSelf);
                 Assert.True(final.LabelNoGroup.gameObject.activeSelf);
-                TestFarm.Click(final.transform.Find("RankTabs/TabWorld").gameObject);
+                TestFarm.Press(final.transform.Find("RankTabs/TabWorld").gameObject);
             }
         }
 
@@ -116,15 +116,15 @@ namespace Melvator.Tests
                 Assert.Equal(L.Format("Event.Rank", "12"), info.LabelRank.text);
                 // the first event has no last result to show
                 Assert.False(info.Tabs.Single(x => x.name == "LastResult").activeSelf);
-                TestFarm.Click(info.Tabs.Single(x => x.name == "Ranking"));
+                TestFarm.Press(info.Tabs.Single(x => x.name == "Ranking"));
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.CurrentCowork.Rank == 0, 1000));
                 Assert.Equal(L.Get("Harvest.Result.NoScore"), info.LabelRank.text);
 
                 // the reward tab: the personal EP rewards, then the rewards of all players' EP
-                TestFarm.Click(info.Tabs.Single(x => x.name == "Reward"));
+                TestFarm.Press(info.Tabs.Single(x => x.name == "Reward"));
                 EngineLoop.RunFrames(2);
                 Assert.Single(info.RewardUI.TablePersonal.GetComponentsInChildren<HarvestEPRewardSlot>());
-                TestFarm.Click(info.RewardUI.transform.Find("TabGlobal").gameObject);
+                TestFarm.Press(info.RewardUI.transform.Find("TabGlobal").gameObject);
                 Assert.True(info.RewardUI.ContainerGlobal.activeSelf);
             }
         }

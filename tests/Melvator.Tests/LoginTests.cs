@@ -51,7 +51,7 @@ namespace Melvator.Tests
             Assert.False(popup.BtnNO.gameObject.activeSelf);
 
             // its button closes it and asks again, which fails again
-            TestFarm.Click(popup.BtnOK.gameObject);
+            TestFarm.Press(popup.BtnOK.gameObject);
             Assert.True(EngineLoop.RunUntil(() => !popup.gameObject.activeSelf, 100));
             Assert.True(EngineLoop.RunUntil(() => popup.gameObject.activeSelf, 1000));
             Assert.Equal(L.Get("ResultType.NetworkDisabled", true), popup.LabelTitle.text);

@@ -19,15 +19,15 @@ namespace Melvator.Tests
                 Tutorial.Tutorial.Instance.ClearAll();
                 try
                 {
-                    FarmUI.Instance.OnMenuSettings();
+                    TestFarm.Press(TestFarm.MenuButton("BtnSettings"));
                     var options = UIManager.Instance.Get<OptionUI>();
                     EngineLoop.RunFrames(5);
                     Assert.True(options.OptionLanguage.activeSelf);
 
                     // sound and push are switched off from their buttons and saved
-                    Press(options.Bgm);
-                    Press(options.SoundEffect);
-                    Press(options.GlobalPush);
+                    TestFarm.Press(options.Bgm);
+                    TestFarm.Press(options.SoundEffect);
+                    TestFarm.Press(options.GlobalPush);
                     Assert.False(GameSettings.Bgm);
                     Assert.False(GameSettings.SoundEffect);
                     Assert.False(GameSettings.IsNoticeGlobal);
@@ -35,20 +35,20 @@ namespace Melvator.Tests
                     // "all" switches the local pushes off, then on again
                     var all = options.transform.Find("AllCheck").gameObject;
                     Assert.True(options.AllCheck);
-                    Press(all);
+                    TestFarm.Press(all);
                     Assert.False(GameSettings.IsNoticeField || GameSettings.IsNoticeMidnight);
                     Assert.False(options.AllCheck);
-                    Press(all);
+                    TestFarm.Press(all);
                     Assert.True(GameSettings.IsNoticeField && GameSettings.IsNoticeMidnight);
                     Assert.True(options.AllCheck);
 
-                    Press(options.Bgm);
-                    Press(options.SoundEffect);
-                    Press(options.GlobalPush);
+                    TestFarm.Press(options.Bgm);
+                    TestFarm.Press(options.SoundEffect);
+                    TestFarm.Press(options.GlobalPush);
                     Assert.True(GameSettings.Bgm && GameSettings.SoundEffect && GameSettings.IsNoticeGlobal);
 
                     // the language list offers only the locales of the app info (LocaleList "en")
-                    Press(options.OptionLanguage);
+                    TestFarm.Press(options.OptionLanguage);
                     var language = UIManager.Instance.Get<OptionLanguageUI>();
                     EngineLoop.RunFrames(5);
                     Assert.Equal(new[] { "en", "English" }, language.Flags.Select(x => x.name));
@@ -56,7 +56,7 @@ namespace Melvator.Tests
                     Assert.False(language.Flags[1].activeSelf);
 
                     // choosing one closes the options and loads the language's texts
-                    Press(language.Flags[0]);
+                    TestFarm.Press(language.Flags[0]);
                     Assert.False(UIManager.Instance.IsOpened<OptionUI>());
                     Assert.False(UIManager.Instance.IsOpened<OptionLanguageUI>());
                     Assert.True(UIManager.Instance.IsOpened<LanguageLoadUI>());
@@ -69,11 +69,6 @@ namespace Melvator.Tests
                     GameSettings.Locale = "English";
                 }
             }
-        }
-
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

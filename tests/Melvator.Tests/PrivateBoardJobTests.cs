@@ -17,7 +17,7 @@ namespace Melvator.Tests
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
 
-                FarmUI.Instance.OnMenuBoard();
+                TestFarm.Press(TestFarm.MenuButton("BtnBoard"));
                 Assert.True(UIManager.Instance.IsOpened<BoardUI>());
                 var board = UIManager.Instance.Get<BoardUI>();
                 // fetched: nothing written yet

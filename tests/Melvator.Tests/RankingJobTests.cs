@@ -30,11 +30,11 @@ namespace Melvator.Tests
                 // the roadside shop's ranking opens at level 6: it stays shut
                 var locked = slots[(int)Types.SeveralRankType.UserShopSell];
                 Assert.True(locked.LabelRequire.gameObject.activeSelf);
-                TestFarm.Click(locked.gameObject);
+                TestFarm.Press(locked.gameObject);
                 Assert.False(UIManager.Instance.IsOpened<SeveralRankDetailUI>());
 
                 // the order-board ranking is fetched: nobody is ranked yet, the player's own row shows
-                TestFarm.Click(slots[(int)Types.SeveralRankType.BoardQuest].gameObject);
+                TestFarm.Press(slots[(int)Types.SeveralRankType.BoardQuest].gameObject);
                 Assert.True(UIManager.Instance.IsOpened<SeveralRankDetailUI>());
                 Assert.False(UIManager.Instance.IsOpened<SeveralRankUI>());
                 var detail = UIManager.Instance.Get<SeveralRankDetailUI>();
@@ -42,7 +42,7 @@ namespace Melvator.Tests
                 Assert.True(detail.LabelNoList.activeSelf);
                 Assert.False(detail.LabelError.activeSelf);
 
-                TestFarm.Click(detail.BtnBack);
+                TestFarm.Press(detail.BtnBack);
                 Assert.True(UIManager.Instance.IsOpened<SeveralRankUI>());
                 Assert.False(UIManager.Instance.IsOpened<SeveralRankDetailUI>());
             }

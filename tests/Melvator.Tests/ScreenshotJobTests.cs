@@ -17,12 +17,12 @@ namespace Melvator.Tests
                 TestFarm.Load(server);
 
                 // the tutorial keeps the menu shut
-                FarmUI.Instance.OnToggleScreenShot();
+                TestFarm.Press(TestFarm.MenuButton("BtnScreenShot"));
                 Assert.False(UIManager.Instance.IsOpened<ScreenshotUI>());
 
                 Tutorial.Tutorial.Instance.ClearAll();
                 int pictures = Directory.GetFiles(Application.persistentDataPath, "*.jpg").Length;
-                FarmUI.Instance.OnToggleScreenShot();
+                TestFarm.Press(TestFarm.MenuButton("BtnScreenShot"));
                 UIManager.Instance.Get<ScreenshotUI>().OnCurrent();
                 Assert.False(UIManager.Instance.IsOpened<ScreenshotUI>());
                 Assert.True(ScreenshotManager.Instance.IsDoing);

@@ -39,7 +39,7 @@ namespace Melvator.Tests
 
                 // ten characters are missing: refused, nothing is sent or taken
                 var reward = ui.transform.Find("BtnReward").gameObject;
-                TestFarm.Click(reward);
+                TestFarm.Press(reward);
                 Assert.True(UIManager.Instance.IsOpened<AlertUI>());
                 Assert.Equal(L.Get("Event.NewYear.Reward.Failed", true), UIManager.Instance.Get<AlertUI>().LabelText.text);
                 EngineLoop.RunFrames(10);
@@ -49,7 +49,7 @@ namespace Melvator.Tests
                 // all twelve: the server draws the reward (EventNewYearWeight) and tells the characters left
                 UIManager.Instance.Close(UIManager.Instance.Get<AlertUI>());
                 User.Instance.EventNewYear = Enumerable.Range(0, 12).ToDictionary(x => x, x => 1);
-                TestFarm.Click(reward);
+                TestFarm.Press(reward);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RewardReceiveUI>(), 1000));
                 Assert.Contains(UIManager.Instance.Get<RewardReceiveUI>().ItemIcon[0].spriteName, new[] { "10100000", "10400000" });
                 Assert.Empty(User.Instance.EventNewYear);
@@ -102,7 +102,7 @@ namespace Melvator.Tests
                 // once the screen has come up, its button opens the cash shop
                 Assert.False(ui.BtnOpenShop.isEnabled);
                 Assert.True(EngineLoop.RunUntil(() => ui.BtnOpenShop.isEnabled, 200));
-                TestFarm.Click(ui.BtnOpenShop.gameObject);
+                TestFarm.Press(ui.BtnOpenShop.gameObject);
                 Assert.False(UIManager.Instance.IsOpened<SpecialBonusUI>());
                 Assert.True(UIManager.Instance.IsOpened<CashShopUI>());
             }

@@ -42,12 +42,11 @@ namespace Melvator.Tests
         }
 
         /// <summary>
-        /// A touch on a button, a tab or a slot of a screen, as NGUI sends it.
+        /// The button of the farm's menu (BtnSettings, BtnFriends, BtnBoard, BtnGift, BtnScreenShot, BtnCheat...).
         /// </summary>
-        public static void Click(GameObject go)
+        public static GameObject MenuButton(string name)
         {
-            Assert.True(go.activeInHierarchy, go.name + " is not shown");
-            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            return FarmUI.Instance.menu.transform.Find("SubMenu/" + name).gameObject;
         }
 
         /// <summary>
@@ -74,12 +73,12 @@ namespace Melvator.Tests
         }
 
         /// <summary>
-        /// A button or a tab pressed as NGUI presses it.
+        /// A button, a tab or a slot that the player sees, pressed as NGUI presses it (its OnClick).
         /// </summary>
         public static void Press(GameObject button)
         {
+            Assert.True(button.activeInHierarchy, button.name + " is not shown");
             button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-            EngineLoop.RunFrames(1);
         }
 
         /// <summary>

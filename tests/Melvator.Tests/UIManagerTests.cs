@@ -19,18 +19,18 @@ namespace Melvator.Tests
                 var manager = UIManager.Instance;
                 Assert.Equal(0, manager.GetOpenUICount());
 
-                // the menu's settings open the options; its coupon button opens the coupon screen over them
-                FarmUI.Instance.OnMenuSettings();
+                // the menu's settings open the options; its language button opens the language screen over them
+                TestFarm.Press(TestFarm.MenuButton("BtnSettings"));
                 var options = manager.Get<OptionUI>();
                 Assert.True(manager.IsOpened<OptionUI>());
-                options.OnCoupon();
-                Assert.True(manager.IsOpened<OptionCouponUI>());
+                TestFarm.Press(options.OptionLanguage);
+                Assert.True(manager.IsOpened<OptionLanguageUI>());
                 Assert.Equal(2, manager.GetOpenUICount());
-                Assert.IsType<OptionCouponUI>(manager.Get<UIBase>());
+                Assert.IsType<OptionLanguageUI>(manager.Get<UIBase>());
 
                 // the back button (a tap outside the screens) closes the top one only
                 Back();
-                Assert.False(manager.IsOpened<OptionCouponUI>());
+                Assert.False(manager.IsOpened<OptionLanguageUI>());
                 Assert.True(manager.IsOpened<OptionUI>());
                 Back();
                 Assert.Equal(0, manager.GetOpenUICount());
@@ -43,8 +43,8 @@ namespace Melvator.Tests
                 Assert.False(manager.IsOpened<OptionUI>());
 
                 // CloseAll closes every open one
-                FarmUI.Instance.OnMenuSettings();
-                manager.Get<OptionUI>().OnCoupon();
+                TestFarm.Press(TestFarm.MenuButton("BtnSettings"));
+                TestFarm.Press(manager.Get<OptionUI>().OptionLanguage);
                 manager.CloseAll();
                 Assert.Equal(0, manager.GetOpenUICount());
                 Assert.False(manager.backgroundClicker.gameObject.activeSelf);

@@ -70,7 +70,7 @@ namespace Melvator.Tests
             Tutorial.Tutorial.Instance.ClearAll();
             User.Instance.Follows.Add(Friend.UserId);
             User.Instance.UserInfo[Friend.UserId] = Friend;
-            FarmUI.Instance.OnMenuFriends();
+            TestFarm.Press(TestFarm.MenuButton("BtnFriends"));
             EngineLoop.RunFrames(5);
             var ui = UIManager.Instance.Get<FriendsUI>();
             return ui.contents.transform.Find("Follow").GetComponentsInChildren<FriendsSlot>().Single();
