@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Melvator.Data;
 using Melvator.Farm;
@@ -29,24 +30,26 @@ namespace Melvator.Tests
                 Tutorial.Tutorial.Instance.ClearAll();
                 User.Instance.EarnExp(60); // the player grows to level 3, where the newbie event starts
                 Assert.NotNull(User.Instance.EventNewbie);
+                Assert.True(EngineLoop.RunUntil(() => FarmUI.Instance.EventNewbie.activeSelf, 1000)); // the next polling shows its button
 
                 // the first opening goes through the event's story (Story.Newbie.1, which the data lacks: it ends at once)
-                FarmUI.Instance.OpenNewbieQuest();
+                TestFarm.Press(FarmUI.Instance.EventNewbie);
+                EngineLoop.RunFrames(1);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.Get<EventNewbieUI>() != null && !UIManager.Instance.IsOpened<StoryUI>(), 100));
                 var ui = UIManager.Instance.Get<EventNewbieUI>();
                 EngineLoop.RunFrames(2);
 
                 // the mission (gather ten wheat) isn't done: its button leads to a field
-                ui.OnComplete();
+                TestFarm.Press(Current(ui).BtnComplete.gameObject);
                 Assert.False(UIManager.Instance.IsOpened<EventNewbieUI>());
                 Assert.Equal(0, User.Instance.EventNewbie.Step);
 
                 User.Instance.CheckMission(MissionType.FieldGather, Wheat, 10); // ten wheat are gathered
-                FarmUI.Instance.OpenNewbieQuest();
+                TestFarm.Press(FarmUI.Instance.EventNewbie);
                 ui = UIManager.Instance.Get<EventNewbieUI>();
                 EngineLoop.RunFrames(2);
                 Assert.False(ui.BtnReward.isEnabled);
-                ui.OnComplete();
+                TestFarm.Press(Current(ui).BtnComplete.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.EventNewbie.Step == 1, 1000));
                 Assert.True(UIManager.Instance.IsOpened<AlertUI>());
                 Assert.False(ui.BtnReward.isEnabled);
@@ -54,21 +57,20 @@ namespace Melvator.Tests
                 // the second mission takes three corn, at most what is still needed
                 User.Instance.EarnItem("20100020", 5, true); // five more corn in the barn
                 int corn = User.Instance.GetItemCount("20100020");
-                ui.Submit();
+                TestFarm.Press(Current(ui).BtnSubmit.gameObject);
                 var select = UIManager.Instance.Get<EventQuestSubmitSelectUI>();
                 Assert.Equal(3, select.MaxCount);
                 select.CurrentCount = 3;
-                select.OnOK();
+                TestFarm.Press(select.transform.Find("BtnOK").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RewardReceiveUI>(), 1000));
                 Assert.Equal(corn - 3, User.Instance.GetItemCount("20100020"));
-                Click(UIManager.Instance.Get<RewardReceiveUI>().LabelBtn.transform.parent.gameObject);
+                TestFarm.Press(UIManager.Instance.Get<RewardReceiveUI>().LabelBtn.transform.parent.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<RewardReceiveUI>(), 100));
-                ui.OnComplete();
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.EventNewbie.Step == 2, 1000));
                 Assert.True(ui.BtnReward.isEnabled);
 
                 // every mission is done: the reward goes to the gift box, which is the server's
-                ui.GetReward();
+                TestFarm.Press(ui.BtnReward.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.EventNewbie.IsCompleted, 1000));
                 Assert.True(UIManager.Instance.IsOpened<CommonUI>());
                 Assert.False(ui.BtnReward.isEnabled);
@@ -102,23 +104,23 @@ namespace Melvator.Tests
                 Assert.Equal("100", ui.Slots[0].RewardLabels[0].text);
                 Assert.False(ui.Slots[1].BtnSubmit.isEnabled);
                 int money = User.Instance.GetCurrency(Money);
-                Click(ui.Slots[0].BtnSubmit.gameObject);
+                TestFarm.Press(ui.Slots[0].BtnSubmit.gameObject);
                 var select = UIManager.Instance.Get<EventQuestSubmitSelectUI>();
                 Assert.NotNull(select);
                 Assert.Equal(3, select.MaxCount);
                 select.CurrentCount = 5;
                 Assert.Equal(3, select.CurrentCount);
-                select.OnOK();
+                TestFarm.Press(select.transform.Find("BtnOK").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RewardReceiveUI>(), 100));
                 Assert.Equal("9", UIManager.Instance.Get<RewardReceiveUI>().LabelCount[1].text);
                 Assert.Equal(7, User.Instance.GetItemCount(Wheat));
                 Assert.Equal(3, User.Instance.EventQuestMonthly.Progress[0]);
                 Assert.Equal(money + 9, User.Instance.GetCurrency(Money)); // wheat's GameMoneyDefault is 3
                 Assert.True(ui.Slots[0].BtnReward.gameObject.activeSelf);
-                Click(UIManager.Instance.Get<RewardReceiveUI>().LabelBtn.transform.parent.gameObject);
+                TestFarm.Press(UIManager.Instance.Get<RewardReceiveUI>().LabelBtn.transform.parent.gameObject);
 
                 // the reward goes to the gift box, which is the server's
-                Click(ui.Slots[0].BtnReward.gameObject);
+                TestFarm.Press(ui.Slots[0].BtnReward.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.EventQuestMonthly.IsRewardReceivedAll(), 1000));
                 Assert.True(UIManager.Instance.IsOpened<CommonUI>());
 
@@ -129,9 +131,10 @@ namespace Melvator.Tests
             }
         }
 
-        private static void Click(GameObject button)
+        // the slot of the mission that is on, whose button completes or hands it in
+        private static EventNewbieSlot Current(EventNewbieUI ui)
         {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            return ui.MissionGrid.GetComponentsInChildren<EventNewbieSlot>().Single(x => !x.LockObj.activeSelf && !x.Clear.activeSelf);
         }
     }
 }
