@@ -44,7 +44,7 @@ namespace Melvator.Tests
                 Assert.False(notReached.BtnReward.gameObject.activeSelf);
 
                 Assert.Equal("medal_copper_00", reached.IconMedals[0].spriteName);
-                Click(reached.BtnReward.gameObject);
+                TestFarm.Press(reached.BtnReward.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RewardReceiveUI>(), 1000));
                 var reward = UIManager.Instance.Get<RewardReceiveUI>();
                 Assert.Equal("50", reward.LabelCount[0].text);
@@ -53,11 +53,11 @@ namespace Melvator.Tests
                 Assert.Equal(new[] { true }, User.Instance.Achievement["3"].Collected);
                 // collected once: its button is gone
                 Assert.False(reached.BtnReward.gameObject.activeSelf);
-                Click(reward.LabelBtn.transform.parent.gameObject);
+                TestFarm.Press(reward.LabelBtn.transform.parent.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<RewardReceiveUI>(), 100));
 
                 // the daily tab lists the daily achievements
-                Click(ui.tabs[1]);
+                TestFarm.Press(ui.tabs[1]);
                 Assert.Equal(AchievementType.Daily, ui.SelectedTab);
                 Assert.True(ui.tabs[1].GetComponent<UIToggle>().value);
                 EngineLoop.RunFrames(10);
@@ -65,11 +65,6 @@ namespace Melvator.Tests
                 Assert.Equal(ui.IdBag[AchievementType.Daily].Count, daily.Count);
                 Assert.Contains(daily, x => x.LabelTitle.text == L.Get("AchievementDaily.Title." + ui.IdBag[AchievementType.Daily][0]));
             }
-        }
-
-        private static void Click(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -42,10 +42,10 @@ namespace Melvator.Tests
                 dock.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 var repair = UIManager.Instance.Get<RepairUI>();
                 Assert.NotNull(repair);
-                repair.OnRepair();
+                TestFarm.Press(repair.transform.Find("BtnRepair").gameObject);
                 var buy = UIManager.Instance.Get<BuyResourceUI>();
                 Assert.NotNull(buy);
-                buy.OnBuyMaterial();
+                TestFarm.Press(buy.buyMaterialBtn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.AdvDockRepairStartTime > 0, 1000));
                 Assert.Equal(0, User.Instance.GetCurrency(Money));
                 Assert.Equal(cash - 19, User.Instance.Info.Cash); // 100 game money at 5.4 a cash
@@ -98,7 +98,7 @@ namespace Melvator.Tests
 
                 // the first touch on the dock calls the first airship: it asks for ten wheat and one 20300020 (a food)
                 TestGame.SeedRandom(User.Instance, 7);
-                Touch(manager.AdvDock);
+                TestFarm.Touch(manager.AdvDock);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.AdvQuest != null && !manager.AdvAirship.IsMoving, 1000));
                 var quest = User.Instance.AdvQuest;
                 Assert.True(quest.IsInProgress());
@@ -108,22 +108,22 @@ namespace Melvator.Tests
                 // the airship takes a moment to land: the dock counts its time on the clock
                 System.Threading.Thread.Sleep(1000);
                 Assert.True(EngineLoop.RunUntil(() => StaticObjects.Instance.AdvRemainTime > 0, 200));
-                Touch(manager.AdvAirship.gameObject);
+                TestFarm.Touch(manager.AdvAirship.gameObject);
                 var ui = UIManager.Instance.Get<AdvMainUI>();
                 Assert.NotNull(ui);
                 EngineLoop.RunFrames(2);
 
                 // the friends are asked for help with the second order
                 Assert.False(ui.Orders[1].Help.activeSelf);
-                Press(ui.Orders[1].gameObject);
-                Press(ui.BtnHelp.gameObject);
+                TestFarm.Press(ui.Orders[1].gameObject);
+                TestFarm.Press(ui.BtnHelp.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => quest.IsHelpedSlot(1), 1000));
                 Assert.True(ui.Orders[1].Help.activeSelf);
 
                 // the wheat is the player's last: it is loaded once the player confirms
                 int money = User.Instance.GetCurrency(Money);
-                Press(ui.Orders[0].gameObject);
-                Press(ui.BtnOk.gameObject);
+                TestFarm.Press(ui.Orders[0].gameObject);
+                TestFarm.Press(ui.BtnOk.gameObject);
                 var lastUse = UIManager.Instance.Get<CommonUI>();
                 Assert.NotNull(lastUse);
                 lastUse.btnOK.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
@@ -134,21 +134,21 @@ namespace Melvator.Tests
 
                 // the player has none of the second order's goods: they are bought for cash on the way
                 int cash = User.Instance.Info.Cash;
-                Press(ui.Orders[1].gameObject);
-                Press(ui.BtnOk.gameObject);
+                TestFarm.Press(ui.Orders[1].gameObject);
+                TestFarm.Press(ui.BtnOk.gameObject);
                 var buy = UIManager.Instance.Get<BuyResourceUI>();
                 Assert.NotNull(buy);
-                buy.OnBuyMaterial();
+                TestFarm.Press(buy.buyMaterialBtn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => quest.Orders[1].IsCompleted, 1000));
                 Assert.Equal(cash - 3, User.Instance.Info.Cash); // its InstantCash
                 Assert.True(ui.SendBtn.GetComponent<Collider>().enabled);
 
                 // the adventurer Melvator is chosen to ride along
-                Press(ui.SelectMelvator);
+                TestFarm.Press(ui.SelectMelvator);
                 var select = UIManager.Instance.Get<MelvatorSelectUI>();
                 var slot = MelvatorJobTests.Slot<MelvatorSelectSlot>(select.List, 0);
                 Assert.Equal(melvator.Name, slot.LabelName.text);
-                Press(slot.ContainerAction.transform.Find("BtnSelect").gameObject);
+                TestFarm.Press(slot.ContainerAction.transform.Find("BtnSelect").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<MelvatorSelectUI>());
                 Assert.True(ui.ContainerMelvatorSelected.activeSelf);
                 Assert.Equal("-20", ui.LabelMelvatorEnergy.text);
@@ -157,7 +157,7 @@ namespace Melvator.Tests
                 money = User.Instance.GetCurrency(Money);
                 int points = User.Instance.GetCurrency(quest.RewardMelvatorPointId);
                 int special = User.Instance.GetItemCount(quest.RewardSpecial.DataId);
-                Press(ui.SendBtn.gameObject);
+                TestFarm.Press(ui.SendBtn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.AdvQuest != quest, 1000));
                 Assert.True(User.Instance.GetCurrency(Money) >= money + quest.RewardGameMoney); // and the Melvator's reward
                 Assert.Equal(points + quest.RewardMelvatorPoint, User.Instance.GetCurrency(quest.RewardMelvatorPointId));
@@ -172,7 +172,7 @@ namespace Melvator.Tests
                 var reward = UIManager.Instance.Get<AdvRewardUI>();
                 Assert.NotNull(reward);
                 Assert.Equal("x " + quest.RewardGameMoney, reward.LabelGameMoney.text);
-                Press(reward.transform.Find("BtnClose").gameObject);
+                TestFarm.Press(reward.transform.Find("BtnClose").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<AdvRewardUI>());
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<MelvatorWorkResultUI>(), 100));
                 Assert.True(EngineLoop.RunUntil(() => !manager.AdvAirship.gameObject.activeSelf, 1000));
@@ -195,19 +195,19 @@ namespace Melvator.Tests
                 var quest = User.Instance.AdvQuest;
 
                 // calling it at once costs a cash a minute: the player's 50 lead to the cash shop
-                Touch(manager.AdvDock);
+                TestFarm.Touch(manager.AdvDock);
                 var wait = UIManager.Instance.Get<AdvWaitUI>();
                 Assert.NotNull(wait);
-                Press(wait.BtnDash);
-                Press(UIManager.Instance.Get<AdvDashUI>().transform.Find("BtnDash").gameObject);
+                TestFarm.Press(wait.BtnDash);
+                TestFarm.Press(UIManager.Instance.Get<AdvDashUI>().transform.Find("BtnDash").gameObject);
                 Assert.True(UIManager.Instance.IsOpened<CashShopUI>());
                 Assert.False(quest.IsInProgress());
                 UIManager.Instance.Close(UIManager.Instance.Get<CashShopUI>());
 
                 User.Instance.Info.FreeCash += 100; // cash bought in the shop
                 int cash = User.Instance.Info.Cash;
-                Press(wait.BtnDash);
-                Press(UIManager.Instance.Get<AdvDashUI>().transform.Find("BtnDash").gameObject);
+                TestFarm.Press(wait.BtnDash);
+                TestFarm.Press(UIManager.Instance.Get<AdvDashUI>().transform.Find("BtnDash").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => quest.IsInProgress(), 1000));
                 Assert.Equal(cash - 60, User.Instance.Info.Cash);
                 Assert.False(UIManager.Instance.IsOpened<AdvWaitUI>());
@@ -216,11 +216,11 @@ namespace Melvator.Tests
                 // sent away with nothing loaded, after the player confirms: the next one comes after the waiting time
                 System.Threading.Thread.Sleep(1000); // the airship takes a moment to land: the dock counts its time on the clock
                 EngineLoop.RunFrames(70);
-                Touch(manager.AdvAirship.gameObject);
+                TestFarm.Touch(manager.AdvAirship.gameObject);
                 var ui = UIManager.Instance.Get<AdvMainUI>();
                 Assert.NotNull(ui);
                 EngineLoop.RunFrames(2);
-                Press(ui.SendBtn.gameObject);
+                TestFarm.Press(ui.SendBtn.gameObject);
                 UIManager.Instance.Get<CommonUI>().btnOK.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.AdvQuest != quest, 1000));
                 quest = User.Instance.AdvQuest;
@@ -236,27 +236,13 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => manager.AdvAirship.gameObject.activeSelf, 100));
 
                 // the ranking board: the stand-in's ranking is empty
-                Touch(manager.AdvDock.transform.Find("AdvRankBoard").gameObject);
+                TestFarm.Touch(manager.AdvDock.transform.Find("AdvRankBoard").gameObject);
                 var rank = UIManager.Instance.Get<AdvRankUI>();
                 Assert.NotNull(rank);
                 Assert.True(EngineLoop.RunUntil(() => rank.LabelNoList.activeSelf, 1000));
                 Assert.True(rank.MyRankSlot.gameObject.activeSelf);
                 Assert.False(rank.LabelError.activeSelf);
             }
-        }
-
-        // A tap on a farm object: NGUI sends the press, then the click; an animated object opens its screen when its
-        // touch animation has played.
-        private static void Touch(GameObject target)
-        {
-            target.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
-            target.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-            EngineLoop.RunFrames(20);
-        }
-
-        private static void Press(GameObject button)
-        {
-            MelvatorJobTests.Press(button);
         }
     }
 }

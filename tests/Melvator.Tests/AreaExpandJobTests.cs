@@ -25,13 +25,13 @@ namespace Melvator.Tests
 
                 // its touch opens the area's expansion; the info lists the materials that the first one needs, one of each
                 var ui = Touch(tree);
-                Press(ui.transform.Find("BtnInfo").gameObject);
+                TestFarm.Press(ui.transform.Find("BtnInfo").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<AreaExtendUI>());
                 var info = UIManager.Instance.Get<ExtendMaterialInfoUI>();
                 EngineLoop.RunFrames(1);
                 var rows = info.Grid.GetComponentsInChildren<UILabel>();
                 Assert.Equal(Materials.Select(x => string.Format("{0} 0/1", L.Item(x))), rows.Select(x => x.text));
-                Press(info.transform.Find("BtnClose").gameObject);
+                TestFarm.Press(info.transform.Find("BtnClose").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<ExtendMaterialInfoUI>());
 
                 // none owned: the button can't be pressed; each missing material is bought for cash from its slot
@@ -43,8 +43,8 @@ namespace Melvator.Tests
                 foreach (var slot in slots)
                 {
                     Assert.True(slot.buy.activeSelf);
-                    Press(slot.icon.gameObject);
-                    Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
+                    TestFarm.Press(slot.icon.gameObject);
+                    TestFarm.Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
                     Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<BuyResourceUI>(), 1000));
                     Assert.True(slot.ok.activeSelf);
                 }
@@ -52,7 +52,7 @@ namespace Melvator.Tests
                 Assert.True(ui.BtnExtend.isEnabled);
 
                 // the first expansion opens at level 3: refused with the standard message, nothing spent
-                Press(ui.BtnExtend.gameObject);
+                TestFarm.Press(ui.BtnExtend.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 1000));
                 Assert.Equal(L.Get("ResultType.UnlockLevel", true), UIManager.Instance.Get<CommonUI>().labelTitle.text);
                 Assert.False(UIManager.Instance.IsOpened<AreaExtendUI>());
@@ -63,7 +63,7 @@ namespace Melvator.Tests
                 // at level 3 the area is opened and its materials spent; the tree on it is now a tree to clear
                 User.Instance.Info.Level = 3; // the level that quests and harvests would bring
                 ui = Touch(tree);
-                Press(ui.BtnExtend.gameObject);
+                TestFarm.Press(ui.BtnExtend.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AreaExtendUI>(), 1000));
                 Assert.Equal(new[] { "1" }, User.Instance.Area.ExpandedAreas);
                 Assert.True(Materials.All(x => User.Instance.GetItemCount(x) == 0));
@@ -81,11 +81,6 @@ namespace Melvator.Tests
             Assert.True(UIManager.Instance.IsOpened<AreaExtendUI>());
             EngineLoop.RunFrames(1);
             return UIManager.Instance.Get<AreaExtendUI>();
-        }
-
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -29,11 +29,11 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => board.GetComponent<BoardQuestObject>().Quests[0].activeSelf, 100));
 
                 // its paper shows what it asks for; the player has gathered it
-                Touch(board);
+                TestFarm.Touch(board);
                 var ui = UIManager.Instance.Get<BoardQuestUI>();
                 Assert.NotNull(ui);
                 var slot = ui.Quests[0].GetComponent<BoardQuestSlot>();
-                Click(slot.gameObject);
+                TestFarm.Press(slot.gameObject);
                 Assert.True(ui.Items[0].gameObject.activeSelf);
                 Assert.Equal(order.Orders.Count > 1, ui.Items[1].gameObject.activeSelf);
                 foreach (var item in order.Orders)
@@ -43,7 +43,7 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => slot.IsComplete, 100));
 
                 // delivered: Aimit flies off with it, and hands its reward over when touched back home
-                Click(ui.BtnComplete.gameObject);
+                TestFarm.Press(ui.BtnComplete.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.BoardQuestClearCount == 1, 1000));
                 Assert.NotSame(order, User.Instance.BoardQuest["0"]);
                 Assert.False(UIManager.Instance.IsOpened<BoardQuestUI>());
@@ -56,37 +56,23 @@ namespace Melvator.Tests
 
                 // the new order is discarded: replaced after a while, or at once for cash (the first touch on the price
                 // only warns)
-                Touch(board);
-                Click(slot.gameObject);
-                Click(ui.BtnDelete.gameObject);
+                TestFarm.Touch(board);
+                TestFarm.Press(slot.gameObject);
+                TestFarm.Press(ui.BtnDelete.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.BoardQuest["0"].DeletedAt > 0, 1000));
                 Assert.True(slot.IsDeleted);
                 Assert.True(ui.BuyObj.activeSelf);
                 int cash = User.Instance.Info.Cash;
                 int price = int.Parse(ui.LabelCash.text);
                 var buy = ui.LabelCash.transform.parent.gameObject;
-                Click(buy);
+                TestFarm.Press(buy);
                 EngineLoop.RunFrames(10);
                 Assert.True(User.Instance.BoardQuest["0"].DeletedAt > 0);
-                Click(buy);
+                TestFarm.Press(buy);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.BoardQuest["0"].DeletedAt == 0, 1000));
                 Assert.Equal(cash - price, User.Instance.Info.Cash);
                 Assert.True(EngineLoop.RunUntil(() => !slot.IsDeleted, 100));
             }
-        }
-
-        // A tap on a farm object: NGUI sends the press, then the click; the object opens its screen when its touch
-        // animation has played.
-        private static void Touch(GameObject target)
-        {
-            target.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
-            target.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-            EngineLoop.RunFrames(20);
-        }
-
-        private static void Click(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

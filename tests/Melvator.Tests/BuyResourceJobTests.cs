@@ -34,7 +34,7 @@ namespace Melvator.Tests
                 Assert.Equal("x1", buy.grid.GetComponentInChildren<UILabel>().text);
                 Assert.Empty(fields[1].Model.Producing);
 
-                Press(buy.buyMaterialBtn.gameObject);
+                TestFarm.Press(buy.buyMaterialBtn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => fields[1].Model.Producing.Count > 0, 1000));
                 Assert.Equal(cash - 1, User.Instance.Info.Cash);
                 Assert.Equal(0, User.Instance.GetItemCount(Wheat));
@@ -47,7 +47,7 @@ namespace Melvator.Tests
                 fields[2].gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 fields[2].gameObject.SendMessage("OnMenuDragOver", Wheat, SendMessageOptions.RequireReceiver);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<BuyResourceUI>(), 100));
-                Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
+                TestFarm.Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CashShopUI>(), 100));
                 Assert.False(UIManager.Instance.IsOpened<BuyResourceUI>());
                 Assert.Empty(fields[2].Model.Producing);
@@ -55,10 +55,6 @@ namespace Melvator.Tests
             }
         }
 
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-        }
 
         private static void Plant(Field field)
         {

@@ -57,7 +57,9 @@ namespace Melvator.Tests
                 Assert.Equal(14, placed.Model.Col);
                 Assert.Equal(0, User.Instance.GetFacilityStoreCount(Flower));
 
-                // the edit mode ends from its button
+                // the storage closes (the slot's drag, which needs the stand-in's missing pointer, slides it down) and the
+                // edit mode ends from its button
+                TestFarm.Press(bottom.btnDeco);
                 TestFarm.Press(FarmUI.Instance.BtnEditModeOff);
                 Assert.False(Farm.Farm.Instance.EditModeMgr.IsOnEditMode());
                 Assert.False(bottom.btnDeco.activeSelf);

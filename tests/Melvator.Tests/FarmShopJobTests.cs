@@ -95,7 +95,7 @@ namespace Melvator.Tests
                 User.Instance.Info.GameMoney = 100; // the money has been spent
                 var unpaid = TestFarm.Place(Define.OvenId, 12, 14);
                 Assert.True(UIManager.Instance.IsOpened<BuyResourceUI>());
-                UIManager.Instance.Get<BuyResourceUI>().OnClose();
+                TestFarm.Close(UIManager.Instance.Get<BuyResourceUI>());
                 EngineLoop.RunFrames(10);
                 Assert.True(unpaid == null);
                 Assert.Equal(100, (int)User.Instance.Info.GameMoney);

@@ -46,7 +46,7 @@ namespace Melvator.Tests
                 Assert.Equal(L.Format("Friend.Search.Code", user.SearchCode), ui.LabelSearchCode.text);
                 var search = ui.contents.transform.Find("Search");
                 search.Find("Input").GetComponent<UIInput>().value = "0A1B2C3D\n";
-                Click(search.Find("BtnSearch").gameObject);
+                TestFarm.Press(search.Find("BtnSearch").gameObject);
                 var noResult = search.Find("Default");
                 Assert.True(EngineLoop.RunUntil(() => noResult.GetComponentInChildren<UILabel>().text == L.Get("NoSearchResult"), 100));
                 Assert.True(noResult.gameObject.activeSelf);
@@ -54,11 +54,11 @@ namespace Melvator.Tests
 
                 // a follower is visited from the follower tab and followed back on their farm
                 Tab(ui, FriendsUITab.Follower);
-                Click(Assert.Single(Slots(ui, FriendsUITab.Follower)).btn.gameObject);
+                TestFarm.Press(Assert.Single(Slots(ui, FriendsUITab.Follower)).btn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => user.IsVisiting && Farm.Farm.Instance.IsFarmLoaded && !Farm.Farm.Instance.IsMovingToOtherFarm, 5000));
                 Assert.Equal(Fan.UserId, user.VisitingUserId);
-                FarmUI.Instance.OnFriendToggleFollow();
-                Click(UIManager.Instance.Get<ConfirmUI2>().btnOk.gameObject);
+                TestFarm.Press(FarmUI.Instance.friendState.BtnFollow);
+                TestFarm.Press(UIManager.Instance.Get<ConfirmUI2>().btnOk.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => user.Follows.Contains(Fan.UserId), 200));
             }
         }
@@ -77,9 +77,9 @@ namespace Melvator.Tests
 
                 // thirty followed: following the follower is refused before asking the server, and the list opens to unfollow
                 Tab(ui, FriendsUITab.Follower);
-                Click(Assert.Single(Slots(ui, FriendsUITab.Follower)).btn.gameObject);
+                TestFarm.Press(Assert.Single(Slots(ui, FriendsUITab.Follower)).btn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => user.IsVisiting && Farm.Farm.Instance.IsFarmLoaded && !Farm.Farm.Instance.IsMovingToOtherFarm, 5000));
-                FarmUI.Instance.OnFriendToggleFollow();
+                TestFarm.Press(FarmUI.Instance.friendState.BtnFollow);
                 Assert.Equal(L.Get("FollowMaxError"), UIManager.Instance.Get<AlertUI>().LabelText.text);
                 EngineLoop.PressBack();
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<FriendsUI>(), 100));
@@ -92,7 +92,7 @@ namespace Melvator.Tests
                 user.HappySeconds[1] = new HappySecondsInfo { Key = 1, FriendUserId = Friend.UserId, ObjectId = "1", ReduceTime = 60 };
                 var slot = Slots(ui, FriendsUITab.Follow)[0];
                 Assert.Equal(L.Get("Btn.Unfollow", true), slot.labelBtn.text);
-                Click(slot.btn.gameObject);
+                TestFarm.Press(slot.btn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 10));
                 Assert.Equal(L.Get("Error.UnfollowHappySeconds"), UIManager.Instance.Get<CommonUI>().labelText.text);
                 Assert.Contains(Friend.UserId, user.Follows);
@@ -118,7 +118,7 @@ namespace Melvator.Tests
 
                 // a guest sees the button to link Facebook; the sign-in is never granted
                 Assert.True(ui.SocialTabDisconnectedContainer.activeSelf);
-                Click(ui.SocialTabDisconnectedContainer.transform.Find("BtnConnect").gameObject);
+                TestFarm.Press(ui.SocialTabDisconnectedContainer.transform.Find("BtnConnect").gameObject);
                 EngineLoop.RunFrames(10);
                 Assert.Equal(Types.SocialType.GUEST, User.Instance.SocialInfo.SocialType);
             }
@@ -153,13 +153,8 @@ namespace Melvator.Tests
 
         private static void Tab(FriendsUI ui, FriendsUITab tab)
         {
-            Click(ui.tabGrid.transform.Find(tab.ToString()).gameObject);
+            TestFarm.Press(ui.tabGrid.transform.Find(tab.ToString()).gameObject);
             EngineLoop.RunFrames(5);
-        }
-
-        private static void Click(GameObject go)
-        {
-            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Melvator.Tests
                 int money = User.Instance.Info.GameMoney;
 
                 // the shop opens from the bottom bar; the tree is dragged from it onto a free place
-                FarmUI.Instance.bottom.OnClickShop();
+                TestFarm.Press(FarmUI.Instance.bottom.btnShop);
                 Assert.True(FarmUI.Instance.bottom.IsActive);
                 var tree = (FruitTree)TestFarm.Place("80001", 12, 14);
                 Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(tree.ObjectId), 1000));
@@ -54,7 +54,7 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                FarmUI.Instance.bottom.OnClickShop();
+                TestFarm.Press(FarmUI.Instance.bottom.btnShop);
                 int trees = User.Instance.GetFacilityCount("80001");
 
                 // over the house there is no room: the tree goes back, the shop comes up again
@@ -68,7 +68,7 @@ namespace Melvator.Tests
                 User.Instance.Info.GameMoney = 10; // the money has been spent
                 var unpaid = TestFarm.Place("80001", 12, 14);
                 Assert.True(UIManager.Instance.IsOpened<BuyResourceUI>());
-                UIManager.Instance.Get<BuyResourceUI>().OnClose();
+                TestFarm.Close(UIManager.Instance.Get<BuyResourceUI>());
                 EngineLoop.RunFrames(10);
                 Assert.True(unpaid == null);
                 Assert.Equal(10, (int)User.Instance.Info.GameMoney);

@@ -31,11 +31,11 @@ namespace Melvator.Tests
                 Assert.True(slots[1].LabelNoTheme.activeSelf);
 
                 // the first draw is free
-                Click(slots[0].gameObject);
+                TestFarm.Press(slots[0].gameObject);
                 var content = ui.ContentSlot;
                 Assert.True(content.BtnByFree.activeSelf);
                 Assert.False(content.BtnByCash.activeSelf);
-                Click(content.BtnByFree);
+                TestFarm.Press(content.BtnByFree);
 
                 // the server draws a capsule; the machine's animation waits for a touch, then fades to the result
                 Assert.True(EngineLoop.RunUntil(() => Farm.Farm.Instance.GachaManager.IsDoingGacha, 200));
@@ -49,7 +49,7 @@ namespace Melvator.Tests
                 Assert.Contains(Capsules, x => result.LabelResult.text == L.Format("GachaResult.Result", L.Facility(x), 1));
 
                 // back to the farm
-                Click(result.transform.Find("BtnFarm").gameObject);
+                TestFarm.Press(result.transform.Find("BtnFarm").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<GachaResultUI>(), 100));
             }
         }
@@ -66,22 +66,22 @@ namespace Melvator.Tests
                 User.Instance.GachaDecoBuyCount["1"] = new Dictionary<string, int> { { "70011", 2 }, { "70012", 1 } };
                 StoreDeco("70011");
                 StoreDeco("70012");
-                Click(ui.ListGrid.GetComponentsInChildren<GachaSlot>()[0].gameObject);
+                TestFarm.Press(ui.ListGrid.GetComponentsInChildren<GachaSlot>()[0].gameObject);
                 Assert.False(content.BtnByFree.activeSelf);
                 Assert.True(content.BtnGetCompleteReward.activeSelf);
                 Assert.Equal("50", content.LabelCompleteReward.text);
 
                 // the next single draw asks for its 5 cash; the player steps back
                 int cash = User.Instance.Info.Cash;
-                Click(content.BtnByCash);
+                TestFarm.Press(content.BtnByCash);
                 var check = UIManager.Instance.Get<GachaCheckBuyUI>();
                 Assert.Equal("5", check.CashLabel.text);
-                Click(check.transform.Find("BtnClose").gameObject);
+                TestFarm.Press(check.transform.Find("BtnClose").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<GachaCheckBuyUI>());
                 Assert.Equal(cash, User.Instance.Info.Cash);
 
                 // the set isn't complete yet
-                Click(content.BtnGetCompleteReward);
+                TestFarm.Press(content.BtnGetCompleteReward);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertUI>(), 200));
                 Assert.Equal(L.Get("Gacha.GetCompleteReward.Impossible", true), UIManager.Instance.Get<AlertUI>().LabelText.text);
                 Assert.Equal(0, User.Instance.GetCurrency(Point));
@@ -90,7 +90,7 @@ namespace Melvator.Tests
 
                 User.Instance.GachaDecoBuyCount["1"]["70013"] = 1; // the last one drawn
                 StoreDeco("70013");
-                Click(content.BtnGetCompleteReward);
+                TestFarm.Press(content.BtnGetCompleteReward);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.GetCurrency(Point) == 50, 200));
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertUI>(), 200));
                 Assert.Equal(L.Get("Gacha.GetCompleteReward.Ok", true), UIManager.Instance.Get<AlertUI>().LabelText.text);
@@ -100,8 +100,8 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AlertUI>(), 100));
 
                 // ten capsules for 45 cash; the back key skips the animation to the result of the ten
-                Click(content.BtnByCashMany);
-                Click(UIManager.Instance.Get<GachaCheckBuyManyUI>().transform.Find("BtnBuy").gameObject);
+                TestFarm.Press(content.BtnByCashMany);
+                TestFarm.Press(UIManager.Instance.Get<GachaCheckBuyManyUI>().transform.Find("BtnBuy").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => Farm.Farm.Instance.GachaManager.IsDoingGacha, 200));
                 EngineLoop.PressBack();
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<GachaResultManyUI>(), 300));
@@ -118,18 +118,18 @@ namespace Melvator.Tests
         {
             TestFarm.Load(server);
             Tutorial.Tutorial.Instance.ClearAll();
-            Click(Stand().gameObject);
-            UIManager.Instance.Get<RepairUI>().OnRepair();
+            TestFarm.Press(Stand().gameObject);
+            TestFarm.Press(UIManager.Instance.Get<RepairUI>().transform.Find("BtnRepair").gameObject);
             Assert.True(EngineLoop.RunUntil(() => Stand().Model.ProducingAt > 0, 1000));
             EngineLoop.RunFrames(10);
-            Click(Stand().gameObject);
-            Click(FloatingUI.Instance.progress.btnComplete.gameObject);
+            TestFarm.Press(Stand().gameObject);
+            TestFarm.Press(FloatingUI.Instance.progress.btnComplete.gameObject);
             Assert.True(EngineLoop.RunUntil(() => Stand().Model.Level == 1, 1000));
             EngineLoop.RunFrames(10);
 
             // the repaired machine holds the farm's gacha manager
             Assert.Same(Stand().GetComponent<GachaManager>(), Farm.Farm.Instance.GachaManager);
-            Click(Stand().gameObject);
+            TestFarm.Press(Stand().gameObject);
             Assert.True(UIManager.Instance.IsOpened<GachaUI>());
             EngineLoop.RunFrames(5);
             return UIManager.Instance.Get<GachaUI>();
@@ -147,11 +147,6 @@ namespace Melvator.Tests
             deco.SetColRow(-1, -1, false);
             deco.Activate();
             User.Instance.Facility.Add(User.Instance.NewFacilityObjectId(), deco);
-        }
-
-        private static void Click(GameObject go)
-        {
-            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Melvator.Tests
                 Assert.False(UIManager.Instance.IsOpened<CommonUI>());
 
                 // its coins are taken: the letter is gone and the post shows the new count
-                page.BtnReceive.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                TestFarm.Press(page.BtnReceive.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => page.EmptySlot.activeSelf, 200));
                 Assert.Equal(coins + 30, user.GetCurrency(GiftCoin));
                 Assert.Empty(user.GiftCoinList);
@@ -72,16 +72,16 @@ namespace Melvator.Tests
                 Assert.Equal(L.Format("GiftBoxCount", 1), ui.labelCount.text);
                 var slot = Assert.Single(Slots(ui));
                 Assert.Equal(string.Format("[Sender] {0}x2", L.Item(Axe)), slot.LabelName.text);
-                Click(ui.tabs[1]);
+                TestFarm.Press(ui.tabs[1]);
                 Assert.Empty(Slots(ui));
-                Click(ui.tabs[2]);
+                TestFarm.Press(ui.tabs[2]);
                 slot = Assert.Single(Slots(ui));
 
                 // the axes don't fit: the storage's expansion is offered and nothing is asked of the server
-                Click(slot.gameObject);
+                TestFarm.Press(slot.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertStorageExpandUI>(), 100));
-                UIManager.Instance.Close(UIManager.Instance.Get<AlertStorageExpandUI>());
-                Click(ui.BtnGetAll);
+                TestFarm.Press(UIManager.Instance.Get<AlertStorageExpandUI>().transform.Find("BtnClose").gameObject);
+                TestFarm.Press(ui.BtnGetAll);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertStorageExpandUI>(), 100));
                 Assert.Equal(axes, User.Instance.GetItemCount(Axe));
                 Assert.False(User.Instance.GiftBoxList[7].IsReceived);
@@ -99,26 +99,26 @@ namespace Melvator.Tests
                 StoreDeco(Bench);
 
                 // the sender's picture opens their info, whose button visits their farm
-                Click(Assert.Single(Slots(ui)).transform.Find("Profile").gameObject);
+                TestFarm.Press(Assert.Single(Slots(ui)).transform.Find("Profile").gameObject);
                 var info = UIManager.Instance.Get<PlayerInfoUI>();
                 Assert.Equal("Sender", info.LabelName.text);
-                Click(info.Btn);
+                TestFarm.Press(info.Btn);
                 Assert.True(EngineLoop.RunUntil(() => user.IsVisiting && Farm.Farm.Instance.IsFarmLoaded && !Farm.Farm.Instance.IsMovingToOtherFarm, 5000));
                 Assert.Equal(Sender.UserId, user.VisitingUserId);
 
                 // there the gift screen's decoration tab lists the stored bench (the vegetables and fruits of the first tab
                 // can't be given); it is chosen and sent
-                FarmUI.Instance.OnFriendGift();
+                TestFarm.Press(FarmUI.Instance.friendState.BtnGift);
                 var send = UIManager.Instance.Get<GiftSendUI>();
                 EngineLoop.RunFrames(5);
                 Assert.Empty(send.list.GetComponentsInChildren<DataInfoSlot>());
-                Click(send.transform.Find("Tabs/Deco").gameObject);
+                TestFarm.Press(send.transform.Find("Tabs/Deco").gameObject);
                 var bench = Assert.Single(send.list.GetComponentsInChildren<DataInfoSlot>());
                 Assert.Equal(Bench, bench.DataId);
                 Assert.False(send.BtnSend.activeSelf);
-                Click(bench.gameObject);
+                TestFarm.Press(bench.gameObject);
                 Assert.True(bench.Selected);
-                Click(send.BtnSend);
+                TestFarm.Press(send.BtnSend);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertUI>(), 200));
                 Assert.Equal(L.Get("Alert.SendGiftSuccess"), UIManager.Instance.Get<AlertUI>().LabelText.text);
                 Assert.False(UIManager.Instance.IsOpened<GiftSendUI>());
@@ -157,11 +157,6 @@ namespace Melvator.Tests
         private static GiftBoxSlot[] Slots(GiftBoxUI ui)
         {
             return ui.scrollList.GetComponentsInChildren<GiftBoxSlot>();
-        }
-
-        private static void Click(GameObject go)
-        {
-            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

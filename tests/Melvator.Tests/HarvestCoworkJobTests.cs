@@ -30,7 +30,7 @@ namespace Melvator.Tests
 
                 // the event board opens the festival after its story; the ranking tab fetches the rankings, which the
                 // stand-in has empty
-                Farm.Farm.Instance.EventBoard.OnClick();
+                TestFarm.Touch(Farm.Farm.Instance.EventBoard.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<HarvestInfoUI>(), 100));
                 var info = UIManager.Instance.Get<HarvestInfoUI>();
                 EngineLoop.RunFrames(2);
@@ -70,7 +70,10 @@ namespace Melvator.Tests
                 Assert.False(UIManager.Instance.IsOpened<HarvestSubmitResultUI>());
 
                 // the festival ends while the submit screen is open: nothing is handed in
-                submit = UIManager.Instance.Open<HarvestSubmitUI>();
+                TestFarm.Touch(Farm.Farm.Instance.EventBoard.gameObject);
+                Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<HarvestInfoUI>(), 100));
+                TestFarm.Press(UIManager.Instance.Get<HarvestInfoUI>().BtnSubmit);
+                submit = UIManager.Instance.Get<HarvestSubmitUI>();
                 EngineLoop.RunFrames(2);
                 TestFarm.Press(submit.ItemSlot.Single(x => x.LabelName.text == L.Item(Wheat)).gameObject);
                 select = UIManager.Instance.Get<HarvestSubmitSelectUI>();
@@ -84,7 +87,7 @@ namespace Melvator.Tests
 
                 // the result screen fetches the final rankings
                 UIManager.Instance.CloseAll();
-                Farm.Farm.Instance.EventBoard.OnClick();
+                TestFarm.Touch(Farm.Farm.Instance.EventBoard.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<HarvestResultUI>(), 100));
                 var final = UIManager.Instance.Get<HarvestResultUI>();
                 EngineLoop.RunFrames(2);
@@ -109,7 +112,7 @@ namespace Melvator.Tests
                 User.Instance.EventCoworkInfo = new EventInfo { Number = 1, State = EventState.Main, IsStateFirst = true };
                 User.Instance.CurrentCowork = new CoworkInfo(1) { Rank = 12, RankShowType = RankShowType.Count };
 
-                Farm.Farm.Instance.EventBoard.OnClick();
+                TestFarm.Touch(Farm.Farm.Instance.EventBoard.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CoworkInfoUI>(), 100));
                 var info = UIManager.Instance.Get<CoworkInfoUI>();
                 EngineLoop.RunFrames(2);

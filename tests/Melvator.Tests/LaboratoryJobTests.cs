@@ -42,15 +42,15 @@ namespace Melvator.Tests
                 Assert.Equal(new[] { "20601010", "20800010" }, materials.Select(x => x.icon.spriteName));
                 Assert.Equal("[FD0000FF]0[59382BFF]/3", materials[0].labelCount.text);
                 int cash = User.Instance.Info.Cash;
-                Press(repair.transform.Find("BtnRepair").gameObject);
-                Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
+                TestFarm.Press(repair.transform.Find("BtnRepair").gameObject);
+                TestFarm.Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => lab.Model.ProducingAt > 0, 1000));
                 Assert.Equal(cash - 3 * 3 - 5, User.Instance.Info.Cash);
                 Assert.Equal(0, User.Instance.GetItemCount("20601010"));
                 EngineLoop.RunFrames(10);
                 // the five minutes are finished at once for cash; the farm puts up the repaired laboratory
                 lab.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-                Press(FloatingUI.Instance.progress.btnComplete.gameObject);
+                TestFarm.Press(FloatingUI.Instance.progress.btnComplete.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => lab.Model.Level == 1, 1000));
                 EngineLoop.RunFrames(10);
                 lab = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<BasicObj>().Single(x => x.DataId == Define.LaboratoryId);
@@ -60,7 +60,7 @@ namespace Melvator.Tests
                 EngineLoop.RunFrames(10);
                 var mill = UIManager.Instance.Get<LaboratoryFacilitySlot>();
                 Assert.Equal(L.Facility(Define.FeedFactoryId), mill.LabelName.text);
-                Press(mill.BtnUpgrade.gameObject);
+                TestFarm.Press(mill.BtnUpgrade.gameObject);
                 Assert.True(UIManager.Instance.IsOpened<LaboratoryUpgradeUI>());
                 EngineLoop.RunFrames(10);
                 var slots = UIManager.Instance.Get<LaboratoryUpgradeUI>().GetComponentsInChildren<LaboratoryUpgradeSlot>();
@@ -69,20 +69,20 @@ namespace Melvator.Tests
                 Assert.False(slots[1].BtnUpgrade.gameObject.activeSelf);
 
                 // without the jewel the confirmation offers to buy it; the player declines
-                Press(slots[0].BtnUpgrade.gameObject);
+                TestFarm.Press(slots[0].BtnUpgrade.gameObject);
                 Assert.False(UIManager.Instance.IsOpened<LaboratoryUpgradeUI>());
                 var confirm = UIManager.Instance.Get<LaboratoryUpgradeConfirmUI>();
                 Assert.Equal("[FF0000FF]1[-]", confirm.PriceGrid.GetComponentInChildren<UILabel>().text);
-                Press(confirm.transform.Find("BtnUpgrade").gameObject);
+                TestFarm.Press(confirm.transform.Find("BtnUpgrade").gameObject);
                 var buy = UIManager.Instance.Get<BuyResourceUI>();
                 Assert.Equal("x1", buy.grid.GetComponentInChildren<UILabel>().text);
-                Press(buy.transform.Find("BtnClose").gameObject);
+                TestFarm.Press(buy.transform.Find("BtnClose").gameObject);
                 FacilityModel model = User.Instance.Facility[User.Instance.GetFacilityObjectId(Define.FeedFactoryId)];
                 Assert.Equal(0, model.UpgradeInfo.IncreaseExpRewardLevel);
                 Assert.True(UIManager.Instance.IsOpened<LaboratoryUpgradeConfirmUI>());
 
                 User.Instance.EarnItem(Jewel, 1, true); // a jewel from the jewel factory (job 5)
-                Press(confirm.transform.Find("BtnUpgrade").gameObject);
+                TestFarm.Press(confirm.transform.Find("BtnUpgrade").gameObject);
                 EngineLoop.RunFrames(10);
                 Assert.Equal(1, model.UpgradeInfo.IncreaseExpRewardLevel);
                 Assert.Equal(0, User.Instance.GetItemCount(Jewel));
@@ -90,11 +90,6 @@ namespace Melvator.Tests
                 Assert.True(UIManager.Instance.IsOpened<LaboratoryUI>());
                 Assert.Equal("2", mill.LabelLevel.text);
             }
-        }
-
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -30,17 +30,17 @@ namespace Melvator.Tests
                 OpenLevelUp(landmark);
                 var info = UIManager.Instance.Get<LandmarkInfoUI>();
                 Assert.Equal("0/10", info.ExpContainer.LabelExp.text);
-                info.OnBuy();
+                TestFarm.Press(info.transform.Find("BtnBuy").gameObject);
                 var expUp = UIManager.Instance.Get<LandmarkExpUpUI>();
                 var slots = expUp.GetComponentsInChildren<LandmarkExpUpSlot>();
                 Assert.Equal(2, slots.Length);
                 Assert.False(expUp.BtnOk.isEnabled);
 
-                slots[0].OnClick();
+                TestFarm.Press(slots[0].gameObject);
                 Assert.True(slots[0].IconCheck.gameObject.activeSelf);
                 Assert.Equal("1/10 (+1)", expUp.LabelExp.text);
                 Assert.True(expUp.BtnOk.isEnabled);
-                expUp.OnOk();
+                TestFarm.Press(expUp.BtnOk.gameObject);
 
                 // the server takes the fed landmark; the result screen replaces the info screen
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<LandmarkExpUpResultUI>(), 1000));
@@ -63,11 +63,11 @@ namespace Melvator.Tests
 
                 // no stored landmark of its kind: nothing to pick, OK does nothing
                 OpenLevelUp(landmark);
-                UIManager.Instance.Get<LandmarkInfoUI>().OnBuy();
+                TestFarm.Press(UIManager.Instance.Get<LandmarkInfoUI>().transform.Find("BtnBuy").gameObject);
                 var expUp = UIManager.Instance.Get<LandmarkExpUpUI>();
                 Assert.True(expUp.LabelEmpty.activeSelf);
                 Assert.False(expUp.BtnOk.isEnabled);
-                expUp.OnOk();
+                TestFarm.Press(expUp.BtnOk.gameObject);
                 Assert.True(UIManager.Instance.IsOpened<LandmarkExpUpUI>());
                 UIManager.Instance.CloseAll();
 
@@ -83,7 +83,7 @@ namespace Melvator.Tests
         private static void OpenLevelUp(string landmark)
         {
             Farm.Farm.Instance.Terrain.Facilities[landmark].gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-            FloatingUI.Instance.DecoInfo.OnClickLevelUp();
+            TestFarm.Press(FloatingUI.Instance.DecoInfo.IconLevelUp);
         }
 
         // A windmill (a landmark, opened at level 5) dragged from the farm shop's decorations, whose slot describes it,
@@ -97,7 +97,7 @@ namespace Melvator.Tests
             Assert.True(slot.IsEnabled);
             TestFarm.Press(slot.BtnMelvatorDesc);
             Assert.True(UIManager.Instance.IsOpened<LandmarkDescUI>());
-            UIManager.Instance.Get<LandmarkDescUI>().OnBackBtn();
+            TestFarm.Close(UIManager.Instance.Get<LandmarkDescUI>());
 
             int cash = User.Instance.Info.Cash;
             var windmill = TestFarm.Place(Windmill, 7, 12);

@@ -87,7 +87,7 @@ namespace Melvator.Tests
                 Assert.True(UIManager.Instance.IsOpened<BuyResourceUI>());
                 Assert.Equal(FacilityState.Idle, chicken.State);
                 int cash = User.Instance.Info.Cash;
-                UIManager.Instance.Get<BuyResourceUI>().OnBuyMaterial();
+                TestFarm.Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => chicken.State == FacilityState.InProgress, 1000));
                 Assert.False(UIManager.Instance.IsOpened<BuyResourceUI>());
                 Assert.True(User.Instance.Info.Cash < cash);
@@ -119,7 +119,7 @@ namespace Melvator.Tests
                 User.Instance.Info.GameMoney = 10; // the money has been spent
                 var second = BuyChicken(coop);
                 Assert.True(UIManager.Instance.IsOpened<BuyResourceUI>());
-                UIManager.Instance.Get<BuyResourceUI>().OnClose();
+                TestFarm.Close(UIManager.Instance.Get<BuyResourceUI>());
                 EngineLoop.RunFrames(10);
                 Assert.True(second == null);
                 Assert.Equal(new[] { chicken.ObjectId }, coop.Model.Livestocks);

@@ -20,8 +20,9 @@ namespace Melvator.Tests
                 Tutorial.Tutorial.Instance.ClearAll();
                 var user = User.Instance;
 
-                // the farm screen's login-reward button: the server gives the first login's rewards
-                FarmUI.Instance.OpenLoginRewardUI();
+                // the farm screen's login-reward button (shown by the polling once the tutorial is over): the server gives the
+                // first login's rewards
+                TestFarm.Press(LoginRewardButton());
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<LoginMonthlyRewardUI>(), 5000));
                 var ui = UIManager.Instance.Get<LoginMonthlyRewardUI>();
 
@@ -34,7 +35,7 @@ namespace Melvator.Tests
                 Assert.Equal(1, PlayerPrefs.GetInt(string.Format("{0}.LoginMonthly.{1}", user.UserId, user.LastRefreshedDay), 0));
 
                 // its button closes it; the new player's weekly rewards follow, today's the first
-                Click(ui.Btn);
+                TestFarm.Press(ui.Btn);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<LoginRewardForNewReturnedUserUI>(), 100));
                 Assert.False(UIManager.Instance.IsOpened<LoginMonthlyRewardUI>());
                 var weekly = UIManager.Instance.Get<LoginRewardForNewReturnedUserUI>();
@@ -43,15 +44,17 @@ namespace Melvator.Tests
                 Assert.Equal(L.Format("LoginReward.Day", 7), weekly.Slot[6].LabelDay.text);
                 Assert.True(weekly.Slot[0].BgEffect.activeSelf);
                 Assert.False(weekly.Slot[1].BgEffect.activeSelf);
-                weekly.OnBackBtn();
+                EngineLoop.PressBack();
+                Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<LoginRewardForNewReturnedUserUI>(), 100));
 
                 // the profile shows them again, with the button that closes them
-                UIManager.Instance.Open<ProfileUI>().OnLoginWeeklyRewardInfo();
+                TestFarm.Press(FarmUI.Instance.userState.level);
+                TestFarm.Press(UIManager.Instance.Get<ProfileUI>().transform.Find("BtnLoginWeekly").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<LoginRewardForNewReturnedUserUI>(), 100));
                 weekly = UIManager.Instance.Get<LoginRewardForNewReturnedUserUI>();
                 EngineLoop.RunFrames(2);
                 Assert.True(weekly.Btn.activeSelf);
-                Click(weekly.Btn);
+                TestFarm.Press(weekly.Btn);
                 Assert.False(UIManager.Instance.IsOpened<LoginRewardForNewReturnedUserUI>());
             }
         }
@@ -64,16 +67,19 @@ namespace Melvator.Tests
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
 
+                var button = LoginRewardButton();
                 Define.GameServerURL = "http://127.0.0.1:1";
-                FarmUI.Instance.OpenLoginRewardUI();
+                TestFarm.Press(button);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 5000));
                 Assert.False(UIManager.Instance.IsOpened<LoginMonthlyRewardUI>());
             }
         }
 
-        private static void Click(GameObject button)
+        // the farm's login-reward button, which the next polling shows once the tutorial is over
+        private static GameObject LoginRewardButton()
         {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            Assert.True(EngineLoop.RunUntil(() => FarmUI.Instance.LoginRewardUIBtn.activeSelf, 1000));
+            return FarmUI.Instance.LoginRewardUIBtn;
         }
     }
 }

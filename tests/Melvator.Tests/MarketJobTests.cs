@@ -39,7 +39,7 @@ namespace Melvator.Tests
                 Assert.Equal("1", slots[0].LabelAmount.text);
                 Assert.Equal("7", slots[0].LabelPrice.text);
 
-                Press(slots[0].gameObject);
+                TestFarm.Press(slots[0].gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.Market[0].IsPurchased, 1000));
                 Assert.Equal(money - 7, User.Instance.GetCurrency(Money));
                 Assert.Equal(axes + 1, User.Instance.GetItemCount(Axe));
@@ -49,24 +49,19 @@ namespace Melvator.Tests
                 // the last slot adds one for 5 cash (a second touch confirms the cash)
                 int count = User.Instance.Market.Count;
                 Assert.Equal("5", slots.Last().LabelCash.text);
-                Press(slots.Last().gameObject);
-                Press(slots.Last().gameObject);
+                TestFarm.Press(slots.Last().gameObject);
+                TestFarm.Press(slots.Last().gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.Market.Count == count + 1, 1000));
                 Assert.True(User.Instance.Market.Last().IsPaid);
                 Assert.Equal(count + 2, ui.Grid.GetComponentsInChildren<MarketSlot>().Length);
 
                 // too dear: the market offers the missing game money for cash
                 User.Instance.Info.GameMoney = 5; // the money has been spent
-                Press(ui.Grid.GetComponentsInChildren<MarketSlot>()[1].gameObject);
+                TestFarm.Press(ui.Grid.GetComponentsInChildren<MarketSlot>()[1].gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<BuyResourceUI>(), 1000));
                 Assert.Equal("x" + (User.Instance.Market[1].Price - 5), UIManager.Instance.Get<BuyResourceUI>().grid.GetComponentInChildren<UILabel>().text);
                 Assert.False(User.Instance.Market[1].IsPurchased);
             }
-        }
-
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -34,18 +34,18 @@ namespace Melvator.Tests
 
                 // the broken home is repaired from its popup (300 money) and finished at once for cash
                 var home = Home();
-                Press(home.gameObject);
-                UIManager.Instance.Get<RepairUI>().OnRepair();
+                TestFarm.Press(home.gameObject);
+                TestFarm.Press(UIManager.Instance.Get<RepairUI>().transform.Find("BtnRepair").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => home.Model.ProducingAt > 0, 1000));
                 EngineLoop.RunFrames(10);
-                Press(home.gameObject);
-                Press(FloatingUI.Instance.progress.btnComplete.gameObject);
+                TestFarm.Press(home.gameObject);
+                TestFarm.Press(FloatingUI.Instance.progress.btnComplete.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => home.Model.Level == 1, 1000));
                 EngineLoop.RunFrames(10);
 
                 // the home lists the Melvator, then a slot for the next one
                 home = Home();
-                Press(home.gameObject);
+                TestFarm.Press(home.gameObject);
                 var list = UIManager.Instance.Get<MelvatorListUI>();
                 var slot = Slot<MelvatorListSlot>(list.List, 0);
                 Assert.Equal(User.Instance.Qltons[melvator.ObjectId].Name, slot.LabelName.text);
@@ -54,18 +54,18 @@ namespace Melvator.Tests
                 Assert.Equal("1/10", Slot<MelvatorListSlot>(list.List, 1).LabelMelvatorCount.text);
 
                 // stored in the home and taken out again: it walks out onto the home's ground
-                Press(slot.BtnStore);
+                TestFarm.Press(slot.BtnStore);
                 Assert.True(EngineLoop.RunUntil(() => slot.BtnInstall.activeSelf, 1000));
                 Assert.True(User.Instance.Facility[melvator.ObjectId].IsStored);
                 Assert.False(Farm.Farm.Instance.Terrain.Facilities.ContainsKey(melvator.ObjectId));
-                Press(slot.BtnInstall);
+                TestFarm.Press(slot.BtnInstall);
                 Assert.True(EngineLoop.RunUntil(() => slot.BtnStore.activeSelf, 1000));
                 Assert.False(User.Instance.Facility[melvator.ObjectId].IsStored);
                 var installed = Farm.Farm.Instance.Terrain.Facilities[melvator.ObjectId];
                 Assert.Contains(new System.Collections.Generic.KeyValuePair<int, int>(installed.Col, installed.Row), home.GetWalkableColRow());
 
                 // found: the list closes and the Melvator's HUD shows it
-                Press(slot.BtnFindMelvator);
+                TestFarm.Press(slot.BtnFindMelvator);
                 Assert.False(UIManager.Instance.IsOpened<MelvatorListUI>());
                 Assert.Equal(string.Format("1 {0}", User.Instance.Qltons[melvator.ObjectId].Name), MelvatorUI.Instance.LabelLevelName.text);
             }
@@ -87,24 +87,24 @@ namespace Melvator.Tests
                 ItemData data = ConstData.Instance.Item[food];
                 User.Instance.SpendItem(food, User.Instance.GetItemCount(food));
                 var normal = Slot<MelvatorInfoNormalSlot>(info.ListNormal, 0);
-                Press(normal.Btn);
+                TestFarm.Press(normal.Btn);
                 var buy = UIManager.Instance.Get<BuyResourceUI>();
                 Assert.Equal("x1", buy.grid.GetComponentInChildren<UILabel>().text);
-                buy.OnClose();
+                TestFarm.Close(buy);
                 User.Instance.EarnItem(food, 1, true);
-                Press(normal.Btn);
+                TestFarm.Press(normal.Btn);
                 WaitForGauges(info, data.MelvatorExp);
                 Assert.Equal(0, User.Instance.GetItemCount(food));
                 Assert.Equal(data.MelvatorEnergy, (int)melvator.Energy);
 
                 // special food: the candy chosen from the player's products
-                Press(info.special.gameObject);
+                TestFarm.Press(info.special.gameObject);
                 Assert.True(info.ContainerFeedSpecial.activeSelf);
                 Assert.False(info.ContainerFeedNormal.activeSelf);
                 var special = Slot<MelvatorInfoSpecialSlot>(info.ListSpecial, 0);
                 Assert.StartsWith("x 3", special.LabelCount.text);
-                Press(special.gameObject);
-                Press(info.BtnFeed);
+                TestFarm.Press(special.gameObject);
+                TestFarm.Press(info.BtnFeed);
                 int exp = data.MelvatorExp + 30;
                 WaitForGauges(info, exp);
                 Assert.Equal(2, User.Instance.GetItemCount(Candy));
@@ -112,10 +112,10 @@ namespace Melvator.Tests
                 // the energy filled for the cash that the screen shows
                 int cash = User.Instance.Info.Cash;
                 string price = info.LabelCashFullEnergy.text;
-                Press(info.BtnFullEnergy);
+                TestFarm.Press(info.BtnFullEnergy);
                 var check = UIManager.Instance.Get<MelvatorCheckCashUI>();
                 Assert.Equal(price, check.LabelCash.text);
-                Press(check.transform.Find("BtnBuy").gameObject);
+                TestFarm.Press(check.transform.Find("BtnBuy").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => info.LabelEnergy.text == "100/100", 100));
                 Assert.Equal(cash - int.Parse(price), User.Instance.Info.Cash);
                 Assert.False(info.BtnFullEnergy.activeSelf);
@@ -125,33 +125,33 @@ namespace Melvator.Tests
                 cash = User.Instance.Info.Cash;
                 price = info.LabelCashFullExp.text;
                 Assert.Equal((100 - exp) + 3, int.Parse(price));
-                Press(info.BtnFullExp);
-                Press(UIManager.Instance.Get<MelvatorCheckCashUI>().transform.Find("BtnBuy").gameObject);
+                TestFarm.Press(info.BtnFullExp);
+                TestFarm.Press(UIManager.Instance.Get<MelvatorCheckCashUI>().transform.Find("BtnBuy").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => info.LabelExp.text == "100/100", 100));
                 Assert.Equal(cash - int.Parse(price), User.Instance.Info.Cash);
 
                 // the level-up costs 10 points: without them the confirmation offers them for cash
-                Press(info.transform.Find("BtnLevelUp").gameObject);
+                TestFarm.Press(info.transform.Find("BtnLevelUp").gameObject);
                 var level = UIManager.Instance.Get<MelvatorLevelUI>();
                 Assert.Equal("2", level.LabelLevelNext.text);
                 Assert.Equal("x 10", level.LabelLevelUpCost[0].text);
                 Assert.False(level.LabelLevelUpCost[1].gameObject.activeSelf);
-                Press(level.ContainerNoFullLevel.transform.Find("BtnLevelUp").gameObject);
+                TestFarm.Press(level.ContainerNoFullLevel.transform.Find("BtnLevelUp").gameObject);
                 var confirm = UIManager.Instance.Get<MelvatorLevelUpConfirmUI>();
-                Press(confirm.transform.Find("BtnOk").gameObject);
+                TestFarm.Press(confirm.transform.Find("BtnOk").gameObject);
                 buy = UIManager.Instance.Get<BuyResourceUI>();
                 Assert.Equal("x10", buy.grid.GetComponentInChildren<UILabel>().text);
-                buy.OnClose();
-                Press(confirm.transform.Find("BtnClose").gameObject);
+                TestFarm.Close(buy);
+                TestFarm.Press(confirm.transform.Find("BtnClose").gameObject);
                 Assert.Equal(1, (int)melvator.Level);
 
                 User.Instance.EarnCurrency(Point, 10); // points from the point shop (a long way)
-                Press(level.ContainerNoFullLevel.transform.Find("BtnLevelUp").gameObject);
-                Press(UIManager.Instance.Get<MelvatorLevelUpConfirmUI>().transform.Find("BtnOk").gameObject);
+                TestFarm.Press(level.ContainerNoFullLevel.transform.Find("BtnLevelUp").gameObject);
+                TestFarm.Press(UIManager.Instance.Get<MelvatorLevelUpConfirmUI>().transform.Find("BtnOk").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<MelvatorLevelUpUI>(), 100));
                 Assert.Equal(2, (int)melvator.Level);
                 Assert.Equal(0, User.Instance.GetCurrency(Point));
-                Press(UIManager.Instance.Get<MelvatorLevelUpUI>().transform.Find("BtnOk").gameObject);
+                TestFarm.Press(UIManager.Instance.Get<MelvatorLevelUpUI>().transform.Find("BtnOk").gameObject);
                 Assert.Equal("Lv.2 " + melvator.Name, UIManager.Instance.Get<MelvatorInfoUI>().LabelMelvatorLevelName.text);
             }
         }
@@ -174,30 +174,30 @@ namespace Melvator.Tests
                 melvator.EarnEnergy(30, 100); // fed (a long way)
                 int cash = User.Instance.Info.Cash;
                 var instant = info.LabelTimeWait.transform.Find("BtnInstant").gameObject;
-                Press(instant);
-                Press(instant);
+                TestFarm.Press(instant);
+                TestFarm.Press(instant);
                 Assert.True(EngineLoop.RunUntil(() => info.BtnAction.activeSelf, 100));
                 Assert.Equal(cash - 10, User.Instance.Info.Cash);
                 Assert.False(info.LabelTimeWait.gameObject.activeSelf);
 
                 // its work: the first of an ItemObstacle Melvator brings an axe or a saw, then it rests again
                 int tools = User.Instance.GetItemCount("20700010") + User.Instance.GetItemCount("20700020");
-                Press(info.BtnAction);
+                TestFarm.Press(info.BtnAction);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<MelvatorWorkResultUI>(), 200));
                 Assert.Equal(tools + 1, User.Instance.GetItemCount("20700010") + User.Instance.GetItemCount("20700020"));
                 Assert.Equal("x 1", UIManager.Instance.Get<MelvatorWorkResultUI>().LabelItemCount.text);
                 Assert.Equal(10, (int)melvator.Energy);
                 Assert.Equal(10, (int)melvator.Exp);
-                Press(UIManager.Instance.Get<MelvatorWorkResultUI>().transform.Find("BtnClose").gameObject);
+                TestFarm.Press(UIManager.Instance.Get<MelvatorWorkResultUI>().transform.Find("BtnClose").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => info.LabelTimeWait.gameObject.activeSelf, 100));
                 Assert.False(info.BtnAction.activeSelf);
-                info.OnClose();
+                TestFarm.Close(info);
 
                 // when the rest is over (a long way), the Melvator's indicator calls the player back to its info
                 melvator.EarnEnergy(10, 100); // fed (a long way)
                 melvator.FinishAt = Melvator.Util.Timer.GetTimestamp();
                 Assert.True(EngineLoop.RunUntil(() => shopMelvator.Indicator != null && shopMelvator.IsNormalRewardReady, 200));
-                Press(shopMelvator.Indicator.gameObject);
+                TestFarm.Press(shopMelvator.Indicator.gameObject);
                 info = UIManager.Instance.Get<MelvatorInfoUI>();
                 Assert.NotNull(info);
                 Assert.True(EngineLoop.RunUntil(() => info.BtnAction.activeSelf, 100));
@@ -205,10 +205,13 @@ namespace Melvator.Tests
         }
 
         /// <summary>
-        /// A Melvator dragged from the shop onto the farm and bought there (the shop's tab is another job's: TestFarm.Place).
+        /// A Melvator dragged from the farm shop's Melvator tab onto the farm and bought there (its slot's drag starts
+        /// above the shop where the pointer is, which the stand-in lacks: TestFarm.Place).
         /// </summary>
         internal static ShopMelvator Buy(string dataId)
         {
+            TestFarm.Press(FarmUI.Instance.bottom.btnShop);
+            TestFarm.Press(FarmUI.Instance.bottom.shop.tabs[(int)ShopType.Melvator]);
             var melvator = (ShopMelvator)TestFarm.Place(dataId, 12, 12);
             Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(melvator.ObjectId), 100));
             Assert.True(User.Instance.Qltons.ContainsKey(melvator.ObjectId));
@@ -218,9 +221,9 @@ namespace Melvator.Tests
         // the Melvator tapped on the farm: its HUD, and from there its info
         internal static MelvatorInfoUI OpenInfo(ShopMelvator melvator)
         {
-            Press(melvator.gameObject);
+            TestFarm.Press(melvator.gameObject);
             Assert.Equal(string.Format("1 {0}", User.Instance.Qltons[melvator.ObjectId].Name), MelvatorUI.Instance.LabelLevelName.text);
-            Press(MelvatorUI.Instance.BtnShowInfo);
+            TestFarm.Press(MelvatorUI.Instance.BtnShowInfo);
             var info = UIManager.Instance.Get<MelvatorInfoUI>();
             Assert.NotNull(info);
             EngineLoop.RunFrames(2);
@@ -239,12 +242,6 @@ namespace Melvator.Tests
             return Farm.Farm.Instance.Terrain.Facilities.Values.OfType<BasicObj>().Single(x => x.DataId == Define.MelvatorFactoryId);
         }
 
-        // a touch on what the player sees: a button, a slot, a farm object
-        internal static void Press(GameObject target)
-        {
-            Assert.True(target.activeInHierarchy, target.name + " is hidden");
-            target.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-        }
 
         // the list's slot that shows the entry at the index
         internal static T Slot<T>(ScrollList list, int index) where T : Component

@@ -27,22 +27,22 @@ namespace Melvator.Tests
 
                 // the first visitor's cushion is broken: its repair is offered (free at level 1) and takes a minute,
                 // or no time for cash
-                Touch(visitor.gameObject);
+                TestFarm.Touch(visitor.gameObject);
                 var ui = UIManager.Instance.Get<NpcQuestUI>();
                 Assert.NotNull(ui);
                 EngineLoop.RunFrames(2);
                 NpcQuestSlot slot = ui.Slot[0];
                 Assert.True(slot.Unlocked.activeSelf);
                 Assert.True(ui.Slot[1].Locked.activeSelf);
-                Click(slot.BtnRepair);
-                Click(UIManager.Instance.Get<ConfirmUI>().btnOk.gameObject);
+                TestFarm.Press(slot.BtnRepair);
+                TestFarm.Press(UIManager.Instance.Get<ConfirmUI>().btnOk.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => slot.Repairing.activeSelf, 100));
                 EngineLoop.RunFrames(2);
                 Assert.True(visitor.BrokenCushion.activeSelf);
                 int cash = User.Instance.Info.Cash;
                 var instantCall = slot.LabelInstantRepair.transform.parent.gameObject;
-                Click(instantCall);
-                Click(instantCall);
+                TestFarm.Press(instantCall);
+                TestFarm.Press(instantCall);
 
                 // the visitor walks in and puts down its boxes
                 var quest = User.Instance.NpcQuest[0];
@@ -56,13 +56,13 @@ namespace Melvator.Tests
                 User.Instance.Info.FreeCash += 500; // gems bought in the shop
                 for (int i = 0; i < quest.Box.Count; i++)
                 {
-                    Click(slot.Box[i].gameObject);
+                    TestFarm.Press(slot.Box[i].gameObject);
                     Assert.True(ui.Popup.activeSelf);
-                    Click(ui.Popup.transform.Find("BtnDeliver").gameObject);
+                    TestFarm.Press(ui.Popup.transform.Find("BtnDeliver").gameObject);
                     var buy = UIManager.Instance.Get<BuyResourceUI>();
                     if (buy != null)
                     {
-                        buy.OnBuyMaterial();
+                        TestFarm.Press(buy.buyMaterialBtn.gameObject);
                     }
                     Assert.True(EngineLoop.RunUntil(() => quest.Box[i].Completed, 600));
                     EngineLoop.RunFrames(2);
@@ -70,15 +70,15 @@ namespace Melvator.Tests
 
                 // all delivered: the visitor leaves with them and comes back with its rewards
                 Assert.True(slot.BtnComplete.activeSelf);
-                Click(slot.BtnComplete);
+                TestFarm.Press(slot.BtnComplete);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.NpcQuest[0].Id == 2, 1000));
                 quest = User.Instance.NpcQuest[0];
                 Assert.NotEmpty(quest.Reward);
                 Assert.True(EngineLoop.RunUntil(() => slot.Wait.activeSelf && !visitor.IsMoving, 1000));
                 Assert.False(visitor.Npc.activeSelf);
                 var instantWait = slot.LabelCash.transform.parent.gameObject;
-                Click(instantWait);
-                Click(instantWait);
+                TestFarm.Press(instantWait);
+                TestFarm.Press(instantWait);
                 Assert.True(EngineLoop.RunUntil(() => slot.Reward[0].gameObject.activeSelf && slot.Reward[0].LabelCount.text == "x" + quest.Reward[0].Count, 600));
                 Assert.True(EngineLoop.RunUntil(() => visitor.Npc.activeSelf && !visitor.IsMoving, 600));
 
@@ -87,25 +87,12 @@ namespace Melvator.Tests
                 int gained = quest.Reward.Where(x => x.ObjectType == ObjectType.Currency && x.DataId == Money).Sum(x => x.Count);
                 for (int i = 0; i < quest.Reward.Count; i++)
                 {
-                    Click(slot.Reward[i].gameObject);
+                    TestFarm.Press(slot.Reward[i].gameObject);
                     Assert.True(EngineLoop.RunUntil(() => quest.Reward[i].Received, 600));
                 }
                 Assert.Equal(money + gained, User.Instance.GetCurrency(Money));
                 Assert.True(EngineLoop.RunUntil(() => slot.Box[0].gameObject.activeSelf && slot.Box[0].LabelCount.text == "x" + quest.Box[0].Count, 600));
             }
-        }
-
-        // A tap on a farm object: NGUI sends the press, then the click.
-        private static void Touch(GameObject target)
-        {
-            target.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
-            target.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-            EngineLoop.RunFrames(20);
-        }
-
-        private static void Click(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

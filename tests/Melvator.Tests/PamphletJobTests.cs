@@ -26,7 +26,7 @@ namespace Melvator.Tests
                 var box = Farm.Farm.Instance.transform.Find("NewspaperBox").gameObject;
 
                 // it opens with the roadside shop, at level 6
-                Click(box);
+                TestFarm.Touch(box);
                 Assert.False(UIManager.Instance.IsOpened<PamphletUI>());
                 Assert.Contains(L.Format("Tooltip.Open.RequireUserLevel", 6), StaticObjects.UIRoot.GetComponentsInChildren<FloatingMessage>().Select(x => x.text));
                 user.Info.Level = 6; // the level that quests and harvests would bring
@@ -40,7 +40,7 @@ namespace Melvator.Tests
                 long fetchedAt = Timer.GetTimestamp() - 60;
                 user.AdvertisementUpdatedTime = fetchedAt;
                 EngineLoop.RunFrames(30);
-                Click(box);
+                TestFarm.Touch(box);
                 Assert.True(UIManager.Instance.IsOpened<PamphletUI>());
                 var ui = UIManager.Instance.Get<PamphletUI>();
                 EngineLoop.RunFrames(10);
@@ -51,10 +51,10 @@ namespace Melvator.Tests
 
                 // the refresh button asks first, then fetches at once for its price
                 int cash = user.Info.Cash;
-                Press(ui.transform.Find("BtnRefresh").gameObject);
+                TestFarm.Press(ui.transform.Find("BtnRefresh").gameObject);
                 var refresh = UIManager.Instance.Get<PamphletRefreshUI>();
                 Assert.Equal("2", refresh.cashLabel.text);
-                Press(refresh.transform.Find("BtnRefresh").gameObject);
+                TestFarm.Press(refresh.transform.Find("BtnRefresh").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<PamphletRefreshUI>());
                 Assert.True(EngineLoop.RunUntil(() => user.AdvertisementUpdatedTime > fetchedAt, 5000));
                 Assert.Equal(cash - 2, user.Info.Cash);
@@ -63,7 +63,7 @@ namespace Melvator.Tests
                 Assert.Equal(0, ui.book.maxPage);
                 Assert.True(EngineLoop.RunUntil(() => ui.CloseBtn.enabled, 10));
 
-                Press(ui.CloseBtn.gameObject);
+                TestFarm.Press(ui.CloseBtn.gameObject);
                 Assert.False(UIManager.Instance.IsOpened<PamphletUI>());
             }
         }
@@ -79,26 +79,14 @@ namespace Melvator.Tests
                 EngineLoop.RunFrames(10);
 
                 Define.GameServerURL = "http://127.0.0.1:1";
-                Click(Farm.Farm.Instance.transform.Find("NewspaperBox").gameObject);
+                TestFarm.Touch(Farm.Farm.Instance.transform.Find("NewspaperBox").gameObject);
                 var ui = UIManager.Instance.Get<PamphletUI>();
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 5000));
                 Assert.Null(User.Instance.Advertisements);
                 Assert.True(EngineLoop.RunUntil(() => ui.CloseBtn.enabled, 10));
-                Press(ui.CloseBtn.gameObject);
+                TestFarm.Press(ui.CloseBtn.gameObject);
                 Assert.False(UIManager.Instance.IsOpened<PamphletUI>());
             }
-        }
-
-        // The player's touch on a farm object.
-        private static void Click(GameObject go)
-        {
-            go.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
-            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-        }
-
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -24,22 +24,21 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => board.LabelNoList.gameObject.activeSelf, 1000));
                 Assert.False(board.IsLoading);
 
-                board.OnBoardWrite();
+                TestFarm.Press(board.transform.Find("BtnWrite").gameObject);
                 Assert.True(UIManager.Instance.IsOpened<BoardWriteUI>());
                 var write = UIManager.Instance.Get<BoardWriteUI>();
 
                 // nothing typed, or more than fifty letters: not sent
-                write.OnWrite();
+                var send = write.transform.Find("BtnWrite").gameObject;
+                TestFarm.Press(send);
                 write.InputChat.value = new string('a', 51);
-                write.OnChatChange();
                 Assert.Equal("51/50", write.LabelChatLength.text);
-                write.OnWrite();
+                TestFarm.Press(send);
                 EngineLoop.RunFrames(10);
                 Assert.True(UIManager.Instance.IsOpened<BoardWriteUI>());
 
                 write.InputChat.value = "Nice farm!";
-                write.OnChatChange();
-                write.OnWrite();
+                TestFarm.Press(send);
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<BoardWriteUI>(), 1000));
                 // the board is fetched again
                 Assert.True(board.IsLoading);

@@ -39,7 +39,7 @@ namespace Melvator.Tests
                 EngineLoop.PressBack();
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AlertUI>(), 100));
 
-                ui.transform.Find("BtnClose").gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+                TestFarm.Close(ui);
                 Assert.False(UIManager.Instance.IsOpened<ProfileUI>());
             }
         }
@@ -77,7 +77,7 @@ namespace Melvator.Tests
             TestFarm.Load(server);
             Tutorial.Tutorial.Instance.ClearAll();
             User.Instance.Info.Name = name; // the name given at the tutorial's name entry
-            FarmUI.Instance.userState.OnProfile();
+            TestFarm.Press(FarmUI.Instance.userState.level);
             Assert.True(UIManager.Instance.IsOpened<ProfileUI>());
             var ui = UIManager.Instance.Get<ProfileUI>();
             EngineLoop.RunFrames(2);

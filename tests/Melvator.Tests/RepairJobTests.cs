@@ -27,7 +27,7 @@ namespace Melvator.Tests
                 var repair = UIManager.Instance.Get<RepairUI>();
                 Assert.NotNull(repair);
                 Assert.Equal("500", repair.LabelPrice.text);
-                Press(repair.transform.Find("BtnRepair").gameObject);
+                TestFarm.Press(repair.transform.Find("BtnRepair").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<RepairUI>());
                 Assert.True(EngineLoop.RunUntil(() => market.Model.ProducingAt > 0, 1000));
                 Assert.Equal(money - 500, (int)User.Instance.Info.GameMoney);
@@ -37,7 +37,7 @@ namespace Melvator.Tests
                 // under repair, its progress finishes it at once for cash
                 int cash = User.Instance.Info.Cash;
                 market.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-                Press(FloatingUI.Instance.progress.btnComplete.gameObject);
+                TestFarm.Press(FloatingUI.Instance.progress.btnComplete.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => market.Model.Level == 1, 1000));
                 Assert.Equal(cash - 1, User.Instance.Info.Cash);
                 EngineLoop.RunFrames(10);
@@ -67,31 +67,27 @@ namespace Melvator.Tests
                 var market = Find(Define.MarketId);
                 User.Instance.Info.GameMoney = 100; // the money has been spent
                 market.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-                Press(UIManager.Instance.Get<RepairUI>().transform.Find("BtnRepair").gameObject);
+                TestFarm.Press(UIManager.Instance.Get<RepairUI>().transform.Find("BtnRepair").gameObject);
                 Assert.True(UIManager.Instance.IsOpened<BuyResourceUI>());
                 Assert.Equal(0L, market.Model.ProducingAt);
                 Assert.Equal(100, (int)User.Instance.Info.GameMoney);
-                Press(UIManager.Instance.Get<BuyResourceUI>().transform.Find("BtnClose").gameObject);
+                TestFarm.Press(UIManager.Instance.Get<BuyResourceUI>().transform.Find("BtnClose").gameObject);
 
                 // under repair, it is not finished without cash: the message says so
                 User.Instance.Info.GameMoney = 1000; // and earned again
                 market.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-                Press(UIManager.Instance.Get<RepairUI>().transform.Find("BtnRepair").gameObject);
+                TestFarm.Press(UIManager.Instance.Get<RepairUI>().transform.Find("BtnRepair").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => market.Model.ProducingAt > 0, 1000));
                 EngineLoop.RunFrames(10);
                 User.Instance.Info.FreeCash = 0; // the cash has been spent
                 market.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-                Press(FloatingUI.Instance.progress.btnComplete.gameObject);
+                TestFarm.Press(FloatingUI.Instance.progress.btnComplete.gameObject);
                 EngineLoop.RunFrames(10);
                 Assert.True(UIManager.Instance.IsOpened<CommonUI>());
                 Assert.Equal(0, (int)market.Model.Level);
             }
         }
 
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-        }
 
         private static BasicObj Find(string dataId)
         {

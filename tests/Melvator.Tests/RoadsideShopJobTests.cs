@@ -34,12 +34,12 @@ namespace Melvator.Tests
                 // an empty slot opens the goods to choose from; half of the wheat at the default price
                 var select = SelectVegetables(ui);
                 Assert.Contains(select.dataList, x => x.DataId == Wheat && x.Count == 10);
-                Press(ItemSlot(select, Wheat));
+                TestFarm.Press(ItemSlot(select, Wheat));
                 Assert.Equal("x5", select.LabelAmountCount.text);
                 Assert.Equal("x15", select.LabelPriceCount.text);
                 Assert.True(select.BtnEntry.isEnabled);
                 // sent: the screen closes and the slot shows the goods on sale
-                Press(select.BtnEntry.gameObject);
+                TestFarm.Press(select.BtnEntry.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<RoadSideShopSelectUI>(), 5000));
                 Assert.True(UIManager.Instance.IsOpened<RoadSideShopUI>());
                 Assert.True(EngineLoop.RunUntil(() => !ui.HasProgressingSlot(), 100));
@@ -53,11 +53,11 @@ namespace Melvator.Tests
                 Assert.True(indicator.Icon.activeSelf);
 
                 // the sold slot is collected
-                Press(ui.userShopSlot[0].gameObject);
+                TestFarm.Press(ui.userShopSlot[0].gameObject);
                 Assert.True(EngineLoop.RunUntil(() => user.UserShop[0].IsEmpty, 5000));
                 Assert.False(indicator.Icon.activeSelf);
                 Assert.False(ui.HasProgressingSlot());
-                Press(ui.transform.Find("BtnClose").gameObject);
+                TestFarm.Press(ui.transform.Find("BtnClose").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<RoadSideShopUI>());
             }
         }
@@ -68,7 +68,7 @@ namespace Melvator.Tests
             using (var server = new GameServerProcess())
             {
                 LoadFarm(server);
-                Click(Farm.Farm.Instance.RoadsideShop);
+                TestFarm.Touch(Farm.Farm.Instance.RoadsideShop);
                 EngineLoop.RunFrames(30);
                 Assert.False(UIManager.Instance.IsOpened<RoadSideShopUI>());
                 Assert.Contains(L.Format("Tooltip.Open.RequireUserLevel", 6), Messages());
@@ -77,12 +77,12 @@ namespace Melvator.Tests
                 var user = User.Instance;
                 user.SpendItem(Corn, 5); // the player has planted all corn but one
                 var select = SelectVegetables(ui);
-                Press(ItemSlot(select, Corn));
+                TestFarm.Press(ItemSlot(select, Corn));
                 Assert.Equal("x1", select.LabelAmountCount.text);
 
                 // the last corn: asked twice, then sent; the server can't be reached and says so
                 Define.GameServerURL = "http://127.0.0.1:1";
-                Press(select.BtnEntry.gameObject);
+                TestFarm.Press(select.BtnEntry.gameObject);
                 var warning = UIManager.Instance.Get<CommonUI>();
                 Assert.Equal(L.Format("LastUse.Text", L.Item(Corn)), warning.labelText.text);
                 warning.btnOK.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
@@ -105,18 +105,18 @@ namespace Melvator.Tests
                 var user = User.Instance;
                 user.Info.Level = 6; // the level the shop unlocks at
                 PlayerInfoUI.Show(new UserPartInfo { UserId = "GUEST:friend", Name = "Friend", Level = 7 });
-                UIManager.Instance.Get<PlayerInfoUI>().OnVisit();
+                TestFarm.Press(UIManager.Instance.Get<PlayerInfoUI>().Btn);
                 Assert.True(EngineLoop.RunUntil(() => user.IsVisiting && Farm.Farm.Instance.IsFarmLoaded && !Farm.Farm.Instance.IsMovingToOtherFarm, 5000));
                 EngineLoop.RunFrames(60);
 
                 // the friend's shop: its free slot, with nothing on sale (the stand-in keeps no one's goods) and nothing to put
-                Click(Farm.Farm.Instance.RoadsideShop);
+                TestFarm.Touch(Farm.Farm.Instance.RoadsideShop);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RoadSideShopUI>(), 100));
                 var ui = UIManager.Instance.Get<RoadSideShopUI>();
                 Assert.True(EngineLoop.RunUntil(() => ui.userShopSlot.Count == 1, 5000));
                 Assert.True(user.VisitingUserShop[0].IsEmpty);
                 Assert.True(ui.buyCountObject.activeSelf);
-                Press(ui.userShopSlot[0].gameObject);
+                TestFarm.Press(ui.userShopSlot[0].gameObject);
                 Assert.False(UIManager.Instance.IsOpened<RoadSideShopSelectUI>());
             }
         }
@@ -134,7 +134,7 @@ namespace Melvator.Tests
         {
             User.Instance.Info.Level = 6; // the level the shop unlocks at
             EngineLoop.RunFrames(10);
-            Click(Farm.Farm.Instance.RoadsideShop);
+            TestFarm.Touch(Farm.Farm.Instance.RoadsideShop);
             Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RoadSideShopUI>(), 100));
             var ui = UIManager.Instance.Get<RoadSideShopUI>();
             Assert.True(EngineLoop.RunUntil(() => ui.userShopSlot.Count == 1, 5000));
@@ -146,7 +146,7 @@ namespace Melvator.Tests
         /// </summary>
         private static RoadSideShopSelectUI SelectVegetables(RoadSideShopUI ui)
         {
-            Press(ui.userShopSlot[0].gameObject);
+            TestFarm.Press(ui.userShopSlot[0].gameObject);
             Assert.True(UIManager.Instance.IsOpened<RoadSideShopSelectUI>());
             var select = UIManager.Instance.Get<RoadSideShopSelectUI>();
             EngineLoop.RunFrames(3);
@@ -162,16 +162,7 @@ namespace Melvator.Tests
             return select.List.GetComponentsInChildren<RoadSideItemSlot>().Single(x => x.Icon.spriteName == itemId).gameObject;
         }
 
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-        }
 
-        private static void Click(GameObject go)
-        {
-            go.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
-            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-        }
 
         private static string[] Messages()
         {

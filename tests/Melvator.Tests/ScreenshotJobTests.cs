@@ -23,7 +23,7 @@ namespace Melvator.Tests
                 Tutorial.Tutorial.Instance.ClearAll();
                 int pictures = Directory.GetFiles(Application.persistentDataPath, "*.jpg").Length;
                 TestFarm.Press(TestFarm.MenuButton("BtnScreenShot"));
-                UIManager.Instance.Get<ScreenshotUI>().OnCurrent();
+                TestFarm.Press(UIManager.Instance.Get<ScreenshotUI>().transform.Find("BtnCurrent").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<ScreenshotUI>());
                 Assert.True(ScreenshotManager.Instance.IsDoing);
                 Assert.False(FarmUI.Instance.homeContainer.gameObject.activeSelf);

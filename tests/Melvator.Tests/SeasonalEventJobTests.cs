@@ -23,10 +23,11 @@ namespace Melvator.Tests
             {
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
-                // two of the twelve characters dropped from the decorations during the event
+                // the New Year event is open, and two of the twelve characters dropped from the decorations during it
+                OpenEvent(EventType.NewYear);
                 User.Instance.EventNewYear = new Dictionary<int, int> { { 0, 2 }, { 5, 1 } };
 
-                FarmUI.Instance.OnClickEventNewYear();
+                TestFarm.Press(Shown(FarmUI.Instance.EventNewYearModule));
                 Assert.True(UIManager.Instance.IsOpened<EventNewYearUI>());
                 var ui = UIManager.Instance.Get<EventNewYearUI>();
                 EngineLoop.RunFrames(1);
@@ -47,7 +48,7 @@ namespace Melvator.Tests
                 Assert.True(UIManager.Instance.IsOpened<EventNewYearUI>());
 
                 // all twelve: the server draws the reward (EventNewYearWeight) and tells the characters left
-                UIManager.Instance.Close(UIManager.Instance.Get<AlertUI>());
+                TestFarm.Press(UIManager.Instance.Get<AlertUI>().transform.Find("Btn").gameObject);
                 User.Instance.EventNewYear = Enumerable.Range(0, 12).ToDictionary(x => x, x => 1);
                 TestFarm.Press(reward);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RewardReceiveUI>(), 1000));
@@ -65,7 +66,8 @@ namespace Melvator.Tests
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
 
-                FarmUI.Instance.OnClickEventFriendInvite();
+                OpenEvent(EventType.FriendInvite);
+                TestFarm.Press(Shown(FarmUI.Instance.EventFriendInviteModule));
                 Assert.True(UIManager.Instance.IsOpened<EventFriendInviteUI>());
                 var ui = UIManager.Instance.Get<EventFriendInviteUI>();
                 Assert.True(EngineLoop.RunUntil(() => ui.LabelCount.gameObject.activeSelf && !ui.LabelLoadingText.gameObject.activeSelf, 1000));
@@ -84,17 +86,15 @@ namespace Melvator.Tests
                 TestFarm.Load(server);
                 Tutorial.Tutorial.Instance.ClearAll();
 
-                // no event open: the button does nothing
-                FarmUI.Instance.OnCashShopEventBtn();
-                Assert.False(UIManager.Instance.IsOpened<SpecialBonusUI>());
+                // no event open: no button
+                Assert.False(FarmUI.Instance.BtnCashShopEvent.activeSelf);
 
                 // the polling tells that the cash-shop event is open for a day
-                long now = Timer.GetTimestamp();
-                User.Instance.EventState.Init(new List<EventStatus> { new EventStatus { Type = EventType.CashShop, StartAt = now - 3600, EndAt = now + 86400 } });
-                FarmUI.Instance.OnCashShopEventBtn();
+                long end = OpenEvent(EventType.CashShop);
+                TestFarm.Press(Shown(FarmUI.Instance.BtnCashShopEvent));
                 Assert.True(UIManager.Instance.IsOpened<SpecialBonusUI>());
                 var ui = UIManager.Instance.Get<SpecialBonusUI>();
-                Assert.Equal(Timer.ToString(86400), ui.LabelTime.text);
+                Assert.Equal(Timer.ToString(end - Timer.GetTimestamp()), ui.LabelTime.text);
                 // the reward of the setting CashShopEventRewardId: an axe
                 var slot = Assert.Single(ui.grid.GetComponentsInChildren<SpecialBonusSlot>());
                 Assert.Equal("20700010", slot.iconItem.spriteName);
@@ -106,6 +106,21 @@ namespace Melvator.Tests
                 Assert.False(UIManager.Instance.IsOpened<SpecialBonusUI>());
                 Assert.True(UIManager.Instance.IsOpened<CashShopUI>());
             }
+        }
+
+        // The event open for a day, as the polling tells it (before the first one, which then shows its button): its end.
+        private static long OpenEvent(EventType type)
+        {
+            long now = Timer.GetTimestamp();
+            User.Instance.EventState.Init(new List<EventStatus> { new EventStatus { Type = type, StartAt = now - 3600, EndAt = now + 86400 } });
+            return now + 86400;
+        }
+
+        // the farm's event button once the polling has shown it
+        private static GameObject Shown(GameObject button)
+        {
+            Assert.True(EngineLoop.RunUntil(() => button.activeSelf, 1000));
+            return button;
         }
     }
 }

@@ -37,19 +37,19 @@ namespace Melvator.Tests
                 Assert.Equal(wheat.ToString(), slot.Label.text);
 
                 // the item's button opens its sell tooltip: one at its default price
-                Press(slot.gameObject);
+                TestFarm.Press(slot.gameObject);
                 FloatingTooltip tooltip = FloatingUI.Instance.tooltip;
                 Assert.True(tooltip.ContainerShop.gameObject.activeSelf);
                 Assert.Equal("x1", tooltip.ContainerShop.LabelAmountCount.text);
                 Assert.Equal("2", tooltip.ContainerShop.LabelPriceCount.text);
-                tooltip.ContainerShop.OnBtnSell(); // its sell button (the floating UI's view is not this job's)
+                TestFarm.Press(tooltip.ContainerShop.BtnSell.gameObject);
                 EngineLoop.RunFrames(10);
                 Assert.Equal(money + 2, User.Instance.GetCurrency(Money));
                 Assert.Equal(wheat - 1, User.Instance.GetItemCount(Wheat));
                 Assert.Equal(L.Format("Warehouse." + Define.MelvatorHouseId, total - 1, 50), storage.LabelCount.text);
                 Assert.Equal((wheat - 1).ToString(), slot.Label.text);
                 Assert.False(barn.IsFloating);
-                Press(storage.transform.Find("BtnClose").gameObject);
+                TestFarm.Press(storage.transform.Find("BtnClose").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<StorageUI>());
             }
         }
@@ -84,7 +84,7 @@ namespace Melvator.Tests
                 Assert.Single(field.Model.Producing);
 
                 // its button opens the barn's expansion; without the materials it can't be pressed
-                Press(UIManager.Instance.Get<AlertStorageExpandUI>().transform.Find("BtnExtend").gameObject);
+                TestFarm.Press(UIManager.Instance.Get<AlertStorageExpandUI>().transform.Find("BtnExtend").gameObject);
                 Assert.False(UIManager.Instance.IsOpened<AlertStorageExpandUI>());
                 var storage = UIManager.Instance.Get<StorageUI>();
                 Assert.True(storage.ContainerExtend.activeSelf);
@@ -98,12 +98,12 @@ namespace Melvator.Tests
                 Assert.Equal(new[] { "20800010", "20800020", "20800030" }, slots.Select(x => x.icon.spriteName));
                 foreach (var slot in slots)
                 {
-                    Press(slot.icon.gameObject);
-                    Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
+                    TestFarm.Press(slot.icon.gameObject);
+                    TestFarm.Press(UIManager.Instance.Get<BuyResourceUI>().buyMaterialBtn.gameObject);
                     Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<BuyResourceUI>(), 1000));
                 }
                 Assert.True(storage.BtnExtend.isEnabled);
-                Press(storage.BtnExtend.gameObject);
+                TestFarm.Press(storage.BtnExtend.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.Warehouse[Define.MelvatorHouseId].Level == 2, 100));
                 Assert.Equal(0, User.Instance.GetItemCount("20800010"));
                 Assert.Equal("75", storage.LabelCapacityBefore.text);
@@ -120,11 +120,6 @@ namespace Melvator.Tests
             EngineLoop.RunFrames(15);
             target.gameObject.SendMessage("OnPress", false, SendMessageOptions.RequireReceiver);
             target.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-        }
-
-        private static void Press(GameObject button)
-        {
-            button.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }

@@ -42,6 +42,25 @@ namespace Melvator.Tests
         }
 
         /// <summary>
+        /// A farm object touched (pressed, then clicked); a building's touch handler (UIFacility) opens its screen once
+        /// its press has played.
+        /// </summary>
+        public static void Touch(GameObject target)
+        {
+            target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+            target.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
+            EngineLoop.RunFrames(20);
+        }
+
+        /// <summary>
+        /// A screen's close button pressed.
+        /// </summary>
+        public static void Close(Component screen)
+        {
+            Press(screen.transform.Find("BtnClose").gameObject);
+        }
+
+        /// <summary>
         /// The button of the farm's menu (BtnSettings, BtnFriends, BtnBoard, BtnGift, BtnScreenShot, BtnCheat...).
         /// </summary>
         public static GameObject MenuButton(string name)

@@ -27,19 +27,19 @@ namespace Melvator.Tests
                 box.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
                 var ui = UIManager.Instance.Get<TreasureBoxUI>();
                 Assert.Equal("2", ui.LabelCashAmount.text);
-                ui.OnOpenBox();
+                TestFarm.Press(ui.transform.Find("BtnOpen").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<CommonUI>(), 100));
                 Assert.Equal(L.Get("ResultType.NotEnoughCash", true), UIManager.Instance.Get<CommonUI>().labelTitle.text);
                 Assert.False(box.Model.IsStored);
                 Assert.Equal(1, User.Instance.Info.Cash);
-                UIManager.Instance.Get<CommonUI>().Close();
+                TestFarm.Press(UIManager.Instance.Get<CommonUI>().btnOK.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<CommonUI>(), 100));
 
                 User.Instance.Info.FreeCash = 50; // the cash bought back (a long way)
                 TestGame.SeedRandom(User.Instance, 1); // the reward table's first row (an axe) comes out of seed 1
                 int axes = User.Instance.GetItemCount(Axe);
                 box.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
-                UIManager.Instance.Get<TreasureBoxUI>().OnOpenBox();
+                TestFarm.Press(UIManager.Instance.Get<TreasureBoxUI>().transform.Find("BtnOpen").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<TreasureBoxResultUI>(), 100));
                 Assert.Equal(48, User.Instance.Info.Cash);
                 Assert.True(box.Model.IsStored);
@@ -47,7 +47,7 @@ namespace Melvator.Tests
                 Assert.Equal(Axe, result.IconReward.spriteName);
                 Assert.Equal("x1", result.LabelCount.text);
                 Assert.Equal(axes + 1, User.Instance.GetItemCount(Axe));
-                result.OnClose();
+                TestFarm.Press(result.transform.Find("BtnOk").gameObject);
                 EngineLoop.RunFrames(10);
                 Assert.False(UIManager.Instance.IsOpened<TreasureBoxResultUI>());
                 Assert.True(box == null);

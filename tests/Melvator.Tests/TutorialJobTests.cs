@@ -67,7 +67,7 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => tutorial.CurrentStep == TutorialStep.BuildingOven, 100));
 
                 // the oven from the shop: placed, built at once for cash, and baking bread
-                FarmUI.Instance.bottom.OnClickShop();
+                TestFarm.Press(FarmUI.Instance.bottom.btnShop);
                 var oven = TestFarm.Place(Define.OvenId, 12, 14);
                 Assert.True(EngineLoop.RunUntil(() => !string.IsNullOrEmpty(oven.ObjectId), 100));
                 oven.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);

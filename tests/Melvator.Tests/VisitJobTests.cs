@@ -26,7 +26,7 @@ namespace Melvator.Tests
 
                 // the friend's visit button draws the friend's farm (the stand-in's friend has an empty one)
                 Assert.Equal(L.Get("Btn.Visit", true), slot.labelBtn.text);
-                Click(slot.btn.gameObject);
+                TestFarm.Press(slot.btn.gameObject);
                 Assert.True(farm.IsMovingToOtherFarm);
                 Assert.True(EngineLoop.RunUntil(() => user.IsVisiting && farm.IsFarmLoaded && !farm.IsMovingToOtherFarm, 5000));
                 Assert.Equal(Friend.UserId, user.VisitingUserId);
@@ -37,7 +37,7 @@ namespace Melvator.Tests
                 EngineLoop.RunFrames(60);
 
                 // the home button draws the player's own farm again
-                FarmUI.Instance.OnClickHome();
+                TestFarm.Press(FarmUI.Instance.HomeButton.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !user.IsVisiting && farm.IsFarmLoaded && !farm.IsMovingToOtherFarm, 5000));
                 Assert.Equal(4, farm.Terrain.Facilities.Values.Count(x => x.DataId == Define.FieldId));
                 Assert.False(FarmUI.Instance.friendContainer.activeSelf);
@@ -53,7 +53,7 @@ namespace Melvator.Tests
                 var farm = Farm.Farm.Instance;
 
                 Define.GameServerURL = "http://127.0.0.1:1";
-                Click(slot.btn.gameObject);
+                TestFarm.Press(slot.btn.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !farm.IsMovingToOtherFarm, 5000));
                 Assert.True(UIManager.Instance.IsOpened<CommonUI>());
                 Assert.False(User.Instance.IsVisiting);
@@ -74,11 +74,6 @@ namespace Melvator.Tests
             EngineLoop.RunFrames(5);
             var ui = UIManager.Instance.Get<FriendsUI>();
             return ui.contents.transform.Find("Follow").GetComponentsInChildren<FriendsSlot>().Single();
-        }
-
-        private static void Click(GameObject go)
-        {
-            go.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);
         }
     }
 }
