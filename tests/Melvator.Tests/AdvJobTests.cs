@@ -202,7 +202,7 @@ namespace Melvator.Tests
                 TestFarm.Press(UIManager.Instance.Get<AdvDashUI>().transform.Find("BtnDash").gameObject);
                 Assert.True(UIManager.Instance.IsOpened<CashShopUI>());
                 Assert.False(quest.IsInProgress());
-                UIManager.Instance.Close(UIManager.Instance.Get<CashShopUI>());
+                TestFarm.Close(UIManager.Instance.Get<CashShopUI>());
 
                 User.Instance.Info.FreeCash += 100; // cash bought in the shop
                 int cash = User.Instance.Info.Cash;

@@ -57,7 +57,7 @@ namespace Melvator.Tests
                 Assert.Equal(L.Get("ResultType.UnlockLevel", true), UIManager.Instance.Get<CommonUI>().labelTitle.text);
                 Assert.False(UIManager.Instance.IsOpened<AreaExtendUI>());
                 Assert.True(Materials.All(x => User.Instance.GetItemCount(x) == 1));
-                UIManager.Instance.Get<CommonUI>().Close();
+                TestFarm.Press(UIManager.Instance.Get<CommonUI>().btnOK.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<CommonUI>(), 100));
 
                 // at level 3 the area is opened and its materials spent; the tree on it is now a tree to clear

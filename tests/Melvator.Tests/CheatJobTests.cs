@@ -1,12 +1,8 @@
-using System;
-using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Melvator.Farm;
 using Melvator.Social;
-using Melvator.Struct;
 using Melvator.UI;
 using Melvator.UI.Large;
 using Melvator.UI.Screen;
@@ -32,8 +28,8 @@ namespace Melvator.Tests
             {
                 using (var server = new GameServerProcess())
                 {
-                    SetAppInfoFlag(server, "EnableCheatView", true);
-                    SetAppInfoFlag(server, "EnableSubCheatView", true);
+                    server.SetAppInfoFlag("EnableCheatView", true);
+                    server.SetAppInfoFlag("EnableSubCheatView", true);
                     TestFarm.Load(server);
                     Tutorial.Tutorial.Instance.ClearAll();
                     var subMenu = FarmUI.Instance.menu.transform.Find("SubMenu");
@@ -92,20 +88,6 @@ namespace Melvator.Tests
                 Assert.False(subMenu.Find("BtnCheat").gameObject.activeSelf);
                 Assert.False(subMenu.Find("BtnCheatDeco").gameObject.activeSelf);
             }
-        }
-
-
-
-        // The app config that the stand-in serves (its copy of data/config), as a developer build has it.
-        private static void SetAppInfoFlag(GameServerProcess server, string flag, bool value)
-        {
-            string file = Path.Combine(Path.GetTempPath(), "melvator-server-" + new Uri(server.Url).Port, AppInfo.GetFileName(Version.DeployTarget));
-            var infos = JArray.Parse(File.ReadAllText(file));
-            foreach (var info in infos)
-            {
-                info["Flags"][flag] = value;
-            }
-            File.WriteAllText(file, infos.ToString());
         }
     }
 }

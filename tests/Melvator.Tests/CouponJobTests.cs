@@ -1,11 +1,7 @@
-using System;
-using System.IO;
-using Newtonsoft.Json.Linq;
 using Melvator.UI;
 using Melvator.UI.Large;
 using Melvator.UI.Screen;
 using Melvator.UI.small;
-using Melvator.Struct;
 using UnityEngine;
 using Xunit;
 
@@ -21,7 +17,7 @@ namespace Melvator.Tests
             {
                 using (var server = new GameServerProcess())
                 {
-                    SetAppInfoFlag(server, "OpenOptionCoupon", true);
+                    server.SetAppInfoFlag("OpenOptionCoupon", true);
                     TestFarm.Load(server);
                     Tutorial.Tutorial.Instance.ClearAll();
 
@@ -54,18 +50,6 @@ namespace Melvator.Tests
             {
                 SystemOption.OpenOptionCoupon = offered;
             }
-        }
-
-        // The app config that the stand-in serves (its copy of data/config), as a build that offers coupons has it.
-        private static void SetAppInfoFlag(GameServerProcess server, string flag, bool value)
-        {
-            string file = Path.Combine(Path.GetTempPath(), "melvator-server-" + new Uri(server.Url).Port, AppInfo.GetFileName(Version.DeployTarget));
-            var infos = JArray.Parse(File.ReadAllText(file));
-            foreach (var info in infos)
-            {
-                info["Flags"][flag] = value;
-            }
-            File.WriteAllText(file, infos.ToString());
         }
     }
 }

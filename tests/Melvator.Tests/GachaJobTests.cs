@@ -64,8 +64,8 @@ namespace Melvator.Tests
 
                 // three draws made two of the set's decorations
                 User.Instance.GachaDecoBuyCount["1"] = new Dictionary<string, int> { { "70011", 2 }, { "70012", 1 } };
-                StoreDeco("70011");
-                StoreDeco("70012");
+                TestFarm.StoreDeco("70011");
+                TestFarm.StoreDeco("70012");
                 TestFarm.Press(ui.ListGrid.GetComponentsInChildren<GachaSlot>()[0].gameObject);
                 Assert.False(content.BtnByFree.activeSelf);
                 Assert.True(content.BtnGetCompleteReward.activeSelf);
@@ -89,7 +89,7 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => !UIManager.Instance.IsOpened<AlertUI>(), 100));
 
                 User.Instance.GachaDecoBuyCount["1"]["70013"] = 1; // the last one drawn
-                StoreDeco("70013");
+                TestFarm.StoreDeco("70013");
                 TestFarm.Press(content.BtnGetCompleteReward);
                 Assert.True(EngineLoop.RunUntil(() => User.Instance.GetCurrency(Point) == 50, 200));
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertUI>(), 200));
@@ -138,15 +138,6 @@ namespace Melvator.Tests
         private static BasicObj Stand()
         {
             return Farm.Farm.Instance.Terrain.Facilities.Values.OfType<BasicObj>().Single(x => x.DataId == Define.GachaId);
-        }
-
-        // a decoration drawn earlier, in the storage as UserSchema.EarnDeco puts it
-        private static void StoreDeco(string dataId)
-        {
-            var deco = new FacilityModel { IsStored = true, DataId = dataId, CreateAt = Timer.GetTimestamp() };
-            deco.SetColRow(-1, -1, false);
-            deco.Activate();
-            User.Instance.Facility.Add(User.Instance.NewFacilityObjectId(), deco);
         }
     }
 }

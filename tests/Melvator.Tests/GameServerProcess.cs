@@ -5,6 +5,8 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
+using Newtonsoft.Json.Linq;
+using Melvator.Struct;
 
 namespace Melvator.Tests
 {
@@ -57,6 +59,20 @@ namespace Melvator.Tests
         }
 
         public string Url { get; private set; }
+
+        /// <summary>
+        /// Sets a flag of the app info that the stand-in serves (its copy of data/config), as another build has it.
+        /// </summary>
+        public void SetAppInfoFlag(string flag, bool value)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "melvator-server-" + new Uri(this.Url).Port, AppInfo.GetFileName(Version.DeployTarget));
+            var infos = JArray.Parse(File.ReadAllText(file));
+            foreach (var info in infos)
+            {
+                info["Flags"][flag] = value;
+            }
+            File.WriteAllText(file, infos.ToString());
+        }
 
         public void Dispose()
         {

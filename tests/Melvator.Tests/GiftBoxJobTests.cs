@@ -96,7 +96,7 @@ namespace Melvator.Tests
             {
                 var ui = OpenGiftBox(server);
                 var user = User.Instance;
-                StoreDeco(Bench);
+                TestFarm.StoreDeco(Bench);
 
                 // the sender's picture opens their info, whose button visits their farm
                 TestFarm.Press(Assert.Single(Slots(ui)).transform.Find("Profile").gameObject);
@@ -143,15 +143,6 @@ namespace Melvator.Tests
             var ui = UIManager.Instance.Get<GiftBoxUI>();
             Assert.True(ui.BtnGetAll.activeSelf);
             return ui;
-        }
-
-        // a decoration earned earlier, in the storage as UserSchema.EarnDeco puts it
-        private static void StoreDeco(string dataId)
-        {
-            var deco = new Model.FacilityModel { IsStored = true, DataId = dataId, CreateAt = Timer.GetTimestamp() };
-            deco.SetColRow(-1, -1, false);
-            deco.Activate();
-            User.Instance.Facility.Add(User.Instance.NewFacilityObjectId(), deco);
         }
 
         private static GiftBoxSlot[] Slots(GiftBoxUI ui)

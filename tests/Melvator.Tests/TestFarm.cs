@@ -101,6 +101,17 @@ namespace Melvator.Tests
         }
 
         /// <summary>
+        /// A decoration earned earlier (drawn, given...), in the storage as UserSchema.EarnDeco puts it.
+        /// </summary>
+        public static void StoreDeco(string dataId)
+        {
+            var deco = new Model.FacilityModel { IsStored = true, DataId = dataId, CreateAt = Timer.GetTimestamp() };
+            deco.SetColRow(-1, -1, false);
+            deco.Activate();
+            Farm.User.Instance.Facility.Add(Farm.User.Instance.NewFacilityObjectId(), deco);
+        }
+
+        /// <summary>
         /// What the open panel of the bottom bar (the farm shop or the decoration storage) lists.
         /// </summary>
         public static string[] ShopItems()
