@@ -55,7 +55,6 @@ namespace Melvator.Tests
             }
         }
 
-
         private static void Plant(Field field)
         {
             field.gameObject.SendMessage("OnClick", null, SendMessageOptions.RequireReceiver);

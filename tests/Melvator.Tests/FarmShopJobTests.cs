@@ -117,7 +117,6 @@ namespace Melvator.Tests
             }
         }
 
-
         // the floating messages on the screen
         private static string[] Messages()
         {

@@ -90,7 +90,6 @@ namespace Melvator.Tests
             }
         }
 
-
         // A tap on the tree before the server has confirmed its planting is ignored: the player taps until it answers.
         private static void Tap(FruitTree tree, System.Func<bool> answered)
         {

@@ -242,7 +242,6 @@ namespace Melvator.Tests
             return Farm.Farm.Instance.Terrain.Facilities.Values.OfType<BasicObj>().Single(x => x.DataId == Define.MelvatorFactoryId);
         }
 
-
         // the list's slot that shows the entry at the index
         internal static T Slot<T>(ScrollList list, int index) where T : Component
         {

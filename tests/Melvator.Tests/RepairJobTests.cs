@@ -88,7 +88,6 @@ namespace Melvator.Tests
             }
         }
 
-
         private static BasicObj Find(string dataId)
         {
             return Farm.Farm.Instance.Terrain.Facilities.Values.OfType<BasicObj>().First(x => x.DataId == dataId);

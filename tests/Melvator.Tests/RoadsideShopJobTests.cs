@@ -162,8 +162,6 @@ namespace Melvator.Tests
             return select.List.GetComponentsInChildren<RoadSideItemSlot>().Single(x => x.Icon.spriteName == itemId).gameObject;
         }
 
-
-
         private static string[] Messages()
         {
             return StaticObjects.UIRoot.GetComponentsInChildren<FloatingMessage>().Select(x => x.text).ToArray();
