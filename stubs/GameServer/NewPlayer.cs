@@ -67,7 +67,7 @@ namespace GameServer
             }
 
             // the roadside shop's slots had: its rows that cost neither cash nor friends (RoadSideShopUIMine offers the next row)
-            user.UserShopExpand = ConstData.Instance.RoadsideShop.Values.Count(x => x.Cash <= 0 && x.FriendsCount <= 0 && x.KakaoInvite <= 0);
+            user.UserShopExpand = FreeShopSlots();
 
             user.CreateQuest();
 
@@ -77,6 +77,12 @@ namespace GameServer
             user.LoginMonthlyRewardGroup = ConstData.Instance.LoginMonthlyReward.Min(x => x.Value.GroupNumber);
             user.LoginMonthlyRewardCount = 1;
             return user;
+        }
+
+        // The roadside shop's rows that cost neither cash nor friends: the slots every player has.
+        public static int FreeShopSlots()
+        {
+            return ConstData.Instance.RoadsideShop.Values.Count(x => x.Cash <= 0 && x.FriendsCount <= 0 && x.KakaoInvite <= 0);
         }
     }
 }

@@ -229,15 +229,14 @@ namespace GameServer
                     break;
                 case RequestType.Market_Refresh:
                     var market = (ResponseMarketList)response;
-                    market.MarketList = MarketOffers().Select(x => new MarketModel { Data = new DataInfo { ObjectType = ObjectType.Item, DataId = x.Id, Count = x.NpcMin }, Price = x.GameMoneyDefault * x.NpcMin }).ToList();
+                    market.MarketList = MarketOffers().Select(x => MarketSlot(x, false)).ToList();
                     market.MarketRefreshedTime = Timer.GetTimestamp();
                     break;
                 case RequestType.Market_BuySlot:
                     // the client reads the new slot (ResponseMarket): one of the market's goods, drawn
                     var marketSlot = (ResponseMarket)NetworkBehaviour.CreateResponse(typeof(ResponseMarket), ResultType.OK);
                     var offers = MarketOffers();
-                    var offer = offers[new Random().Next(offers.Count)];
-                    marketSlot.MarketSlot = new MarketModel { Data = new DataInfo { ObjectType = ObjectType.Item, DataId = offer.Id, Count = offer.NpcMin }, Price = offer.GameMoneyDefault * offer.NpcMin, IsPaid = true };
+                    marketSlot.MarketSlot = MarketSlot(offers[new Random().Next(offers.Count)], true);
                     return marketSlot;
                 case RequestType.UserShop_List:
                     // a friend's shop has the free slots of the data; the stand-in keeps no goods of anyone, so no buyers
@@ -245,7 +244,7 @@ namespace GameServer
                     shopList.buyingUserInfo = new Dictionary<string, UserPartInfo>();
                     if (!string.IsNullOrEmpty(JsonConvert.DeserializeObject<string>(request.Paramaters["VisitingUserId"])))
                     {
-                        shopList.UserShopSlotCount = ConstData.Instance.RoadsideShop.Values.Count(x => x.Cash <= 0 && x.FriendsCount <= 0 && x.KakaoInvite <= 0);
+                        shopList.UserShopSlotCount = NewPlayer.FreeShopSlots();
                     }
                     break;
                 case RequestType.UserShop_Sell:
@@ -416,6 +415,12 @@ namespace GameServer
         private static List<ItemData> MarketOffers()
         {
             return ConstData.Instance.Item.FindAll(x => (x.Type == ItemType.Logging || x.Type == ItemType.LandExpansionMaterial || x.Type == ItemType.StorageExpansionMaterial) && x.GameMoneyDefault > 0 && x.NpcMin > 0);
+        }
+
+        // A slot of the market: so many of the item as an NPC offers, at the data's price.
+        private static MarketModel MarketSlot(ItemData item, bool isPaid)
+        {
+            return new MarketModel { Data = new DataInfo { ObjectType = ObjectType.Item, DataId = item.Id, Count = item.NpcMin }, Price = item.GameMoneyDefault * item.NpcMin, IsPaid = isPaid };
         }
     }
 }

@@ -50,7 +50,7 @@ public class UIInput : MonoBehaviour
             {
                 mValue = value;
                 UpdateLabel();
-                ExecuteOnChange();
+                Execute(onChange);
             }
         }
     }
@@ -59,25 +59,18 @@ public class UIInput : MonoBehaviour
     {
         if (gameObject.activeInHierarchy)
         {
-            current = this;
-            try
-            {
-                EventDelegate.Execute(onSubmit);
-            }
-            finally
-            {
-                current = null;
-            }
+            Execute(onSubmit);
         }
     }
 
-    private void ExecuteOnChange()
+    // Runs the delegates with this input as the current one.
+    private void Execute(List<EventDelegate> delegates)
     {
         UIInput previous = current;
         current = this;
         try
         {
-            EventDelegate.Execute(onChange);
+            EventDelegate.Execute(delegates);
         }
         finally
         {

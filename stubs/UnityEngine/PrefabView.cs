@@ -266,31 +266,13 @@ namespace UnityEngine
             {
                 return found;
             }
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            found = Resources.FindType(type => (type.Name == name || type.FullName == name) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract);
+            if (found == null)
             {
-                if (assembly.IsDynamic)
-                {
-                    continue;
-                }
-                Type[] types;
-                try
-                {
-                    types = assembly.GetTypes();
-                }
-                catch (ReflectionTypeLoadException e)
-                {
-                    types = e.Types;
-                }
-                foreach (Type type in types)
-                {
-                    if (type != null && (type.Name == name || type.FullName == name) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
-                    {
-                        componentTypes[name] = type;
-                        return type;
-                    }
-                }
+                throw new InvalidDataException("no component " + name);
             }
-            throw new InvalidDataException("no component " + name);
+            componentTypes[name] = found;
+            return found;
         }
     }
 }

@@ -152,9 +152,16 @@ namespace UnityEngine
 
         private static Type FindScript(string name)
         {
+            return FindType(type => type.Assembly != Serialization.EngineAssembly && type.Name == name
+                && typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters);
+        }
+
+        // The first type of the loaded assemblies that matches, or null.
+        internal static Type FindType(Func<Type, bool> match)
+        {
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                if (assembly == Serialization.EngineAssembly || assembly.IsDynamic)
+                if (assembly.IsDynamic)
                 {
                     continue;
                 }
@@ -169,7 +176,7 @@ namespace UnityEngine
                 }
                 foreach (Type type in types)
                 {
-                    if (type != null && type.Name == name && typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+                    if (type != null && match(type))
                     {
                         return type;
                     }
