@@ -101,6 +101,18 @@ namespace Melvator.Tests
         }
 
         /// <summary>
+        /// A button held down (NGUI's OnPress(true)) until the condition holds, then let go (OnPress(false)): a count's
+        /// ± buttons repeat while held.
+        /// </summary>
+        public static void Hold(GameObject button, System.Func<bool> until)
+        {
+            Assert.True(button.activeInHierarchy, button.name + " is not shown");
+            button.SendMessage("OnPress", true, SendMessageOptions.RequireReceiver);
+            Assert.True(EngineLoop.RunUntil(until, 1000));
+            button.SendMessage("OnPress", false, SendMessageOptions.RequireReceiver);
+        }
+
+        /// <summary>
         /// A decoration earned earlier (drawn, given...), in the storage as UserSchema.EarnDeco puts it.
         /// </summary>
         public static void StoreDeco(string dataId)
