@@ -66,7 +66,8 @@ namespace GameServer
                 }
             }
 
-            // the roadside shop's slots had: its rows that cost neither cash nor friends (RoadSideShopUIMine offers the next row)
+            // the roadside shop's slots had: its rows that cost no cash (RoadSideShopUIMine offers the next row; a row's
+            // FriendsCount is the following that opens the follow slot of that number)
             user.UserShopExpand = FreeShopSlots();
 
             user.CreateQuest();
@@ -79,10 +80,10 @@ namespace GameServer
             return user;
         }
 
-        // The roadside shop's rows that cost neither cash nor friends: the slots every player has.
+        // The roadside shop's rows that cost no cash: the slots every player has.
         public static int FreeShopSlots()
         {
-            return ConstData.Instance.RoadsideShop.Values.Count(x => x.Cash <= 0 && x.FriendsCount <= 0 && x.KakaoInvite <= 0);
+            return ConstData.Instance.RoadsideShop.Values.Count(x => x.Cash <= 0 && x.KakaoInvite <= 0);
         }
     }
 }

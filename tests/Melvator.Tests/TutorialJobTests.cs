@@ -27,15 +27,14 @@ namespace Melvator.Tests
                 var mill = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<Factory>().First();
                 var fields = Farm.Farm.Instance.Terrain.Facilities.Values.OfType<Field>().ToList();
 
-                // the first load opens with Aimit's story; two touches close it
+                // the first load opens with Aimit's story; a touch closes it, and the next step tells its own story
                 Assert.True(UIManager.Instance.IsOpened<StoryUI>());
                 var story = UIManager.Instance.Get<StoryUI>();
                 Assert.Equal(L.Get("Tutorial.1"), story.View.GetComponentInChildren<StoryBalloon>().label.text);
                 Assert.Equal(TutorialStep.FeedingChickens, tutorial.CurrentStep);
                 TouchStory();
-                Assert.Same(story, UIManager.Instance.Get<StoryUI>());
-                TouchStory();
                 Assert.NotSame(story, UIManager.Instance.Get<StoryUI>());
+                Assert.Equal(L.Get("Tutorial.2"), UIManager.Instance.Get<StoryUI>().View.GetComponentInChildren<StoryBalloon>().label.text);
 
                 // no chicken on the new farm is nothing to feed, and the feed mill stands already: once their stories are
                 // read, the feed is next
