@@ -30,6 +30,8 @@ namespace Melvator.Tests
                 Assert.True(user.UserShop[0].IsEmpty);
                 // the next slot (data row 2) is offered for 5 cash
                 Assert.Contains(ui.Grid.GetComponentsInChildren<UILabel>(), x => x.text == "5");
+                // and the first follow slot (data row 1) opens with 3 friends
+                Assert.Contains(ui.Grid.GetComponentsInChildren<UILabel>(), x => x.text == L.Format("UnlockAtFriend", 3));
 
                 // an empty slot opens the goods to choose from; half of the wheat at the default price
                 var select = SelectVegetables(ui);
