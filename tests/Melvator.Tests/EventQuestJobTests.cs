@@ -60,7 +60,8 @@ namespace Melvator.Tests
                 TestFarm.Press(Current(ui).BtnSubmit.gameObject);
                 var select = UIManager.Instance.Get<EventQuestSubmitSelectUI>();
                 Assert.Equal(3, select.MaxCount);
-                select.CurrentCount = 3;
+                TestFarm.Hold(select.BtnMinus.gameObject, () => select.CurrentCount == 1);
+                TestFarm.Hold(select.BtnPlus.gameObject, () => select.CurrentCount == 3);
                 TestFarm.Press(select.transform.Find("BtnOK").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RewardReceiveUI>(), 1000));
                 Assert.Equal(corn - 3, User.Instance.GetItemCount("20100020"));
@@ -108,7 +109,8 @@ namespace Melvator.Tests
                 var select = UIManager.Instance.Get<EventQuestSubmitSelectUI>();
                 Assert.NotNull(select);
                 Assert.Equal(3, select.MaxCount);
-                select.CurrentCount = 5;
+                TestFarm.Hold(select.BtnMinus.gameObject, () => select.CurrentCount == 1);
+                TestFarm.Hold(select.BtnPlus.gameObject, () => !select.BtnPlus.isEnabled); // held on, it stops at what is needed
                 Assert.Equal(3, select.CurrentCount);
                 TestFarm.Press(select.transform.Find("BtnOK").gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<RewardReceiveUI>(), 100));

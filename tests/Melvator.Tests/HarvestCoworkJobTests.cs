@@ -55,7 +55,7 @@ namespace Melvator.Tests
                 Assert.False(submit.BtnSubmit.activeSelf);
                 TestFarm.Press(submit.ItemSlot.Single(x => x.LabelName.text == L.Item(Wheat)).gameObject);
                 var select = UIManager.Instance.Get<HarvestSubmitSelectUI>();
-                select.CurrentCount = 4; // the plus button held
+                TestFarm.Hold(select.BtnPlus.gameObject, () => select.CurrentCount == 4);
                 TestFarm.Press(select.transform.Find("BtnOK").gameObject);
                 Assert.Equal("40", submit.LabelEPTotal.text);
                 TestFarm.Press(submit.BtnSubmit);
@@ -77,7 +77,7 @@ namespace Melvator.Tests
                 EngineLoop.RunFrames(2);
                 TestFarm.Press(submit.ItemSlot.Single(x => x.LabelName.text == L.Item(Wheat)).gameObject);
                 select = UIManager.Instance.Get<HarvestSubmitSelectUI>();
-                select.CurrentCount = 2;
+                TestFarm.Hold(select.BtnPlus.gameObject, () => select.CurrentCount == 2);
                 TestFarm.Press(select.transform.Find("BtnOK").gameObject);
                 User.Instance.HarvestInfo.State = EventState.Result;
                 TestFarm.Press(submit.BtnSubmit);
