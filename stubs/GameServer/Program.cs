@@ -55,6 +55,7 @@ namespace GameServer
         private readonly Dictionary<RequestType, Type> responseTypes;
         private readonly string dataPath;
         private readonly HttpListener listener = new HttpListener();
+        private static readonly byte[] BlankImage = new UnityEngine.Texture2D(1, 1).EncodeToPNG();
 
         public Server(int port, string dataPath)
         {
@@ -157,6 +158,12 @@ namespace GameServer
                 return;
             }
 
+            if (context.Request.HttpMethod == "GET" && path.StartsWith("/Cache/"))
+            {
+                Write(context, BlankImage);
+                return;
+            }
+
             string file = Path.GetFullPath(Path.Combine(this.dataPath, path.TrimStart('/')));
             if (context.Request.HttpMethod == "GET" && file.StartsWith(this.dataPath) && File.Exists(file))
             {
@@ -164,6 +171,14 @@ namespace GameServer
                 return;
             }
             context.Response.StatusCode = 404;
+        }
+
+        // The events' banners, cache files that the client fetches at the start: there is no art, so each is a blank image.
+        private List<FileCacheInfo> EventBanners()
+        {
+            var names = EventConstData.Instance.HarvestSetting.Values.SelectMany(x => new[] { KeyCombineHelper.GetKeyHarvestBannerTop(x.Id), KeyCombineHelper.GetKeyHarvestBannerMain(x.Id) })
+                .Concat(EventConstData.Instance.CoworkSetting.Values.Select(x => KeyCombineHelper.GetKeyCoworkBannerMain(x.Id)));
+            return names.Select(name => new FileCacheInfo { Name = name, Url = this.BaseUrl + "/Cache/" + name, ETag = "blank", Size = BlankImage.Length }).ToList();
         }
 
         private static void Write(HttpListenerContext context, byte[] bytes)
@@ -202,7 +217,7 @@ namespace GameServer
                     firstSync.AssetsServerURL = this.BaseUrl + "/Assets";
                     firstSync.HarvestInfo = new EventInfo();
                     firstSync.EventCoworkInfo = new EventInfo();
-                    firstSync.CacheFiles = new List<FileCacheInfo>();
+                    firstSync.CacheFiles = this.EventBanners();
                     firstSync.GiftBox = new Dictionary<long, GiftInfo>();
                     firstSync.DecoIds = new List<string>();
                     firstSync.SearchCode = userId.GetHashCode().ToString("X8");
