@@ -31,9 +31,9 @@ namespace Melvator.Tests
                 Assert.Contains(L.Format("Tooltip.Open.RequireUserLevel", 6), StaticObjects.UIRoot.GetComponentsInChildren<FloatingMessage>().Select(x => x.text));
                 user.Info.Level = 6; // the level that quests and harvests would bring
 
-                // six shops' ads that a fetch a minute ago brought: shown two to a page without fetching
+                // eight shops' ads that a fetch a minute ago brought: shown two to a page without fetching
                 user.Advertisements = new List<AdvertiseInfo>();
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < 8; i++)
                 {
                     user.Advertisements.Add(new AdvertiseInfo { UserId = "friend" + i, Name = "Friend " + i, Level = 7, UserShop = new UserShopModel { ItemID = "20100010", Quantity = 2, Price = 10 } });
                 }
@@ -46,8 +46,11 @@ namespace Melvator.Tests
                 EngineLoop.RunFrames(10);
                 Assert.Equal(4, ui.book.maxPage);
                 Assert.Equal(fetchedAt, user.AdvertisementUpdatedTime);
-                var shown = ui.book.GetComponentsInChildren<PamphletSlot>();
-                Assert.Equal(new[] { "Friend 0", "Friend 1" }, shown.Take(2).Select(x => x.LabelName.text));
+                // each page holds its two ads and nothing else that answers as a slot
+                for (int page = 0; page < 4; page++)
+                {
+                    Assert.Equal(new[] { "Friend " + page * 2, "Friend " + (page * 2 + 1) }, ui.book.transform.Find(page.ToString()).GetComponentsInChildren<PamphletSlot>(true).Select(x => x.LabelName.text));
+                }
 
                 // the refresh button asks first, then fetches at once for its price
                 int cash = user.Info.Cash;
