@@ -1923,7 +1923,7 @@ namespace Melvator.Farm {
 				Farm.EventBoard.TryToShowEventBoardAll();
 
 				//#579 : 동기화 게시자 처리 가능 false 인 경우, 업데이트 타임 초기화 (버그방지)
-				PushConfirmChecker.OnInitFarm();
+				CoroutineManager.Instance.StartCoroutine(PushConfirmChecker.OnInitFarm());
 			}
 
 			// 마이팜, 친구팜 공통 : 로딩 시점 조율 
