@@ -114,6 +114,15 @@ namespace Melvator.Tests
                 EngineLoop.RunFrames(10);
                 Assert.True(UIManager.Instance.IsOpened<CashShopUI>());
                 Assert.Equal(FacilityState.InProgress, oven.BuildState);
+
+                // a Melvator that takes more green points than the decorations give: their screen sends to the decorations
+                UIManager.Instance.CloseAll();
+                var melvator = TestFarm.Place("30003", 12, 16);
+                EngineLoop.RunFrames(10);
+                Assert.True(melvator == null);
+                TestFarm.Press(UIManager.Instance.Get<DPConfirmUI>().transform.Find("BtnShop").gameObject);
+                Assert.False(UIManager.Instance.IsOpened<DPConfirmUI>());
+                Assert.Equal((int)ShopType.Deco, FarmUI.Instance.bottom.shop.CurrentTab);
             }
         }
 

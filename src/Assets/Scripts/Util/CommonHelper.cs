@@ -27,7 +27,8 @@ namespace Melvator.Util
         /// <summary>
         /// Buys the facility if the user can: ok runs at once when the price is there; when game money or
         /// Melvator points are missing, BuyResourceUI offers them for cash and runs ok (or cancel when closed);
-        /// missing cash opens the cash shop; anything else (level, count, green points) is shown, and cancel runs.
+        /// missing cash opens the cash shop, missing green points their screen; anything else (level, count) is shown,
+        /// and cancel runs.
         /// </summary>
         public static void TryBuyFacility(string dataId, BuyResourceUI.CallbackDelegate ok, BuyResourceUI.CallbackDelegate cancel)
         {
@@ -65,6 +66,15 @@ namespace Melvator.Util
 
                 case ResultType.NotEnoughCash:
                     CashShopUI.OpenCashShop(null, "facility_buy");
+                    break;
+
+                case ResultType.NotEnoughGreenPoint:
+                    // as the buy's answer does it: the screen that tells where green points come from
+                    DPConfirmUI dpConfirmUI = UIManager.Instance.Open<DPConfirmUI>();
+                    if (dpConfirmUI != null)
+                    {
+                        dpConfirmUI.Init(dataId);
+                    }
                     break;
 
                 default:
