@@ -23,6 +23,7 @@ public static class Scene
         var farm = farmObj.AddComponent<Farm>();
         farm.Grid.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
         farm.EventBoard = Child<UIEventBoard>(farm, "EventBoard", true);
+        farm.EventBoard.gameObject.AddComponent<Animator>(); // the board raises its event sign (its "event" state)
         farm.aimit = Child<Aimit>(farm, "Aimit", true);
         farm.aimit.outPath = Child<BezierPath>(farm.aimit, "outPath", true);
         farm.aimit.inPath = Child<BezierPath>(farm.aimit, "inPath", true);
