@@ -40,6 +40,12 @@ namespace Melvator.Tests
                 Assert.False(UIManager.Instance.IsOpened<QuestUI>());
                 Assert.Equal("1", User.Instance.Quests["Main"].Id);
 
+                // its story is told again from the replay button
+                TestFarm.Press(OpenMainQuest().transform.Find("BtnReplay").gameObject);
+                EngineLoop.RunFrames(30);
+                Assert.Equal(L.Get("Story.Quest.1"), UIManager.Instance.Get<StoryUI>().View.GetComponentInChildren<StoryBalloon>().label.text);
+                UIManager.Instance.CloseAll();
+
                 // two wheat gathered from a field: the client's gather leaves the count to the server's answer (CheckMissions),
                 // which its stand-in leaves empty
                 User.Instance.Quests["Main"].MissionsCount[0] = 2;
