@@ -6,7 +6,8 @@
 //     "values": { "group": 1 },                    plain serialized fields of its components
 //     "fields": { "tabs": ["Tabs/A", "Tabs/B"] },  serialized fields of its components: the objects at these paths
 //                                                  under it ("." itself), as GameObject, Transform or the field's component
-//     "events": { "onClick": "OnClose" },          an NGUI event list of its components calls the method of the nearest
+//     "events": { "onClick": "OnClose" },          an NGUI event list (of its first component that has one by that name,
+//                                                  as each list is one component's) calls the method of the nearest
 //                                                  script on it or above it (a method taking a GameObject is given it,
 //                                                  one taking a component the nearest such component on it or above it;
 //                                                  "OnTab(../Page)" hands the object at that path, relative to it, instead)
@@ -169,10 +170,7 @@ namespace UnityEngine
                     throw new InvalidDataException(file + ": no event " + binding.Name + " or method " + methodName + " for " + go.name);
                 }
                 EventDelegate call = new EventDelegate(target, methodName, method.GetParameters().Length == 1 ? Parameter(parameter, method.GetParameters()[0].ParameterType) : null);
-                foreach (KeyValuePair<Component, FieldInfo> list in lists)
-                {
-                    ((List<EventDelegate>)list.Value.GetValue(list.Key)).Add(call);
-                }
+                ((List<EventDelegate>)lists[0].Value.GetValue(lists[0].Key)).Add(call);
             }
         }
 
