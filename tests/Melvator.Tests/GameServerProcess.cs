@@ -42,7 +42,7 @@ namespace Melvator.Tests
 
             using (var client = new HttpClient())
             {
-                for (int i = 0; i < 100; i++)
+                for (int i = 0; i < 600; i++)
                 {
                     try
                     {

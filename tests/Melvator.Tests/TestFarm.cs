@@ -34,6 +34,7 @@ namespace Melvator.Tests
                 File.Delete(file);
             }
             SocialPlugin.ClearSocialUidAll();
+            PlayerPrefs.DeleteAll(); // a new device: no story shown yet, no reward seen today
             ObscuredPrefs.SetString("StaticServerUrl", serverUrl);
             GameSettings.Locale = "English";
             Define.GameServerURL = string.Empty; // as the app starts: the title sets it from the server info
