@@ -172,7 +172,7 @@ namespace Melvator.Tests
                 var reward = UIManager.Instance.Get<AdvRewardUI>();
                 Assert.NotNull(reward);
                 Assert.Equal("x " + quest.RewardGameMoney, reward.LabelGameMoney.text);
-                TestFarm.Press(reward.transform.Find("BtnClose").gameObject);
+                TestFarm.Close(reward);
                 Assert.False(UIManager.Instance.IsOpened<AdvRewardUI>());
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<MelvatorWorkResultUI>(), 100));
                 Assert.True(EngineLoop.RunUntil(() => !manager.AdvAirship.gameObject.activeSelf, 1000));

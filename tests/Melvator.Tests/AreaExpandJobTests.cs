@@ -31,7 +31,7 @@ namespace Melvator.Tests
                 EngineLoop.RunFrames(1);
                 var rows = info.Grid.GetComponentsInChildren<UILabel>();
                 Assert.Equal(Materials.Select(x => string.Format("{0} 0/1", L.Item(x))), rows.Select(x => x.text));
-                TestFarm.Press(info.transform.Find("BtnClose").gameObject);
+                TestFarm.Close(info);
                 Assert.False(UIManager.Instance.IsOpened<ExtendMaterialInfoUI>());
 
                 // none owned: the button can't be pressed; each missing material is bought for cash from its slot

@@ -76,7 +76,7 @@ namespace Melvator.Tests
                 TestFarm.Press(content.BtnByCash);
                 var check = UIManager.Instance.Get<GachaCheckBuyUI>();
                 Assert.Equal("5", check.CashLabel.text);
-                TestFarm.Press(check.transform.Find("BtnClose").gameObject);
+                TestFarm.Close(check);
                 Assert.False(UIManager.Instance.IsOpened<GachaCheckBuyUI>());
                 Assert.Equal(cash, User.Instance.Info.Cash);
 

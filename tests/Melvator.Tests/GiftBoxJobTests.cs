@@ -80,7 +80,7 @@ namespace Melvator.Tests
                 // the axes don't fit: the storage's expansion is offered and nothing is asked of the server
                 TestFarm.Press(slot.gameObject);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertStorageExpandUI>(), 100));
-                TestFarm.Press(UIManager.Instance.Get<AlertStorageExpandUI>().transform.Find("BtnClose").gameObject);
+                TestFarm.Close(UIManager.Instance.Get<AlertStorageExpandUI>());
                 TestFarm.Press(ui.BtnGetAll);
                 Assert.True(EngineLoop.RunUntil(() => UIManager.Instance.IsOpened<AlertStorageExpandUI>(), 100));
                 Assert.Equal(axes, User.Instance.GetItemCount(Axe));

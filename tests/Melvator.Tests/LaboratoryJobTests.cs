@@ -76,7 +76,7 @@ namespace Melvator.Tests
                 TestFarm.Press(confirm.transform.Find("BtnUpgrade").gameObject);
                 var buy = UIManager.Instance.Get<BuyResourceUI>();
                 Assert.Equal("x1", buy.grid.GetComponentInChildren<UILabel>().text);
-                TestFarm.Press(buy.transform.Find("BtnClose").gameObject);
+                TestFarm.Close(buy);
                 FacilityModel model = User.Instance.Facility[User.Instance.GetFacilityObjectId(Define.FeedFactoryId)];
                 Assert.Equal(0, model.UpgradeInfo.IncreaseExpRewardLevel);
                 Assert.True(UIManager.Instance.IsOpened<LaboratoryUpgradeConfirmUI>());

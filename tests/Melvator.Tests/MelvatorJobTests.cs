@@ -142,7 +142,7 @@ namespace Melvator.Tests
                 buy = UIManager.Instance.Get<BuyResourceUI>();
                 Assert.Equal("x10", buy.grid.GetComponentInChildren<UILabel>().text);
                 TestFarm.Close(buy);
-                TestFarm.Press(confirm.transform.Find("BtnClose").gameObject);
+                TestFarm.Close(confirm);
                 Assert.Equal(1, (int)melvator.Level);
 
                 User.Instance.EarnCurrency(Point, 10); // points from the point shop (a long way)
@@ -188,7 +188,7 @@ namespace Melvator.Tests
                 Assert.Equal("x 1", UIManager.Instance.Get<MelvatorWorkResultUI>().LabelItemCount.text);
                 Assert.Equal(10, (int)melvator.Energy);
                 Assert.Equal(10, (int)melvator.Exp);
-                TestFarm.Press(UIManager.Instance.Get<MelvatorWorkResultUI>().transform.Find("BtnClose").gameObject);
+                TestFarm.Close(UIManager.Instance.Get<MelvatorWorkResultUI>());
                 Assert.True(EngineLoop.RunUntil(() => info.LabelTimeWait.gameObject.activeSelf, 100));
                 Assert.False(info.BtnAction.activeSelf);
                 TestFarm.Close(info);

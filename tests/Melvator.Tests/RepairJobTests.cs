@@ -71,7 +71,7 @@ namespace Melvator.Tests
                 Assert.True(UIManager.Instance.IsOpened<BuyResourceUI>());
                 Assert.Equal(0L, market.Model.ProducingAt);
                 Assert.Equal(100, (int)User.Instance.Info.GameMoney);
-                TestFarm.Press(UIManager.Instance.Get<BuyResourceUI>().transform.Find("BtnClose").gameObject);
+                TestFarm.Close(UIManager.Instance.Get<BuyResourceUI>());
 
                 // under repair, it is not finished without cash: the message says so
                 User.Instance.Info.GameMoney = 1000; // and earned again

@@ -59,7 +59,7 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => user.UserShop[0].IsEmpty, 5000));
                 Assert.False(indicator.Icon.activeSelf);
                 Assert.False(ui.HasProgressingSlot());
-                TestFarm.Press(ui.transform.Find("BtnClose").gameObject);
+                TestFarm.Close(ui);
                 Assert.False(UIManager.Instance.IsOpened<RoadSideShopUI>());
             }
         }

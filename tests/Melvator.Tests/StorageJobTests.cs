@@ -49,7 +49,7 @@ namespace Melvator.Tests
                 Assert.Equal(L.Format("Warehouse." + Define.MelvatorHouseId, total - 1, 50), storage.LabelCount.text);
                 Assert.Equal((wheat - 1).ToString(), slot.Label.text);
                 Assert.False(barn.IsFloating);
-                TestFarm.Press(storage.transform.Find("BtnClose").gameObject);
+                TestFarm.Close(storage);
                 Assert.False(UIManager.Instance.IsOpened<StorageUI>());
             }
         }
