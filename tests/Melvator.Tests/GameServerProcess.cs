@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -37,23 +36,20 @@ namespace Melvator.Tests
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             });
-            this.process.OutputDataReceived += (sender, e) => { };
+            // it says so once it listens: a connection while its HttpListener starts can crash it, so none is tried before
+            var listening = new ManualResetEventSlim();
+            this.process.OutputDataReceived += (sender, e) =>
+            {
+                if (e.Data != null && e.Data.StartsWith("GameServer on"))
+                {
+                    listening.Set();
+                }
+            };
             this.process.BeginOutputReadLine();
 
-            using (var client = new HttpClient())
+            if (listening.Wait(TimeSpan.FromMinutes(1)))
             {
-                for (int i = 0; i < 600; i++)
-                {
-                    try
-                    {
-                        client.GetStringAsync(this.Url + "/config/StaticRoute.Server.1.json").Wait();
-                        return;
-                    }
-                    catch (AggregateException)
-                    {
-                        Thread.Sleep(100);
-                    }
-                }
+                return;
             }
             throw new TimeoutException("the game server stand-in did not start");
         }
