@@ -32,8 +32,14 @@ namespace Melvator.Tests
                     Assert.False(GameSettings.SoundEffect);
                     Assert.False(GameSettings.IsNoticeGlobal);
 
+                    // the options open on their basic page; the Alert tab shows the pushes instead
+                    var all = options.ContainerAlert.transform.Find("AllCheck").gameObject;
+                    Assert.False(all.activeInHierarchy);
+                    TestFarm.Press(options.AlertToggle.gameObject);
+                    Assert.True(options.ContainerAlert.activeSelf);
+                    Assert.False(options.ContainerBasic.activeSelf);
+
                     // "all" switches the local pushes off, then on again
-                    var all = options.transform.Find("AllCheck").gameObject;
                     Assert.True(options.AllCheck);
                     TestFarm.Press(all);
                     Assert.False(GameSettings.IsNoticeField || GameSettings.IsNoticeMidnight);
@@ -42,6 +48,8 @@ namespace Melvator.Tests
                     Assert.True(GameSettings.IsNoticeField && GameSettings.IsNoticeMidnight);
                     Assert.True(options.AllCheck);
 
+                    TestFarm.Press(options.BasicToggle.gameObject);
+                    Assert.False(options.ContainerAlert.activeSelf);
                     TestFarm.Press(options.Bgm);
                     TestFarm.Press(options.SoundEffect);
                     TestFarm.Press(options.GlobalPush);
