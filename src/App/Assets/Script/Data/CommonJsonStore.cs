@@ -28,6 +28,13 @@ namespace Melvator {
 			}
 
 			foreach (var kv in dict) {
+				if (Index != null && this.dict.ContainsKey(kv.Key)) {
+					foreach (var bucket in Index.Values) {
+						foreach (var keys in bucket.Values) {
+							keys.Remove(kv.Key);
+						}
+					}
+				}
 				this.dict[kv.Key] = kv.Value;
             }
             foreach (var index in indexes)
