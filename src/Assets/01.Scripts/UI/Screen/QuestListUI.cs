@@ -318,7 +318,7 @@ namespace Melvator.UI.Screen
                     }
                     else
                     {
-                        bool isComplete = User.Instance.CheckQuestComplete(questButton.QuestId);
+                        bool isComplete = User.Instance.CheckQuestComplete(questButton.QuestType);
                         questButton.SetData(questButton.QuestType, questButton.QuestId, questButton.NewTag.activeSelf, isComplete);
                     }
                 }
