@@ -228,7 +228,7 @@ namespace Melvator.UI.Screen
 
                 Profile.SetProfile(this, currentPicture.gameObject, profileUrl, friendUserId, isProvideUserInfo);
 
-                Count = 1;
+                Count = infoList.Count;
             }
         }
     }
