@@ -392,7 +392,7 @@ namespace Melvator.UI.Slot
 			Unlocked.SetActive(false);
 			Repairing.SetActive(false);
 			
-			LabelLocked.text = L.Format("NpcQuest.Locked", data.Level);
+			LabelLocked.text = data != null ? L.Format("NpcQuest.Locked", data.Level) : string.Empty;
 		}
 		
 		#endregion
