@@ -145,6 +145,10 @@ namespace Melvator.UI.Slot
                     NGUITools.DestroyChildren(PriceGridTop.transform);
                     NGUITools.DestroyChildren(PriceGridBottom.transform);
                 }
+                else
+                {
+                    NGUITools.DestroyChildren(PriceGrid.transform);
+                }
 
                 FacilityUpgradeCostData cost = ConstData.Instance.FacilityUpgradeCost
                     .Where(x => x.Value.DataId == facility.DataId && x.Value.Level == facility.UpgradeInfo.TotalLevel)
@@ -294,13 +298,13 @@ namespace Melvator.UI.Slot
             float movingDistance = 90f;
             Vector3 originalPos = LabelDescription.transform.localPosition;
             
+            EffectGrid.gameObject.SetActive(true);
+
             UISprite effectSprite = EffectGrid.GetComponentInChildren<UISprite>();
             UILabel effectLabel = EffectGrid.GetComponentInChildren<UILabel>();
 
             effectSprite.alpha = 0f;
             effectLabel.alpha = 0f;
-
-            EffectGrid.gameObject.SetActive(true);
 
             while (animationTime > elapsedTime)
             {
