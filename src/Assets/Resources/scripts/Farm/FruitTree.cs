@@ -379,6 +379,8 @@ namespace Melvator.Farm
                 {
                     Model = User.Instance.Facility[ObjectId];
                     Farm.Instance.UpgradeFacility(ObjectId);
+                    if (callback != null)
+                        callback(true);
                     return true;
                 },
                 (ResponseBase response) =>
