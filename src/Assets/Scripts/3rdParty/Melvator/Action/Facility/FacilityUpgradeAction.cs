@@ -103,6 +103,10 @@ namespace Melvator.GameAction.Facility
 
             var materilals = new List<CountData>();
             var data = ConstData.Instance.FacilityUpgradeCost.Where(x => x.Value.DataId == facility.DataId && x.Value.Level == facility.UpgradeInfo.TotalLevel).Select(x => x.Value).FirstOrDefault();
+            if (data == null)
+            {
+                return ResultType.NotExistsData;
+            }
 
             if (data.Jewel1 > 0)
             {
