@@ -24,6 +24,10 @@ namespace Melvator.Tests
             Assert.Equal(corn - 1, user.GetItemCount("20100020"));
             Assert.Equal(Feed, user.Facility[mill].Producing[0]);
 
+            // not produced yet: nothing is gathered
+            Assert.Equal(ResultType.Invalid, new FactoryGatherAction(context, mill).Execute().Result);
+            Assert.Equal(feeds, user.GetItemCount(Feed));
+
             user.Facility[mill].ProducingFactoryAt[0] -= 180;
             Assert.Equal(ResultType.OK, new FactoryGatherAction(context, mill).Execute().Result);
             Assert.Equal(feeds + 3, user.GetItemCount(Feed));

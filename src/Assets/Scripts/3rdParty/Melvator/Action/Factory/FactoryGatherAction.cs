@@ -42,6 +42,10 @@ namespace Melvator.GameAction.Factory
             Melvator.Data.ItemData dataItem = ConstData.Instance.Item[dataId];
 
             int productionTime = factory.CalcProductionTime(this.Context.User, dataId);
+            if (elapsed < productionTime)
+            {
+                return ResultType.Invalid;
+            }
             string fullWarehouseId;
             int givenItemCount = (dataItem.Type == ItemType.LivestockFeed) ? 3 : 1;
             if (this.Context.User.CheckEarnItem(dataId, givenItemCount, out fullWarehouseId, true) == false)
