@@ -48,6 +48,10 @@ namespace Melvator.GameAction.Factory
 
             int disposable;
             int completedCount = factory.GetCompletedCount(user, out disposable);
+            if (completedCount >= factory.Producing.Count)
+            {
+                return ResultType.Invalid;
+            }
             string productionDataId = factory.Producing[completedCount];
             ItemData dataItem = ConstData.Instance.Item[productionDataId];
 
