@@ -106,6 +106,17 @@ namespace Melvator.GameAction.Factory
 
             if (factory != null)
             {
+                if (string.IsNullOrEmpty(factory.TimeReduceDecoObjectId) == false &&
+                    factory.TimeReduceDecoObjectId != this.DecoObjectId &&
+                    this.Context.User.Facility.ContainsKey(factory.TimeReduceDecoObjectId))
+                {
+                    var prevDeco = this.Context.User.Facility[factory.TimeReduceDecoObjectId];
+                    if (prevDeco.TimeReduceFacilityObjectId == FactoryObjectId)
+                    {
+                        prevDeco.TimeReduceFacilityObjectId = string.Empty;
+                    }
+                }
+
                 factory.TimeReduceDecoObjectId = this.DecoObjectId;
                 factory.TimeReduceFacilityObjectId = string.Empty;
                 factory.TimeReducePercent = dataDeco.IntParams == null || dataDeco.IntParams.Count <= 0 ? 0 : dataDeco.IntParams[0];
