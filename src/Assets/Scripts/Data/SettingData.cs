@@ -36,7 +36,7 @@ namespace Melvator.Data
             var value = GetSettingValue(key);
             if (value == null) return defaultValue;
             if (value.Equals(string.Empty)) return defaultValue;
-            return float.Parse(value);
+            return float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
