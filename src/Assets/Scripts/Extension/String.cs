@@ -227,6 +227,6 @@ public static class StringHelper
 
 	public static string MakeBase64UrlSafe(string base64)
 	{
-		return base64.Replace("/", "-").Replace("+", "_").Replace("=", string.Empty);
+		return base64.Replace("+", "-").Replace("/", "_").Replace("=", string.Empty);
 	}
 }
