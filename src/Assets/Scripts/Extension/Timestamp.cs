@@ -115,7 +115,7 @@ namespace Melvator.Util
 
 		public static int GetWeekId()
 		{
-			return GetWeekId(DateTime.UtcNow);
+			return GetWeekId(GetTimestamp());
 		}
 
 		public static int GetWeekId(long timestamp)
@@ -142,7 +142,7 @@ namespace Melvator.Util
 		public static int CheckWeekId(int weekId)
 		{
 			var date = WeekIdToDateTime(weekId);
-			return GetWeekId(date);
+			return GetWeekId(new DateTime(date.Year, date.Month, date.Day, 0, 0, 0, DateTimeKind.Utc));
 		}
 
 		public static string PrettifyDateTime(DateTime dateTime)
@@ -197,7 +197,7 @@ namespace Melvator.Util
 		public static int GetWeekCount(System.DateTime date)
 		{
 			System.DateTime firstDateOfTheMonth = new System.DateTime(date.Year, date.Month, 1);
-			return (int)System.Math.Ceiling((double)((date.Day + firstDateOfTheMonth.Day) / 7)) + 1;
+			return (int)System.Math.Ceiling((date.Day + ((int)firstDateOfTheMonth.DayOfWeek + 6) % 7) / 7.0);
 		}
 
 		public static void Init(long serverTime)
