@@ -46,6 +46,7 @@ namespace Melvator.Farm.Npc
                 {
                     this.StopCoroutine(this.mining);
                     this.mining = null;
+                    this.IsShowOre = true;
                 }
                 if (value)
                 {
