@@ -608,7 +608,7 @@ namespace Melvator.Farm
             int requiredTime = (int)(curTime - model.ProducingFactoryAt[completedCount]);
             string itemId = model.Producing[completedCount];
             ItemData data = ConstData.Instance.Item[itemId];
-            int remainTime = data.ProductionTime - requiredTime;
+            int remainTime = model.CalcProductionTime(User.Instance, itemId) - requiredTime;
             int producingPrice = Util.Calculator.TimeToCashValue(remainTime);
 
             if (producingPrice > 0 && GameSettings.IsDoubleClickToUseCash && !FarmUI.Instance.IsCashUsageAlerted)
