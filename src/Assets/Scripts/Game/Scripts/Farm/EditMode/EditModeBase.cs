@@ -478,6 +478,13 @@ public abstract class EditModeBase
 		(ResponseBase response) =>
 		{
 			RollBackPositionEdit();
+			for (int i = 0; i < selected.Count; ++i)
+			{
+				if (selected[i].Facility != null)
+				{
+					selected[i].Facility.IsDuringstore = false;
+				}
+			}
 			ClearAllEdit();
 			return false;
 		});		
