@@ -121,15 +121,12 @@ namespace Melvator.Helper
 					return 0;
 				}
 
-				if (y.Level > x.Level) {
-					if (isStorage && (y.SL + y.SM) > 0) {
-						return 1;
-					}
-					if (!isStorage && (y.LL + y.LM) > 0) {
-						return 1;
-					}
+				bool xOk = isStorage ? (x.SL + x.SM) > 0 : (x.LL + x.LM) > 0;
+				bool yOk = isStorage ? (y.SL + y.SM) > 0 : (y.LL + y.LM) > 0;
+				if (xOk != yOk) {
+					return xOk ? -1 : 1;
 				}
-				return -1;
+				return y.Level.CompareTo(x.Level);
 			});
 
 			if (HasEnoughMaterials (ownItemCount, needItemCount)) {
@@ -247,7 +244,7 @@ namespace Melvator.Helper
 		{
 			user.EarnExpandMaterialTotalTimeValue += productionTime;
 
-			float maxProbabilityRatio = float.Parse(ConstData.Instance.Setting["ExpandMaterialMaxProbabilityPerDay"].Value) * 0.01f;
+			float maxProbabilityRatio = float.Parse(ConstData.Instance.Setting["ExpandMaterialMaxProbabilityPerDay"].Value, System.Globalization.CultureInfo.InvariantCulture) * 0.01f;
 			if (user.EarnExpandMaterialCountOnToday >= Math.Floor(user.GatherCountOnToday * maxProbabilityRatio)) {
 				// 採取限度
 				return null;
