@@ -77,7 +77,7 @@ namespace Melvator.Helper
 			HappySecondsData happySecondsData = null;
 			foreach (KeyValuePair<string,HappySecondsData> kv in ConstData.Instance.HappySeconds){
 				if (kv.Value.Type == HappySecondsType.Main) {
-					happySecondsData = kv.Value;
+					happySecondsData = happySecondsData ?? kv.Value;
 					continue;
 				}
 				DateTime begin = DateTime.Parse (kv.Value.BeginDate);
