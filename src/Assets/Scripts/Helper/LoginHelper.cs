@@ -59,7 +59,7 @@ namespace Melvator.Helper
                     if (!string.IsNullOrEmpty(www.error))
                     {
                         Log.Logger.Instance.LogErrorFormat("LoginHelper", "DownloadMasterData {0} {1}", file.Url, www.error);
-                        continue;
+                        yield break;
                     }
                     ResourceHelper.SaveText(Path.Combine(ResourceHelper.Path, file.Name), www.text);
                 }
@@ -86,6 +86,7 @@ namespace Melvator.Helper
 
             bool updated = dataInfo != null && ((dataInfo.UpdateFiles != null && dataInfo.UpdateFiles.Count > 0) || (dataInfo.UpdateData != null && dataInfo.UpdateData.Count > 0));
             yield return owner.StartCoroutine(DownloadMasterData(owner));
+            updated = updated && dataInfo == null;
             if (updated)
             {
                 ConstData.ReloadInstance(true);
