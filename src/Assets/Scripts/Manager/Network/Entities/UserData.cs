@@ -3292,7 +3292,7 @@ namespace Melvator.Schema
                 return false;
             }
             capacityFullWarehouseId = warehouseId;
-            WarehouseModel warehouse = Warehouse[warehouseId];
+            WarehouseModel warehouse = Warehouse.ContainsKey(warehouseId) ? Warehouse[warehouseId] : null;
             if (warehouse == null)
             {
                 return false;
@@ -3434,7 +3434,7 @@ namespace Melvator.Schema
                 {
                     continue;
                 }
-                WarehouseModel warehouse = Warehouse[warehouseId];
+                WarehouseModel warehouse = Warehouse.ContainsKey(warehouseId) ? Warehouse[warehouseId] : null;
                 if (warehouse == null)
                 {
                     return false;
