@@ -178,9 +178,19 @@ namespace Melvator.Network
             foreach (var request in packet)
             {
                 var batched = responses == null ? null : responses.Find(x => x.PacketNumber == request.PacketNumber);
-                request.Response = batched == null
-                    ? CreateResponse(request.ResponseType, ResultType.NetworkException)
-                    : (ResponseBase)JsonConverter.ToObject(request.ResponseType, batched.ResponseJson);
+                ResponseBase response = null;
+                if (batched != null)
+                {
+                    try
+                    {
+                        response = (ResponseBase)JsonConverter.ToObject(request.ResponseType, batched.ResponseJson);
+                    }
+                    catch (Exception e)
+                    {
+                        Log.Logger.Instance.LogException("NetworkBehaviour", e, www.text);
+                    }
+                }
+                request.Response = response ?? CreateResponse(request.ResponseType, ResultType.NetworkException);
             }
             this.isSending = false;
         }
