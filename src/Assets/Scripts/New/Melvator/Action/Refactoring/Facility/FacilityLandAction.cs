@@ -57,6 +57,11 @@ namespace Melvator.GameAction.Facility {
 
             var data = ConstData.Instance.Facility[DataId];
             var get = userSchema.Facility[ObjectId];
+            if (get.DataId != DataId) {
+                Logger.Instance.LogErrorFormat("FacilityLandAction", "DataId mismatch user: {0} obj: {1} data: {2} more: {3} {4} {5}", userSchema, ObjectId, DataId, Rotate, Col, Row);
+
+                return ResultType.NeedSync;
+            }
             if (get.IsStored) {
                 // 데코는 요정의 능력에 따라 설치 조건을 제한한다.
                 if (data.Type == FacilityType.Deco) {
