@@ -53,6 +53,9 @@ namespace Melvator.GameAction.Facility {
                     return ResultType.NotExistsModel;
                 }
 
+                if (userSchema.Facility[Info[infoIndex].ObjectId].DataId != dataId)
+                    return ResultType.Invalid;
+
                 var data2 = ConstData.Instance.Facility[dataId];
                 int col = data2.ColSize;
                 int row = data2.RowSize;
