@@ -5,6 +5,10 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
 
+        public float volume { get; set; } = 1f;
+
+        public bool loop { get; set; }
+
         public bool isPlaying { get; private set; }
 
         public void Play()

@@ -91,6 +91,7 @@ namespace Melvator.Sound
             {
                 this.duckingSource = null;
                 this.bgmVolume = 1f;
+                this.bgmSource.volume = this.bgmVolume;
             }
         }
 
@@ -209,6 +210,8 @@ namespace Melvator.Sound
             }
             source.Stop();
             source.clip = clip;
+            source.volume = volume;
+            source.loop = loop;
             source.Play();
             return source;
         }
@@ -223,6 +226,7 @@ namespace Melvator.Sound
             {
                 this.duckingSource = source;
                 this.bgmVolume = VeryLowBGMVolume;
+                this.bgmSource.volume = this.bgmVolume;
             }
         }
 
@@ -247,6 +251,7 @@ namespace Melvator.Sound
             }
 
             PlayBGM(name);
+            this.bgmSource.loop = loop;
         }
 
         /// <summary>
@@ -262,6 +267,7 @@ namespace Melvator.Sound
 
             this.isTemporaryBGM = true;
             PlayBGM(name);
+            this.bgmSource.loop = loop;
         }
 
         /// <summary>
@@ -338,6 +344,7 @@ namespace Melvator.Sound
             }
 
             this.bgmSource.clip = clip;
+            this.bgmSource.loop = true;
             this.bgmSource.Play();
             return this.bgmSource;
         }
