@@ -66,6 +66,8 @@ public class UISprite : UIBasicSprite
 public class UISpriteData
 {
     public string name = "Sprite";
+    public int x = 0;
+    public int y = 0;
     public int width = 0;
     public int height = 0;
 }
@@ -73,6 +75,8 @@ public class UISpriteData
 public class UIAtlas : MonoBehaviour
 {
     [SerializeField] private List<UISpriteData> mSprites = new List<UISpriteData>();
+
+    public Material spriteMaterial { get; set; }
 
     public List<UISpriteData> spriteList
     {

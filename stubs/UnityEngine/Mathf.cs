@@ -207,6 +207,11 @@ namespace UnityEngine
             set { m_Height = value; }
         }
 
+        public float yMax
+        {
+            get { return m_YMin + m_Height; }
+        }
+
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);

@@ -123,6 +123,29 @@ namespace UnityEngine
         {
         }
 
+        // Packs the textures side by side in one row, resizing this one to hold them; the rects are their UV areas.
+        public Rect[] PackTextures(Texture2D[] textures, int padding)
+        {
+            int w = 0, h = 0;
+            foreach (Texture2D texture in textures)
+            {
+                w += texture.width + padding;
+                h = Math.Max(h, texture.height);
+            }
+            Resize(Math.Max(1, w - padding), Math.Max(1, h));
+
+            Rect[] rects = new Rect[textures.Length];
+            int x = 0;
+            for (int i = 0; i < textures.Length; i++)
+            {
+                Texture2D texture = textures[i];
+                SetPixels(x, 0, texture.width, texture.height, texture.pixels);
+                rects[i] = new Rect((float)x / m_Width, 0f, (float)texture.width / m_Width, (float)texture.height / m_Height);
+                x += texture.width + padding;
+            }
+            return rects;
+        }
+
         public byte[] EncodeToPNG()
         {
             return Png.Encode(m_Width, m_Height, pixels);

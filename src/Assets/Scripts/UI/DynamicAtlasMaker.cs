@@ -18,12 +18,14 @@ namespace Melvator.UI
             UIAtlas atlas = go.AddComponent<UIAtlas>();
 
             List<UISpriteData> sprites = new List<UISpriteData>();
+            List<Texture2D> packed = new List<Texture2D>();
             HashSet<string> names = new HashSet<string>();
             if (textures != null)
             {
                 foreach (Texture texture in textures)
                 {
-                    if (texture == null)
+                    Texture2D texture2D = texture as Texture2D;
+                    if (texture2D == null)
                     {
                         continue;
                     }
@@ -39,7 +41,25 @@ namespace Melvator.UI
                     }
 
                     sprites.Add(new UISpriteData { name = name, width = texture.width, height = texture.height });
+                    packed.Add(texture2D);
                 }
+            }
+
+            if (packed.Count > 0)
+            {
+                Texture2D atlasTexture = new Texture2D(1, 1);
+                Rect[] rects = atlasTexture.PackTextures(packed.ToArray(), 0);
+                for (int i = 0; i < sprites.Count; i++)
+                {
+                    sprites[i].x = Mathf.RoundToInt(rects[i].x * atlasTexture.width);
+                    sprites[i].y = atlasTexture.height - Mathf.RoundToInt(rects[i].yMax * atlasTexture.height);
+                    sprites[i].width = Mathf.RoundToInt(rects[i].width * atlasTexture.width);
+                    sprites[i].height = Mathf.RoundToInt(rects[i].height * atlasTexture.height);
+                }
+
+                Material material = new Material(Shader.Find("Unlit/Transparent Colored"));
+                material.mainTexture = atlasTexture;
+                atlas.spriteMaterial = material;
             }
 
             atlas.spriteList = sprites;
