@@ -487,6 +487,7 @@ namespace Melvator.UI.Screen {
                         alertUI.Show(L.Get("Melvator.Skill.ItemNeed.NotAvailable", true));
                     }
 
+                    this.isDoingAction = false;
                     return true;
                 }
                 this.isDoingAction = false;
