@@ -182,7 +182,8 @@ namespace Melvator.UI.Large
             this.LabelLoadError.gameObject.SetActive(false);
             this.LabelNoGroup.gameObject.SetActive(this.groupRankInfo == null || this.groupRankInfo.Count <= 0);
 
-            List.UpdateData(this.groupRankInfo != null ? this.groupRankInfo.Count : 0);
+            var rankList = this.rankTab.Equals("TabGroup") ? this.groupRankInfo : this.worldRankInfo;
+            List.UpdateData(rankList != null ? rankList.Count : 0);
         }
 
         public void OnToggleTabBelow(GameObject tab)
@@ -192,7 +193,8 @@ namespace Melvator.UI.Large
             else
                 this.rankTab = tab.name;
 
-            int cnt = this.rankTab.Equals("TabGroup") ? this.groupRankInfo.Count : this.worldRankInfo.Count;
+            var rankList = this.rankTab.Equals("TabGroup") ? this.groupRankInfo : this.worldRankInfo;
+            int cnt = rankList != null ? rankList.Count : 0;
             this.List.UpdateData(cnt);
         }
 
