@@ -175,7 +175,7 @@ namespace Melvator.UI.Large
         {
             for (int i = 0; i < this.dataAll.Count; ++i)
             {
-                if (dataAll[i].IsClosed == false || dataAll[i].Data != null)
+                if (dataAll[i].IsClosed == false && dataAll[i].Data != null)
                 {
                     return dataAll[i].Data.Id;
                 }
