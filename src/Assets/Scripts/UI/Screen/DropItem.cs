@@ -503,6 +503,7 @@ namespace Melvator.UI.Screen {
             item.sprite.alpha = 0f;
             item.label.alpha = 0f;
             item.label.text = string.Empty;
+            item.label.gameObject.SetActive(true);
             StaticObjects.Instance.DropItemCount += 1;            
             return item;
         }
