@@ -1609,7 +1609,7 @@ namespace Melvator.UI.Screen {
                 ContainerNoticeTweener.ResetToBeginning();
                 ContainerNoticeTweener.PlayForward();
             }
-            else
+            else if (string.IsNullOrEmpty(msg))
             {
                 ContainerNoticeTweener.PlayReverse();
             }
