@@ -126,6 +126,7 @@ namespace Melvator.UI.Slot
                 case PrivateBoardType.Secret:
                     if (null != userInfo)
                     {
+                        labelName.gameObject.SetActive(true);
                         labelName.color = SecretNameColor;
                         if (IsViewable)
                         {
@@ -248,7 +249,7 @@ namespace Melvator.UI.Slot
 
         public void OnClickPlayerInfo()
         {
-            if (!IsViewable)
+            if (!IsViewable || null == userInfo)
             {
                 return;
             }
