@@ -78,7 +78,7 @@ namespace Melvator.UI.Slot
 			{
 				chekplusnum = 1;
 
-				if (count < 1) {
+				if (count < EndCount+1) {
 					chek = true;
 					if(null != nextTween)
 						nextTween.enabled = true;
@@ -91,8 +91,8 @@ namespace Melvator.UI.Slot
 					int b = StartCount.ToString().Length * 10;
 					count -= Mathf.Max (1, StartCount / b);
 
-					if( count < 1){
-						count = 0;
+					if( count < EndCount){
+						count = EndCount;
 					}
 
 					label0.text = count.ToString ();
