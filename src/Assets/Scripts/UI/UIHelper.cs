@@ -95,6 +95,10 @@ namespace Melvator.UI
                 {
                     if (font.name == StaticObjects.Instance.CurrentFont.name)
                     {
+                        if (callback != null)
+                        {
+                            callback();
+                        }
                         yield break;
                     }
                     else
