@@ -58,6 +58,9 @@ namespace Melvator.GameAction.Field
                 return ResultType.NotExistsData;
             }
             int clientRemains = this.ClientRemains;
+            if (clientRemains <= 0 && Timer.GetTimestamp() - target.ProducingAt < itemData.ProductionTime) {
+                return ResultType.Invalid;
+            }
             int cash = Calculator.TimeToCashValue(clientRemains);
             if (cash > 0) {
                 if (!CashHelper.GetHelper().SpendCash(this.Context, cash, CashHelper.CashSpendType.FIELD_INST_COMP, itemData.Id)) {
