@@ -69,8 +69,10 @@ namespace Melvator.GameAction.Field
             if (!this.IsFreeCrop && !user.CheckMaterials(itemData.Materials)) {
                 return ResultType.NotEnoughItem;
             }
-            user.SpendMaterials(itemData.Materials, null, null);
-            user.EventSpendMaterials(this.GameObject, itemData.Materials);
+            if (!this.IsFreeCrop) {
+                user.SpendMaterials(itemData.Materials, null, null);
+                user.EventSpendMaterials(this.GameObject, itemData.Materials);
+            }
             target.Producing.Add(this.DataId);
             target.ProducingAt = Timer.GetTimestamp();
 
@@ -87,8 +89,10 @@ namespace Melvator.GameAction.Field
 
             UserSchema user = this.Context.User;
             ItemData itemData = ConstData.Instance.Item[this.DataId];
-            user.SpendMaterials(itemData.Materials, null, null);
-            user.EventSpendMaterials(this.GameObject, itemData.Materials);
+            if (!this.IsFreeCrop) {
+                user.SpendMaterials(itemData.Materials, null, null);
+                user.EventSpendMaterials(this.GameObject, itemData.Materials);
+            }
             FacilityModel target = user.Facility[this.ObjectId];
             target.ProducingAt = Timer.GetTimestamp();
             target.Producing.Add(this.DataId);
