@@ -716,7 +716,11 @@ namespace Melvator.Helper
 
             for (int i = 0; i < curBoardqukestlist.Count; ++i)
             {
-                List<BoardQuestOrderModel> curOrders = context.User.BoardQuest[curBoardqukestlist[i]].Orders;//Orders Check
+                BoardQuestModel curQuest = context.User.BoardQuest[curBoardqukestlist[i]];
+                if (curQuest == null)
+                    continue;
+
+                List<BoardQuestOrderModel> curOrders = curQuest.Orders;//Orders Check
 
                 if (BoardQuestOrderModel.IsSameOrders(curOrders, candidate))
                 {
@@ -790,7 +794,7 @@ namespace Melvator.Helper
 
             result = (-b1 + Math.Sqrt(b1 * b1 - 4 * a1 * c1)) / (2 * a1);
 
-            if (max < result || result < min)
+            if (!(result >= min && result <= max))
                 return false;
 
             return true;
@@ -801,7 +805,7 @@ namespace Melvator.Helper
             if (ConstData.Instance.Setting.TryGetValue("BoardQuestScoreByLevelWeight", out weightsetting))
             {
                 float weight = 1f;
-                float.TryParse(weightsetting.Value, out weight);
+                float.TryParse(weightsetting.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out weight);
 
                 int min = boardquestLevelData.MinReward;
                 int max = boardquestLevelData.MaxReward;
