@@ -55,17 +55,19 @@ namespace Melvator.Farm
 			var isReuseObject = null != Facility && Facility.isReuseObject == true ; 
 			
 			var count = 0;
+			var keyIndex = 0;
 			for( int i = 0 ; i < ChildRenderer.Length ; ++ i )
 			{
 				if( false == IsBatchRenderer(ChildRenderer[i] ))
 					continue;
-				if( MaterialKeys.Count <= i )
+				if( MaterialKeys.Count <= keyIndex )
 					return false;
+				var key = MaterialKeys[keyIndex++];
 					
-				if( string.IsNullOrEmpty(MaterialKeys[i]) )
+				if( string.IsNullOrEmpty(key) )
 					continue;
 				BatchedObjectOption option = ChildRenderer[i].gameObject.GetComponent<BatchedObjectOption>();
-				if( false == BatchObjectManager.Instance.SetSharedMaterial(MaterialKeys[i], ChildRenderer[i],Facilitytype, MaterialType.Original ,isReuseObject, option ))
+				if( false == BatchObjectManager.Instance.SetSharedMaterial(key, ChildRenderer[i],Facilitytype, MaterialType.Original ,isReuseObject, option ))
 					continue;
 					
 				count++;
@@ -73,7 +75,7 @@ namespace Melvator.Farm
 			
 			if( count != MaterialKeys.Count )
 			{
-				Debug.LogWarning(string.Format("[Different Key Count] DataId{0}",Facility.DataId));
+				Debug.LogWarning(string.Format("[Different Key Count] DataId{0}", null != Facility ? (object)Facility.DataId : null));
 			}
 			materaltype = MaterialType.Original;
 			
@@ -90,22 +92,24 @@ namespace Melvator.Farm
 				return false;
 				
 			int count = 0 ; 
+			var keyIndex = 0;
 			var isReuseObject = null != Facility && Facility.isReuseObject == true ; 
 			for( int i = 0 ; i < ChildRenderer.Length ; ++ i )
 			{
 				if( false == IsBatchRenderer(ChildRenderer[i] ))
 					continue;
 					
-				if( MaterialKeys.Count <= i )
+				if( MaterialKeys.Count <= keyIndex )
 					return false;
+				var key = MaterialKeys[keyIndex++];
 					
-				if( string.IsNullOrEmpty(MaterialKeys[i]) )
+				if( string.IsNullOrEmpty(key) )
 					continue;
 				
 				
 				count ++;
 				BatchedObjectOption option = ChildRenderer[i].gameObject.GetComponent<BatchedObjectOption>();
-				if( false == BatchObjectManager.Instance.SetSharedMaterial(MaterialKeys[i], ChildRenderer[i],Facilitytype, type , isReuseObject , option))
+				if( false == BatchObjectManager.Instance.SetSharedMaterial(key, ChildRenderer[i],Facilitytype, type , isReuseObject , option))
 					continue;
 			}
 			if( count != MaterialKeys.Count )
