@@ -243,7 +243,7 @@ namespace Melvator.Farm
             {
                 var npcQuest = User.Instance.NpcQuest;
                 NpcQuestModel quest = (null != npcQuest && questIdx < npcQuest.Count) ? npcQuest[questIdx] : null;
-                var isCompleted = quest.HasReward();
+                var isCompleted = null != quest && quest.HasReward();
                 if (isCompleted)
                 {
                     // 퀘스트 완료 / 퀘스트 달성시 에는 인디케이터 표시
@@ -351,7 +351,7 @@ namespace Melvator.Farm
             var npcQuest = User.Instance.NpcQuest;
             NpcQuestModel quest = (null != npcQuest && questIdx < npcQuest.Count) ? npcQuest[questIdx] : null;
 
-            var boxCount = null != quest.Box ? quest.Box.Count : 0;
+            var boxCount = (null != quest && null != quest.Box) ? quest.Box.Count : 0;
             for (int i = 0; i < Baskets.Count; i++)
             {
                 // box 정보 업데이트
