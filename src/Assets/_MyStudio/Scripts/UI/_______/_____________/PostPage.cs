@@ -74,6 +74,7 @@ namespace Melvator.UI.Screen
 
 			EmptySlot.SetActive(false);
 			LetterSlot.SetActive(true);
+			BtnReceive.isEnabled = true;
 
 			UISprite enabled = BtnReceive.GetComponent<UISprite>();
 			if (enabled != null)
