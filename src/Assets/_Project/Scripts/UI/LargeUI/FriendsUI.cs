@@ -1187,10 +1187,10 @@ namespace Melvator.UI.Large
 
 		public void UpdateSocialInviteList()
 		{
-			LabelSocialInviteRewardTitle.text = L.Format("Invite.InvitedCount", User.Instance.InvitedKakaoUser.Count);
-				
 			SortSocialFriend();
-			this.lists[(int)this.currentTab].UpdateData(socialFriends.Count, false);
+
+			LabelSocialInviteRewardTitle.text = L.Format("Invite.InvitedCount", User.Instance.InvitedKakaoUser.Count);
+			this.lists[(int)FriendsUITab.SocialInvite].UpdateData(socialFriends.Count, false);
 
 			StartCoroutine(this.SetInviteRewardInfo());
 
