@@ -56,7 +56,8 @@ namespace Melvator.UI.Large
                 return;
             }
 
-            CoworkSettingData setting = EventConstData.Instance.CoworkSetting[eventInfo.Number];
+            CoworkSettingData setting;
+            EventConstData.Instance.CoworkSetting.TryGetValue(eventInfo.Number, out setting);
             if (setting == null)
             {
                 Close();
