@@ -39,7 +39,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             if (reader.TokenType == JsonToken.Null)
                 return null;
 
-            if (reader.TokenType == JsonToken.Float)
+            if (reader.TokenType == JsonToken.Float || reader.TokenType == JsonToken.Integer)
             {
                 var value = Convert.ToSingle(reader.Value);
                 var convertValue = (ObscuredFloat)value;
