@@ -51,6 +51,9 @@ namespace Melvator.UI.Slot {
 
             this.ui = ui;
             this.index = index;
+            this.Icon.gameObject.SetActive(true);
+            this.NameBg.gameObject.SetActive(true);
+            this.Btn.enabled = true;
             this.isUnlocked = User.Instance.Info.Level >= requiredLevel;
             this.Icon.SetType(type, this.isUnlocked);
             this.LabelName.gameObject.SetActive(this.isUnlocked);
