@@ -72,12 +72,12 @@ namespace Melvator.GameAction.Mine
 				var newList = new List<ItemData>();
 				for (int i = 0; i < buffer.Count; ++i)
 				{
-					if (sourceData.Worth < buffer[i].Worth)
+					if (remainWorth < buffer[i].Worth)
 						break;
 
 					newList.Add(buffer[i]);
 
-					if (sourceData.Worth == buffer[i].Worth)
+					if (remainWorth == buffer[i].Worth)
 						break;
 				}
 
