@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Melvator.Data;
 using Melvator.Farm;
 using Melvator.Struct;
 using Melvator.Types;
@@ -106,12 +107,14 @@ namespace Melvator.Tests
                 Assert.True(EngineLoop.RunUntil(() => user.IsVisiting && Farm.Farm.Instance.IsFarmLoaded && !Farm.Farm.Instance.IsMovingToOtherFarm, 5000));
                 Assert.Equal(Sender.UserId, user.VisitingUserId);
 
-                // there the gift screen's decoration tab lists the stored bench (the vegetables and fruits of the first tab
-                // can't be given); it is chosen and sent
+                // there the gift screen's first tab lists the vegetables and fruits that may be given, and the decoration tab
+                // the stored bench, which is chosen and sent
                 TestFarm.Press(FarmUI.Instance.friendState.BtnGift);
                 var send = UIManager.Instance.Get<GiftSendUI>();
                 EngineLoop.RunFrames(5);
-                Assert.Empty(send.list.GetComponentsInChildren<DataInfoSlot>());
+                var crops = send.list.GetComponentsInChildren<DataInfoSlot>();
+                Assert.NotEmpty(crops);
+                Assert.All(crops, slot => Assert.Equal(1, ConstData.Instance.Item[slot.DataId].EnablePresent));
                 TestFarm.Press(send.transform.Find("Tabs/Deco").gameObject);
                 var bench = Assert.Single(send.list.GetComponentsInChildren<DataInfoSlot>());
                 Assert.Equal(Bench, bench.DataId);

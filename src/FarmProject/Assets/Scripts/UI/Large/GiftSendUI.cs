@@ -115,7 +115,7 @@ namespace Melvator.UI.Large
 				if(item.Value == null)
 					continue;
 
-				if(item.Value.EnablePresent == 1)
+				if(item.Value.EnablePresent != 1)
 					continue;
 
 				int count = User.Instance.GetItemCount(item.Key);
