@@ -314,6 +314,7 @@ namespace Melvator.UI.Large
             User.Instance.AdvQuest = response.AdvQuest;
             MainUI.PlayTweenComplete(false);
             StaticObjects.Instance.IsAdvDoingAction = false;
+            UIManager.Instance.HideIndicator();
 
             return true;
         },
