@@ -39,6 +39,7 @@ namespace Melvator.Farm.Unit
 
             if (!OwnerCage.CheckDropAcceptPoint(transform.position))
             {
+                transform.position = prev;
                 return false;
             }
             
