@@ -147,6 +147,10 @@ namespace Melvator.GameAction.ShopMelvator
             {
                 rewardCount = data.SpendEnergy * 5;
             }
+            if (melvator.Reward == null)
+            {
+                melvator.Reward = new System.Collections.Generic.List<DataInfo>();
+            }
             melvator.Reward.Add(new DataInfo(){ ObjectType = rewardData.RewardType,
                                              DataId = rewardData.RewardId,
                                              Count = rewardCount });
