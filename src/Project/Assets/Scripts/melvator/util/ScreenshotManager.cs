@@ -33,6 +33,7 @@ public class ScreenshotManager : MonoBehaviour
 
     private float PrevZoomSize;
     private Vector3 PrevPos;
+    private int PrevCullingMask;
     private Texture2D screenshotTexture;
     public bool IsDoing = false;
 
@@ -95,6 +96,7 @@ public class ScreenshotManager : MonoBehaviour
         PrevZoomSize = MainCamera.Instance.GetComponent<Camera>().orthographicSize;
         PrevPos = MainCamera.Instance.GetComponent<Camera>().transform.position;
 
+        PrevCullingMask = MainCamera.Instance.GetComponent<Camera>().cullingMask;
         SetCamera(preset.Zoom, preset.Zoom, preset.Pos);
         Rect rect = new Rect(0, 0, Screen.width, Screen.height);
         Instance.StartCoroutine(Instance.TakeScreenshot(fileType, rect));
@@ -186,6 +188,7 @@ public class ScreenshotManager : MonoBehaviour
         SetCamera(preset.Zoom, preset.Zoom, preset.Pos);
 
         int cullingMask = MainCamera.Instance.GetComponent<Camera>().cullingMask;
+        PrevCullingMask = cullingMask;
         cullingMask &= ~(1 << LayerMask.NameToLayer("Crop"));
         cullingMask &= ~(1 << LayerMask.NameToLayer("Livestock"));
         cullingMask &= ~(1 << LayerMask.NameToLayer("Melvator"));
@@ -367,6 +370,7 @@ public class ScreenshotManager : MonoBehaviour
     {
         FarmUI.Instance.ScreenShotMode(false);
         SetCamera(5.3f, PrevZoomSize, PrevPos);
+        MainCamera.Instance.GetComponent<Camera>().cullingMask = PrevCullingMask;
         ShowVisibleIndicator();
         IsDoing = false;
     }
