@@ -166,6 +166,7 @@ public class UIMovieClip : MonoBehaviour
                     currentFrame = 0;
                     playCount++;
                     LoadValues(0);
+                    Play(0);
                 }
                 else
                 {
