@@ -43,6 +43,7 @@ namespace Melvator.Farm
 			}
 			set {
 				if(!string.IsNullOrEmpty(unit.currentState))StopCoroutine(unit.currentState);
+				if(unit.currentState == FacilityState.InProgress.ToString()) isInProgress = false;
 				unit.currentState = value.ToString();
 				StartCoroutine(unit.currentState);
 			}
