@@ -55,7 +55,7 @@ namespace Melvator.UI.Large
                         return (x.DataId == pair.Value.DataId) && (x.Level == pair.Value.Level);
                     });
                     
-                    if(null == data || data.Type != SkillType.Adv) { continue; }
+                    if(null == data || data.Type != targetType) { continue; }
                     objectId.Add(pair.Key);
                 }
             }
