@@ -73,7 +73,7 @@ namespace Melvator
 						int arrowY = isTopBox ? -17 : -265;
 						int arrowR = isTopBox ? 0 : 180;
 						MainUI.PopupArrow.transform.localPosition = new Vector3(0.0f, arrowY, 0.0f);
-						MainUI.PopupArrow.transform.localRotation = new Quaternion(0.0f, 0.0f, arrowR, 0.0f);
+						MainUI.PopupArrow.transform.localRotation = Quaternion.Euler(0.0f, 0.0f, arrowR);
 						int itemCount = User.Instance.GetItemCount(box.DataId);
 						string color = itemCount >= box.Count ? "714432" : "FF5753";
 						MainUI.LabelCountPopup.text = string.Format("[{0}]{1}[714432]/{2}", color, itemCount, box.Count);
@@ -91,7 +91,7 @@ namespace Melvator
 						int arrowY = isTopBox ? 44 : -153;
 						int arrowR = isTopBox ? 0 : 180;
 						MainUI.PopupHelpedInfoArrow.transform.localPosition = new Vector3(0.0f, arrowY, 0.0f);
-						MainUI.PopupHelpedInfoArrow.transform.localRotation = new Quaternion(0.0f, 0.0f, arrowR, 0.0f);
+						MainUI.PopupHelpedInfoArrow.transform.localRotation = Quaternion.Euler(0.0f, 0.0f, arrowR);
 						Profile.SetProfile(MainUI, MainUI.HelpedProfileObj, helpedInfo.UserProfileUrl);
 						MainUI.LabelHelpedLevel.text = helpedInfo.UserLevel.ToString();
 						MainUI.LabelHelpedName.text = helpedInfo.UserName;
