@@ -78,6 +78,10 @@ namespace Melvator.Farm
 			{
 				eventType = EventType.Cowork;
 			}
+			else
+			{
+				eventType = EventType.None;
+			}
 		}
 
 		public void OnClick ()
