@@ -119,7 +119,10 @@ namespace Melvator.Animation
 
         private IEnumerator AnimationCheck()
         {
-            this.GachaFadeOut = GameObject.Find("GachaFadeOut");
+            if (this.GachaFadeOut == null)
+            {
+                this.GachaFadeOut = GameObject.Find("GachaFadeOut");
+            }
             if (this.GachaFadeOut != null)
             {
                 this.GachaFadeOut.SetActive(false);
