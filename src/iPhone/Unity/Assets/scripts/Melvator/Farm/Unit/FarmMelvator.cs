@@ -31,7 +31,9 @@ namespace Melvator.Farm.Unit
 			get {
 				if (!ForceWait) {
 					if (currentState == State.Wait.ToString() || currentState == State.Walk.ToString()) {
-						ClearTarget();
+						if (currentState == State.Wait.ToString()) {
+							ClearTarget();
+						}
 						return false;
 					}
 				}
