@@ -208,7 +208,7 @@ namespace Melvator.Util
 			foreach (var qltFilePath in qltFilePathList)
 			{
 				var fileName = System.IO.Path.GetFileName(qltFilePath);
-				var fileText = ResourceHelper.LoadText(fileName);
+				var fileText = ResourceHelper.LoadText(path, fileName);
 				if (string.IsNullOrEmpty(fileText))
 				{
 					continue;
