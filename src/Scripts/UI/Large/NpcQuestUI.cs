@@ -438,7 +438,7 @@ namespace Melvator.UI.Large {
 			int y = isUpperSlot ? 45 : -186;
 			int rotate = isUpperSlot ? 0 : 180;
 			MainUI.PopupHelpArrow.transform.localPosition = new Vector3(0f, y, 0f);
-			MainUI.PopupHelpArrow.transform.localRotation = new Quaternion(0f, 0f, rotate, 0f);
+			MainUI.PopupHelpArrow.transform.localRotation = Quaternion.Euler(0f, 0f, rotate);
 
 			// 배달 가능 여부 체크 
 			int myCount = User.Instance.GetItemCount(boxInfo.DataId);
