@@ -75,7 +75,7 @@ namespace Melvator.Farm
 			
 			if( count != MaterialKeys.Count )
 			{
-				Debug.LogWarning(string.Format("[Different Key Count] DataId{0}", null != Facility ? (object)Facility.DataId : null));
+				Debug.LogWarning(string.Format("[Different Key Count] DataId{0}", null != Facility ? Facility.DataId : null));
 			}
 			materaltype = MaterialType.Original;
 			
