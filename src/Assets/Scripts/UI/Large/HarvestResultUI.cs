@@ -51,6 +51,11 @@ namespace Melvator.UI.Large
         private string state = string.Empty;
         private string rankTab = "TabGroup";
 
+        private List<EventUserPartInfo> RankInfo
+        {
+            get { return this.rankTab.Equals("TabGroup") ? this.groupRankInfo : this.worldRankInfo; }
+        }
+
         void Start()
         {
             var eventInfo = User.Instance.HarvestInfo;
@@ -182,8 +187,7 @@ namespace Melvator.UI.Large
             this.LabelLoadError.gameObject.SetActive(false);
             this.LabelNoGroup.gameObject.SetActive(this.groupRankInfo == null || this.groupRankInfo.Count <= 0);
 
-            var rankList = this.rankTab.Equals("TabGroup") ? this.groupRankInfo : this.worldRankInfo;
-            List.UpdateData(rankList != null ? rankList.Count : 0);
+            List.UpdateData(this.RankInfo != null ? this.RankInfo.Count : 0);
         }
 
         public void OnToggleTabBelow(GameObject tab)
@@ -193,15 +197,14 @@ namespace Melvator.UI.Large
             else
                 this.rankTab = tab.name;
 
-            var rankList = this.rankTab.Equals("TabGroup") ? this.groupRankInfo : this.worldRankInfo;
-            int cnt = rankList != null ? rankList.Count : 0;
+            int cnt = this.RankInfo != null ? this.RankInfo.Count : 0;
             this.List.UpdateData(cnt);
         }
 
         private void SetSlot(ScrollListItem item, int index)
         {
             var slot = item as HarvestRankingSlot;
-            var info = this.rankTab.Equals("TabGroup") ? this.groupRankInfo[index] : this.worldRankInfo[index];
+            var info = this.RankInfo[index];
             slot.SetSlot(info);
         }
     }
