@@ -100,6 +100,10 @@ namespace Melvator.Tests
             Assert.Equal(0, user.Facility[market].Level);
             Assert.True(user.Facility[market].ProducingAt > Timer.GetTimestamp());
 
+            // finished only when its repair time has passed
+            Assert.Equal(ResultType.NotCompleted, new FacilityBasicRepairCompleteAction(context, market, Define.MarketId, false).Execute().Result);
+            Assert.Equal(0, user.Facility[market].Level);
+            user.Facility[market].ProducingAt = Timer.GetTimestamp();
             Assert.Equal(ResultType.OK, new FacilityBasicRepairCompleteAction(context, market, Define.MarketId, false).Execute().Result);
             Assert.Equal(1, user.Facility[market].Level);
         }

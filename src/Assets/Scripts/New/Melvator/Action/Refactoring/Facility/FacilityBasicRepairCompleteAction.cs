@@ -1,3 +1,4 @@
+using System;
 using Melvator.Attribute;
 using Melvator.Context;
 using Melvator.Data;
@@ -57,7 +58,7 @@ namespace Melvator.GameAction.Facility {
 
             // 즉시 완료면 캐시 차감
             if (IsInstant) {
-                int clientRemains = ClientRemains;
+                int clientRemains = (int)Math.Max((long)ClientRemains, Math.Max(0L, facility.ProducingAt - now));
                 int tmpPrice = Calculator.TimeToCashValue(clientRemains);
                 if (tmpPrice > 0) {
                     if (!CashHelper.GetHelper().SpendCash(Context, tmpPrice, CashHelper.CashSpendType.BASICOBJ_INST_REPAIR, "basicObj_repair")) {
@@ -67,9 +68,11 @@ namespace Melvator.GameAction.Facility {
                     // 이벤트퀘스트
                     userSchema.EventSpendCurrency(GameObject, "10200000", tmpPrice);
                 }
+            } else if (facility.ProducingAt > now + Define.NetworkToleranceSeconds) {
+                return ResultType.NotCompleted;
             }
 
-            // 시간에 대한 확인은 하지 않고 가동으로 뺀다
+            // 수리 시간이 지났거나 즉시 완료면 가동으로 뺀다
             facility.ProducingAt = now - 60L;
             facility.Activate();
 
