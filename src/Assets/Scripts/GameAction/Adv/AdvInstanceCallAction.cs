@@ -1,3 +1,4 @@
+using System;
 using Melvator.Attribute;
 using Melvator.Context;
 using Melvator.Network;
@@ -22,7 +23,7 @@ namespace Melvator.GameAction.Adv
         }
 
         /// <summary>
-        /// The waiting time left (seconds) as the client showed it, which the price is for.
+        /// The waiting time left (seconds) as the client showed it: the price is for it, or for the real time left when that is longer.
         /// </summary>
         public int ClientRemains { get; set; }
 
@@ -47,7 +48,7 @@ namespace Melvator.GameAction.Adv
                 return response;
             }
 
-            int cashAmount = Calculator.TimeToCashValue(this.ClientRemains);
+            int cashAmount = Calculator.TimeToCashValue((int)Math.Max((long)this.ClientRemains, quest.StartedAt - now));
             if (cashAmount > 0)
             {
                 if (!CashHelper.GetHelper().SpendCash(this.Context, cashAmount, CashHelper.CashSpendType.ADV_INST_CALL, "adv_inst_call"))

@@ -1,5 +1,7 @@
+using System;
 using Melvator.Attribute;
 using Melvator.Context;
+using Melvator.Data;
 using Melvator.Network;
 using Melvator.Response;
 using Melvator.Schema;
@@ -21,7 +23,7 @@ namespace Melvator.GameAction.Adv
         }
 
         /// <summary>
-        /// The repair time left (seconds) as the client showed it, which the price is for.
+        /// The repair time left (seconds) as the client showed it: the price is for it, or for the real time left when that is longer.
         /// </summary>
         public int ClientRemains { get; set; }
 
@@ -39,7 +41,8 @@ namespace Melvator.GameAction.Adv
                 return ResultType.Invalid;
             }
 
-            int cashAmount = Calculator.TimeToCashValue(this.ClientRemains);
+            long remains = user.AdvDockRepairStartTime + SettingData.GetSettingValueAsInteger("RepairTime", 28800) - Timer.GetTimestamp();
+            int cashAmount = Calculator.TimeToCashValue((int)Math.Max((long)this.ClientRemains, Math.Max(0L, remains)));
             if (cashAmount > 0)
             {
                 if (!CashHelper.GetHelper().SpendCash(this.Context, cashAmount, CashHelper.CashSpendType.ADV_DOCK_INST_REPAIR, "adv_dock_repair"))

@@ -1,3 +1,4 @@
+using System;
 using Melvator.Attribute;
 using Melvator.Context;
 using Melvator.Model;
@@ -28,7 +29,7 @@ namespace Melvator.GameAction.BoardQuest
         public string QuestId { get; set; }
 
         /// <summary>
-        /// The waiting time left (seconds) as the client showed it, which the price is for.
+        /// The waiting time left (seconds) as the client showed it: the price is for it, or for the real time left when that is longer.
         /// </summary>
         public int ClientRemains { get; set; }
 
@@ -48,7 +49,8 @@ namespace Melvator.GameAction.BoardQuest
                 return ResultType.Invalid;
             }
 
-            int cashAmount = Calculator.TimeToCashValue(this.ClientRemains);
+            long remains = quest.DeletedAt + quest.RegenTime - Timer.GetTimestamp();
+            int cashAmount = Calculator.TimeToCashValue((int)Math.Max((long)this.ClientRemains, Math.Max(0L, remains)));
             if (cashAmount > 0)
             {
                 if (!CashHelper.GetHelper().SpendCash(this.Context, cashAmount, CashHelper.CashSpendType.BOARD_QUEST_BUY, "board_quest_buy"))

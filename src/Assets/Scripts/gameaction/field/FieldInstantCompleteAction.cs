@@ -61,7 +61,7 @@ namespace Melvator.GameAction.Field
             if (clientRemains <= 0 && Timer.GetTimestamp() - target.ProducingAt < itemData.ProductionTime) {
                 return ResultType.Invalid;
             }
-            int cash = Calculator.TimeToCashValue(clientRemains);
+            int cash = Calculator.TimeToCashValue((int)Math.Max((long)clientRemains, target.ProducingAt + itemData.ProductionTime - Timer.GetTimestamp()));
             if (cash > 0) {
                 if (!CashHelper.GetHelper().SpendCash(this.Context, cash, CashHelper.CashSpendType.FIELD_INST_COMP, itemData.Id)) {
                     return ResultType.NotEnoughCash;

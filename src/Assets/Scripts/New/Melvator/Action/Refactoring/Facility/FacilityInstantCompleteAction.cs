@@ -1,3 +1,4 @@
+using System;
 using Melvator.Attribute;
 using Melvator.Context;
 using Melvator.Data;
@@ -40,7 +41,8 @@ namespace Melvator.GameAction.Facility {
             if (getFacility.Level > 0)
                 return ResultType.Invalid;
 
-            int remains = ClientRemains;
+            int elapsed = (int)(Timer.GetTimestamp() - getFacility.CreateAt);
+            int remains = Math.Max(ClientRemains, Math.Max(0, ConstData.Instance.Facility[getFacility.DataId].BuildTime - elapsed));
             int price = Calculator.TimeToCashValue(remains);
             if (!CashHelper.GetHelper().SpendCash(Context, price, CashHelper.CashSpendType.FACILITY_INST_COMP, getFacility.DataId)) {
                 return ResultType.NotEnoughCash;
