@@ -154,6 +154,23 @@ namespace Melvator.Tests
         }
 
         [Fact]
+        public void StoredFacilityIsNotPlacedWithTheOthersPastItsLimit()
+        {
+            var context = TestGame.NewPlayer();
+            var user = context.User;
+            TestGame.NewFarmGrid();
+            // a Melvator's house takes 3 green points, and the new farm has none
+            var house = new FacilityModel { IsStored = true, DataId = "30003", CreateAt = Util.Timer.GetTimestamp() };
+            house.SetColRow(-1, -1, false);
+            string objectId = user.NewFacilityObjectId();
+            user.Facility.Add(objectId, house);
+
+            var land = new List<FacilityLandInfo> { new FacilityLandInfo { ObjectId = objectId, DataId = "30003", Col = 12, Row = 14 } };
+            Assert.Equal(ResultType.NotEnoughGreenPoint, new FacilityLandAllAction(context, land, new HashSet<string>()).Execute().Result);
+            Assert.True(house.IsStored);
+        }
+
+        [Fact]
         public void FacilityIsNotBoughtOffTheMap()
         {
             var context = TestGame.NewPlayer();

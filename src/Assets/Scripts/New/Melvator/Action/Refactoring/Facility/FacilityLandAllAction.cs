@@ -56,6 +56,35 @@ namespace Melvator.GameAction.Facility {
                 if (userSchema.Facility[Info[infoIndex].ObjectId].DataId != dataId)
                     return ResultType.Invalid;
 
+                // 보관함에서 꺼내는 시설은 한 개씩 설치할 때(FacilityLandAction)와 같은 제한을 받는다.
+                if (userSchema.Facility[Info[infoIndex].ObjectId].IsStored) {
+                    if (data.Type == FacilityType.Deco) {
+                        ResultType deco = FacilityBuyAction.CheckDecoLandable(Context, data.DecoType);
+                        if (deco != ResultType.OK)
+                            return deco;
+                    }
+
+                    if (data.GreenPoint < 0) {
+                        int totalPoint;
+                        int usedPoint;
+                        userSchema.GetDP(out totalPoint, out usedPoint);
+                        if (totalPoint - usedPoint < Math.Abs(data.GreenPoint))
+                            return ResultType.NotEnoughGreenPoint;
+                    }
+
+                    if (data.Type == FacilityType.Melvator) {
+                        int countOfMelvator = 0;
+                        FacilityData tempData;
+                        foreach (KeyValuePair<string, FacilityModel> it in userSchema.Facility) {
+                            if (it.Value.IsStored || !ConstData.Instance.Facility.TryGetValue(it.Value.DataId, out tempData) || tempData.Type != FacilityType.Melvator)
+                                continue;
+                            ++countOfMelvator;
+                        }
+                        if (countOfMelvator >= SettingData.GetSettingValueAsInteger("MelvatorMaxCount", 10))
+                            return ResultType.MelvatorMaxLimit;
+                    }
+                }
+
                 var data2 = ConstData.Instance.Facility[dataId];
                 int col = data2.ColSize;
                 int row = data2.RowSize;
