@@ -105,5 +105,32 @@ namespace Melvator.Tests
             Assert.Equal(10, (int)melvator.Exp);
             Assert.Equal(MelvatorState.Idle, melvator.State);
         }
+
+        [Fact]
+        public void MelvatorWalksTheShortestWayRoundWhatBlocksIt()
+        {
+            // S from the lower left to T at the upper right of a 4x5 grid; # blocks the way
+            // ##.T
+            // ..#.
+            // ....
+            // .#..
+            // S..#
+            var tiles = new TileMgr(4, 5);
+            foreach (var blocked in new[] { new[] { 0, 4 }, new[] { 1, 4 }, new[] { 2, 3 }, new[] { 1, 1 }, new[] { 3, 0 } })
+            {
+                tiles.Tiles[blocked[0], blocked[1]].blocked = true;
+            }
+
+            // each step costs 10 straight and 14 diagonally: the shortest way costs 64
+            var from = tiles.Tiles[0, 0].position;
+            int cost = 0;
+            for (var step = tiles.Path.FindPath(from, tiles.Tiles[3, 4].position); step != null; step = step.next)
+            {
+                bool diagonal = step.position.x != from.x && step.position.z != from.z;
+                cost += diagonal ? 14 : 10;
+                from = step.position;
+            }
+            Assert.Equal(64, cost);
+        }
     }
 }

@@ -42,6 +42,14 @@ public class Heap<T> where T : Node
         return first;
     }
 
+    /// <summary>
+    /// Moves a node up to its place after its cost has fallen.
+    /// </summary>
+    public void UpdateItem(T item)
+    {
+        this.SortUp(item);
+    }
+
     public bool Contains(T item)
     {
         int index = item.HeapIndex;

@@ -164,6 +164,8 @@ public class TilePath
             neighbour.parent = currentNode;
             if (!openSet.Contains(neighbour))
               openSet.Add(neighbour);
+            else
+              openSet.UpdateItem(neighbour);
           }
         }
       }
