@@ -302,7 +302,10 @@ namespace Melvator.UI.Large
             {
                 foreach (var model in res.Quests)
                 {
-                    ConstData.Instance.Quest.ContainsKey(model.Value.Id);
+                    if (ConstData.Instance.Quest.ContainsKey(model.Value.Id))
+                    {
+                        User.Instance.Quests[model.Key] = model.Value;
+                    }
                 }
                 ConstData.Instance.Quest.CreateIndex("Type");
 
