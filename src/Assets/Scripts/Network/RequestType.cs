@@ -157,5 +157,6 @@ namespace Melvator.Network
         SetFullLevel,
         SeveralRank_Fetch,
         SeveralRank_FetchResult,
+        UserProfileUpload,
     }
 }

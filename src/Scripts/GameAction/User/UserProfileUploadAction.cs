@@ -10,7 +10,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 
 namespace Melvator.GameAction.User
 {
-    [ActionInfo(RequestType.UserProfileSet, typeof(ResponseBase), ActionInfoOption.Default)]
+    [ActionInfo(RequestType.UserProfileUpload, typeof(ResponseBase), ActionInfoOption.Default)]
     public class UserProfileUploadAction : ActionBase
     {
         public byte[] Image { get; set; }
