@@ -26,7 +26,7 @@ namespace Melvator.Tests
             user.EarnCurrency("10200000", 100);
             long now = Timer.GetTimestamp();
 
-            // ten minutes to wait or to build, each 10 cash
+            // ten minutes to wait: 10 cash (an NPC's call times its factor)
             user.NpcQuest = new List<NpcQuestModel> { new NpcQuestModel { StartedAt = now + 600 } };
             int cash = user.Info.Cash;
             Assert.Equal(ResultType.OK, new NpcQuestInstantCallAction(context, 0, 0).Execute().Result);

@@ -42,7 +42,7 @@ namespace Melvator.GameAction.Adv
             }
 
             long remains = user.AdvDockRepairStartTime + SettingData.GetSettingValueAsInteger("RepairTime", 28800) - Timer.GetTimestamp();
-            int cashAmount = Calculator.TimeToCashValue((int)Math.Max((long)this.ClientRemains, Math.Max(0L, remains)));
+            int cashAmount = Calculator.TimeToCashValue((int)Math.Max((long)this.ClientRemains, remains));
             if (cashAmount > 0)
             {
                 if (!CashHelper.GetHelper().SpendCash(this.Context, cashAmount, CashHelper.CashSpendType.ADV_DOCK_INST_REPAIR, "adv_dock_repair"))

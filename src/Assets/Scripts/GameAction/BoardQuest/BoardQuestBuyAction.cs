@@ -50,7 +50,7 @@ namespace Melvator.GameAction.BoardQuest
             }
 
             long remains = quest.DeletedAt + quest.RegenTime - Timer.GetTimestamp();
-            int cashAmount = Calculator.TimeToCashValue((int)Math.Max((long)this.ClientRemains, Math.Max(0L, remains)));
+            int cashAmount = Calculator.TimeToCashValue((int)Math.Max((long)this.ClientRemains, remains));
             if (cashAmount > 0)
             {
                 if (!CashHelper.GetHelper().SpendCash(this.Context, cashAmount, CashHelper.CashSpendType.BOARD_QUEST_BUY, "board_quest_buy"))

@@ -34,7 +34,7 @@ namespace Melvator.GameAction.NpcQuest
 			var nowAt = Timer.GetTimestamp();
 			NpcQuestModel model = user.NpcQuest[Index];
 
-			int remains = (int)Math.Max((long)ClientRemains, Math.Max(0L, model.StartedAt - nowAt));
+			int remains = (int)Math.Max((long)ClientRemains, model.StartedAt - nowAt);
 
 			float instCallFactor = SettingData.GetSettingValueAsFloat("NpcQuestInstCallFactor", 1f);
 			int cashAmount = Calculator.TimeToCashValue(remains, true, instCallFactor);

@@ -58,7 +58,7 @@ namespace Melvator.GameAction.Facility {
 
             // 즉시 완료면 캐시 차감
             if (IsInstant) {
-                int clientRemains = (int)Math.Max((long)ClientRemains, Math.Max(0L, facility.ProducingAt - now));
+                int clientRemains = (int)Math.Max((long)ClientRemains, facility.ProducingAt - now);
                 int tmpPrice = Calculator.TimeToCashValue(clientRemains);
                 if (tmpPrice > 0) {
                     if (!CashHelper.GetHelper().SpendCash(Context, tmpPrice, CashHelper.CashSpendType.BASICOBJ_INST_REPAIR, "basicObj_repair")) {

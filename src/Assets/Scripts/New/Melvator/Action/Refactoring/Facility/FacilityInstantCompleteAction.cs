@@ -42,7 +42,7 @@ namespace Melvator.GameAction.Facility {
                 return ResultType.Invalid;
 
             int elapsed = (int)(Timer.GetTimestamp() - getFacility.CreateAt);
-            int remains = Math.Max(ClientRemains, Math.Max(0, ConstData.Instance.Facility[getFacility.DataId].BuildTime - elapsed));
+            int remains = Math.Max(ClientRemains, ConstData.Instance.Facility[getFacility.DataId].BuildTime - elapsed);
             int price = Calculator.TimeToCashValue(remains);
             if (!CashHelper.GetHelper().SpendCash(Context, price, CashHelper.CashSpendType.FACILITY_INST_COMP, getFacility.DataId)) {
                 return ResultType.NotEnoughCash;
